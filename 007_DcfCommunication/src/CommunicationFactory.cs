@@ -1,0 +1,53 @@
+using DcfCommunication.Abstracts;
+using DcfCommunication.Extensions;
+
+namespace DcfCommunication;
+
+/// <summary>
+/// Picks the Windows implementations or the ones that throw, so callers never branch on the
+/// operating system themselves.
+/// </summary>
+public sealed class CommunicationFactory : ICommunicationFactory {
+    private static readonly SemaphoreSlim DefaultInstanceLock = new(1, 1);
+    private static ICommunicationFactory? _defaultInstance;
+    public static ICommunicationFactory DefaultInstance {
+        get {
+            // The outer check skips the lock once the shared factory exists, and the check inside
+            // the lock stops two threads from both creating one.
+            if (_defaultInstance is not null)
+                return _defaultInstance;
+
+            try {
+                DefaultInstanceLock.Wait();
+                if (_defaultInstance is not null)
+                    return _defaultInstance;
+
+                return _defaultInstance ??= new CommunicationFactory();
+            } finally {
+                DefaultInstanceLock.Release();
+            }
+        }
+    }
+
+    public ICommunicationFramework CreateCommunicator() {
+        return new CommunicationFramework(this);
+    }
+
+    public ICommunicationFramework CreateCommunicator(string clientName, string clientSecureKey, List<string> flags) {
+        return new CommunicationFramework(this, clientName, clientSecureKey, flags);
+    }
+
+    /// <summary>
+    /// On other systems every caller shares one wrapper whose members throw
+    /// PlatformNotSupportedException.
+    /// </summary>
+    public IWrappedFramework CreateWrappedFramework(string clientName, string clientSecureKey, List<string> flags)
+        => PlatformDetectionExtensions.IsWindows()
+            ? new WrappedFrameworkWindows(clientName, clientSecureKey, flags)
+            : WrappedFrameworkLinux.DefaultInstance;
+
+    public IWrappedMessageFactory CreateMessageFactory()
+        => PlatformDetectionExtensions.IsWindows()
+            ? WrappedMessageFactoryWindows.DefaultInstance
+            : WrappedMessageFactoryLinux.DefaultInstance;
+}

@@ -1,0 +1,24 @@
+using Landeno.PlugIns.Models.Filter;
+using Landeno.PlugInComponents.Model;
+using Range = Landeno.PlugIns.Models.Filter.Range;
+
+namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+
+public class DimensionsLengthFilter : IFilter
+{
+    private Range _selectedRange;
+
+    public DimensionsLengthFilter(Range selectedRange)
+    {
+        _selectedRange = selectedRange;
+    }
+
+    public bool IsMatch(Article article)
+    {
+        var rangeFilter = new RangeFilter(_selectedRange);
+        // A positive diameter replaces length, so round articles are compared by diameter. It is
+        // then scaled and rounded, e.g. 0.6 → 600.
+        var calculated = article.Diameter > 0 ? article.Diameter : article.Length;
+        return rangeFilter.IsMatch(Convert.ToInt32(calculated * 1000));
+    }
+}

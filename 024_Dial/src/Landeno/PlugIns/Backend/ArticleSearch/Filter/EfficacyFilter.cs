@@ -1,0 +1,28 @@
+using Landeno.PlugIns.Models.Filter;
+using Landeno.PlugInComponents.Model;
+
+namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+
+public class EfficacyFilter : IFilter
+{
+    private Range<double> _selectedRange;
+
+    public EfficacyFilter(
+        Range<double> selectedRange)
+    {
+        _selectedRange = selectedRange;
+    }
+
+    public bool IsMatch(Article article)
+    {
+        // Without both flux and power there is no efficacy, so the article never matches and
+        // division by zero cannot occur.
+        if (article.Flux == 0 || article.Power == 0)
+        {
+            return false;
+        }
+        var rangeFilter = new RangeFilter(_selectedRange);
+        // e.g. flux 3000 and power 25 give 120.
+        return rangeFilter.IsMatch(article.Flux / article.Power);
+    }
+}

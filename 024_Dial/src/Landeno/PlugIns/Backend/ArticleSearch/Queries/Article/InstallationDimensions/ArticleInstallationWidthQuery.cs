@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+using Landeno.PlugInComponents.Model;
+
+namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
+
+public sealed class ArticleInstallationWidthQuery : IQuery<double>
+{
+  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  {
+    var result = new HashSet<double>();
+    // An article qualifies if it has either a positive width or a positive diameter.
+    foreach (var value in dataContext.Where(a => a.InstallationWidth > 0 || a.InstallationDiameter > 0)
+               .Select(GetInstallationWidthOrDiameter))
+    {
+      result.Add(value);
+    }
+
+    return result;
+  }
+  /// <summary>
+  /// A positive diameter wins, so diameter 80 with width 50 yields 80.
+  /// </summary>
+  private static double GetInstallationWidthOrDiameter(Landeno.PlugInComponents.Model.Article article)
+  {
+    return article.InstallationDiameter > 0 ? article.InstallationDiameter : article.InstallationWidth;
+  }
+}
