@@ -1,0 +1,5 @@
+// StructureRepository.4.cs imports this namespace of the wrapper but uses none of its types, so it
+// is declared here without any.
+namespace Dial.Data.OleDatabases.OleDbPreservingList.NameBasedReplacing
+{
+}
