@@ -1,13 +1,20 @@
 // Examples of the libraries that no program here starts: one verb per library.
 using Dial.ExcelLibrary.Facializing;
+using Dial.Datahub.Telemetry.Abstractions;
+using Dial.Datahub.Telemetry.Abstractions.Enums;
+using Dial.Datahub.Telemetry.Client;
+using Dial.Datahub.Telemetry.Tracking;
 
 switch (args.Length > 0 ? args[0] : string.Empty)
 {
     case "excel" when args.Length == 2:
         Excel(args[1]);
         return 0;
+    case "telemetry" when args.Length == 3:
+        return await Telemetry(new Uri(args[1]), args[2]) ? 0 : 2;
     default:
         Console.Error.WriteLine("usage: Examples excel <file.xlsx>");
+        Console.Error.WriteLine("       Examples telemetry <collector host, e.g. http://127.0.0.1:4318/otel> <record folder>");
         return 1;
 }
 
@@ -60,4 +67,40 @@ static void Excel(string path)
     }
 
     Console.WriteLine($"{(exists ? "saved" : "created")} {path}");
+}
+
+// Sets up the telemetry provider as the catalogue app does (its tracker: a small record here), keeps
+// the record in the folder (TryTrack) and sends it to the collector (TrySend); the record file stays
+// when the collector does not answer Healthy. Exit code 2 when nothing was sent.
+static async Task<bool> Telemetry(Uri otelHost, string recordFolder)
+{
+    var configuration = new DatahubTelemetryConfiguration
+    {
+        Application = Application.OfflineLuminaireCatalog,
+        DeploymentEnvironment = DeploymentEnvironment.Production,
+        ApplicationType = ApplicationType.Silver,
+        OtelHost = otelHost,
+        OtlpAuthToken = "EXAMPLE_TOKEN",
+        UseFilePersistence = true,
+        OfflineStorageDirectoryPath = recordFolder
+    };
+    var customAttributes = new CustomAttributesProvider();
+    customAttributes.SetAttribute("application.opk", "ExampleOpk");
+
+    using var provider = new DatahubTelemetryProvider(configuration, customAttributes, null, null, null, new ExampleRecord());
+    var tracker = (ExampleRecord)provider.Tracker;
+    tracker.StartedAt = DateTime.UtcNow;
+    tracker.SessionId = configuration.SessionId;
+    tracker.Verb = "telemetry";
+    Console.WriteLine($"collector: {await provider.GetOtelCollectorHealthStatus()}");
+
+    Console.WriteLine($"tracked: {tracker.TryTrack()}, record files: {Directory.GetFiles(recordFolder, "*.blob").Length}");
+    var sent = await tracker.TrySend();
+    Console.WriteLine($"sent: {sent}, record files: {Directory.GetFiles(recordFolder, "*.blob").Length}");
+    return sent;
+}
+
+sealed class ExampleRecord : Tracker
+{
+    public string Verb { get; set; }
 }

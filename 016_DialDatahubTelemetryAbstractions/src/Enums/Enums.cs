@@ -16,7 +16,8 @@ public enum ApplicationType
     None = 0,
     Api,
     Desktop,
-    BlazorServer
+    BlazorServer,
+    Silver
 }
 
 public enum Application
@@ -36,5 +37,6 @@ public enum Application
     BasicGoldOnline,
     UldService,
     IfcService,
-    CssApi
+    CssApi,
+    OfflineLuminaireCatalog
 }
