@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 public class AmbientTemperatureMaxFilter(List<double> selectedTemperatures) : IFilter
 {
-  public bool IsMatch(Landeno.PlugInComponents.Model.Article article)
+  public bool IsMatch(Dial.PlugInComponents.Model.Article article)
   {
     // A null or empty selection applies no restriction.
     if (selectedTemperatures == null || !selectedTemperatures.Any())

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugIns.Models.Enums;
-using Landeno.PlugInComponents.Model;
-using Module = Landeno.PlugInComponents.Model.Module;
+using Dial.PlugIns.Models.Enums;
+using Dial.PlugInComponents.Model;
+using Module = Dial.PlugInComponents.Model.Module;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 public class CalculatedLightColourFilter(List<CalculatedLightColour> selectedLightColors) : IFilter
 {
-  public bool IsMatch(Landeno.PlugInComponents.Model.Article article)
+  public bool IsMatch(Dial.PlugInComponents.Model.Article article)
   {
     // A null or empty selection lets every article through.
     if (selectedLightColors == null || !selectedLightColors.Any())

@@ -1,9 +1,9 @@
-using Landeno.PlugIns.Backend.ArticleSearch.Queries.Lamp;
-using Landeno.PlugIns.Models.Filter;
-using Landeno.PlugInComponents.Model;
-using Range = Landeno.PlugIns.Models.Filter.Range;
+using Dial.PlugIns.Backend.ArticleSearch.Queries.Lamp;
+using Dial.PlugIns.Models.Filter;
+using Dial.PlugInComponents.Model;
+using Range = Dial.PlugIns.Models.Filter.Range;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 /// <summary>
 /// Matches an article when a lamp or module channel lamp has a colour temperature inside the

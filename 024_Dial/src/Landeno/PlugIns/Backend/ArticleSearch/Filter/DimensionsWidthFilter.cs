@@ -1,8 +1,8 @@
-using Landeno.PlugIns.Models.Filter;
-using Landeno.PlugInComponents.Model;
-using Range = Landeno.PlugIns.Models.Filter.Range;
+using Dial.PlugIns.Models.Filter;
+using Dial.PlugInComponents.Model;
+using Range = Dial.PlugIns.Models.Filter.Range;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 public class DimensionsWidthFilter : IFilter
 {

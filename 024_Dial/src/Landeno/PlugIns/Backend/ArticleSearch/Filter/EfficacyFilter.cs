@@ -1,7 +1,7 @@
-using Landeno.PlugIns.Models.Filter;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugIns.Models.Filter;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 public class EfficacyFilter : IFilter
 {

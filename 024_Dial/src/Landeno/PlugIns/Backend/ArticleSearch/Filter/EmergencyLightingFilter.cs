@@ -1,7 +1,7 @@
-using Landeno.PlugIns.Models.Enums;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugIns.Models.Enums;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 public class EmergencyLightingFilter : IFilter
 {

@@ -1,11 +1,11 @@
 using System.Diagnostics;
-using Landeno.Datahub.Telemetry.Abstractions;
-using Landeno.PlugIns.Models.Filter;
-using Landeno.PlugInComponents.Model;
+using Dial.Datahub.Telemetry.Abstractions;
+using Dial.PlugIns.Models.Filter;
+using Dial.PlugInComponents.Model;
 using Microsoft.Extensions.Logging;
-using Range = Landeno.PlugIns.Models.Filter.Range;
+using Range = Dial.PlugIns.Models.Filter.Range;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Filter;
+namespace Dial.PlugIns.Backend.ArticleSearch.Filter;
 
 /// <summary>
 /// Builds one filter per search criterion and returns the articles that pass every one of them.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugIns.Models.Enums;
-using Landeno.PlugInComponents.Model;
-using Landeno.PlugInComponents.Translations;
+using Dial.PlugIns.Models.Enums;
+using Dial.PlugInComponents.Model;
+using Dial.PlugInComponents.Translations;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article
 {
   public class EmergencyLightingQuery : IQuery<KeyValuePair<EmergencyLightingProperty, string>>
   {
@@ -41,7 +41,7 @@ namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article
     /// Classifies an article by its Leos: all emergency gives EmergencyLightingOnly, none gives
     /// NoEmergencyLighting, and a mix gives EmergencyLightingCombined.
     /// </summary>
-    private static EmergencyLightingProperty RequestedValue(Landeno.PlugInComponents.Model.Article article)
+    private static EmergencyLightingProperty RequestedValue(Dial.PlugInComponents.Model.Article article)
     {
       var isEmergencyLeo = article.Leos.Select(l => l.IsEmergency).ToList();
       if (isEmergencyLeo.Any())
@@ -64,7 +64,7 @@ namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article
       return EmergencyLightingProperty.NoEmergencyLighting;
     }
 
-    public HashSet<KeyValuePair<EmergencyLightingProperty, string>> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+    public HashSet<KeyValuePair<EmergencyLightingProperty, string>> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
     {
       // KeyValuePair equality compares both key and label, so each classification appears once
       // however many articles share it.

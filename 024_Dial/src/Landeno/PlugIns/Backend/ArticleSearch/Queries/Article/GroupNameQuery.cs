@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article;
 
 /// <summary>
 /// Collects the element names of the group keyed "Group" plus the number, so 3 looks up "Group3".
@@ -11,7 +11,7 @@ public class GroupNameQuery (int groupNumber) : IQuery<string>
 {
   private readonly string _groupIdentifyer = $"Group{groupNumber}";
 
-  private IEnumerable<string> GetGroupElements(List<Landeno.PlugInComponents.Model.Article> articles)
+  private IEnumerable<string> GetGroupElements(List<Dial.PlugInComponents.Model.Article> articles)
   {
     // Articles lacking that group key are skipped, and if no article has it the result is empty.
     if (articles.Exists(a => a.Groups.ContainsKey(_groupIdentifyer)))
@@ -27,7 +27,7 @@ public class GroupNameQuery (int groupNumber) : IQuery<string>
   }
 
 
-  public HashSet<string> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<string> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<string>();
     var allArticles = dataContext.ToList();

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article;
 
 public class LabelQuery : IQuery<string>
 {
-  public HashSet<string> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<string> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<string>();
 

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.Dimensions;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article.Dimensions;
 
 public sealed class ArticleHeightQuery : IQuery<double>
 {
-  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<double> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<double>();
     // Only positive heights are offered, and articles with zero or negative height add nothing.

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.Dimensions;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article.Dimensions;
 
 public sealed class ArticleWidthQuery : IQuery<double>
 {
-  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<double> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<double>();
     foreach (var value in dataContext.Where(a => a.Width > 0 || a.Diameter > 0).Select(GetWidthOrDiameter))
@@ -20,7 +20,7 @@ public sealed class ArticleWidthQuery : IQuery<double>
   /// A positive diameter takes precedence, so diameter 60 with width 150 yields 60; width is used
   /// only when the diameter is not positive.
   /// </summary>
-  private static double GetWidthOrDiameter(Landeno.PlugInComponents.Model.Article article)
+  private static double GetWidthOrDiameter(Dial.PlugInComponents.Model.Article article)
   {
       return article.Diameter > 0
         ? article.Diameter

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
 
 public sealed class ArticleInstallationDepthQuery : IQuery<double>
 {
-  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<double> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<double>();
     // Depths of zero or below are left out, so such articles add no choice.

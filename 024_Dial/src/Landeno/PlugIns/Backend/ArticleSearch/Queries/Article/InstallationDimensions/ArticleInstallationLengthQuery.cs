@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
 
 public sealed class ArticleInstallationLengthQuery : IQuery<double>
 {
-  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<double> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<double>();
     // An article qualifies if it has either a positive length or a positive diameter.
@@ -22,7 +22,7 @@ public sealed class ArticleInstallationLengthQuery : IQuery<double>
   /// <summary>
   /// A positive diameter wins, so diameter 80 with length 120 yields 80.
   /// </summary>
-  private static double GetInstallationLengthOrDiameter(Landeno.PlugInComponents.Model.Article article)
+  private static double GetInstallationLengthOrDiameter(Dial.PlugInComponents.Model.Article article)
   {
     return article.InstallationDiameter > 0 ? article.InstallationDiameter : article.InstallationLength;
   }

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Landeno.PlugInComponents.Model;
+using Dial.PlugInComponents.Model;
 
-namespace Landeno.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
+namespace Dial.PlugIns.Backend.ArticleSearch.Queries.Article.InstallationDimensions;
 
 public sealed class ArticleInstallationWidthQuery : IQuery<double>
 {
-  public HashSet<double> Fetch(IEnumerable<Landeno.PlugInComponents.Model.Article> dataContext)
+  public HashSet<double> Fetch(IEnumerable<Dial.PlugInComponents.Model.Article> dataContext)
   {
     var result = new HashSet<double>();
     // An article qualifies if it has either a positive width or a positive diameter.
@@ -21,7 +21,7 @@ public sealed class ArticleInstallationWidthQuery : IQuery<double>
   /// <summary>
   /// A positive diameter wins, so diameter 80 with width 50 yields 80.
   /// </summary>
-  private static double GetInstallationWidthOrDiameter(Landeno.PlugInComponents.Model.Article article)
+  private static double GetInstallationWidthOrDiameter(Dial.PlugInComponents.Model.Article article)
   {
     return article.InstallationDiameter > 0 ? article.InstallationDiameter : article.InstallationWidth;
   }

@@ -1,0 +1,6 @@
+namespace Dial.PlugInComponents.Model;
+
+public class Channel
+{
+    public Lamp Lamp { get; set; }
+}

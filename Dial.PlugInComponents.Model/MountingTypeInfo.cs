@@ -1,0 +1,6 @@
+namespace Dial.PlugInComponents.Model;
+
+public class MountingTypeInfo
+{
+    public string MountingType { get; set; }
+}

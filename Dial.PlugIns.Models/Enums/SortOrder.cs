@@ -1,0 +1,7 @@
+namespace Dial.PlugIns.Models.Enums;
+
+public enum SortOrder
+{
+    ASC,
+    DESC
+}
