@@ -1,0 +1,8 @@
+namespace Dial.Catalogues.Update
+{
+    public enum FinishStatus
+    {
+        Succeeded,
+        Failed
+    }
+}
