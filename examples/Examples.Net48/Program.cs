@@ -9,8 +9,11 @@ namespace Examples
         {
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
+                case "m3d" when args.Length == 2:
+                    return M3d(args[1]);
                 default:
                     Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
                     return 1;
             }
         }

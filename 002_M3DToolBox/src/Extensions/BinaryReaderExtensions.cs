@@ -39,7 +39,7 @@ public static class BinaryReaderExtensions
 
         _ = Encoding.Unicode.GetDecoder().GetChars(buffer, retVal, true);
 
-        return new string(retVal);
+        return new string(retVal.ToArray());
     }
 
     public static Guid ReadGuid(this BinaryReader reader)
@@ -47,7 +47,7 @@ public static class BinaryReaderExtensions
         Span<byte> data = stackalloc byte[SizeCalculator.SizeOfGuid];
         _ = reader.Read(data);
 
-        return new Guid(data);
+        return new Guid(data.ToArray());
     }
 
     public static T ReadEnum<T>(this BinaryReader reader)

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using CSS.ImageSharp;
-using CSS.ImageSharp.Formats;
-using CSS.ImageSharp.Processing;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.Formats;
+using SixLabors.ImageSharp.Processing;
 
 namespace M3DToolBox.Impl
 {
