@@ -4,8 +4,8 @@ using DcfCommunication.Extensions;
 namespace DcfCommunication;
 
 /// <summary>
-/// Picks the Windows implementations or the ones that throw, so callers never branch on the
-/// operating system themselves.
+/// Creates the communicator, the wrapper over the Dial framework and the message factory, so
+/// callers never branch on the operating system themselves.
 /// </summary>
 public sealed class CommunicationFactory : ICommunicationFactory {
     private static readonly SemaphoreSlim DefaultInstanceLock = new(1, 1);
@@ -38,16 +38,12 @@ public sealed class CommunicationFactory : ICommunicationFactory {
     }
 
     /// <summary>
-    /// On other systems every caller shares one wrapper whose members throw
-    /// PlatformNotSupportedException.
+    /// The design program's IPC (Dial.Communication.Net, a stand-in here) is reached on every
+    /// system, so its wrapper is used everywhere; the Linux classes, which throw, are not chosen.
     /// </summary>
     public IWrappedFramework CreateWrappedFramework(string clientName, string clientSecureKey, List<string> flags)
-        => PlatformDetectionExtensions.IsWindows()
-            ? new WrappedFrameworkWindows(clientName, clientSecureKey, flags)
-            : WrappedFrameworkLinux.DefaultInstance;
+        => new WrappedFrameworkWindows(clientName, clientSecureKey, flags);
 
     public IWrappedMessageFactory CreateMessageFactory()
-        => PlatformDetectionExtensions.IsWindows()
-            ? WrappedMessageFactoryWindows.DefaultInstance
-            : WrappedMessageFactoryLinux.DefaultInstance;
+        => WrappedMessageFactoryWindows.DefaultInstance;
 }

@@ -17,6 +17,15 @@ internal sealed class CommunicationFramework : ICommunicationFramework {
     }
 
     /// <summary>
+    /// Dispose needed. Registers this program under its own name, without a secure key, as a client
+    /// that offers luminaire data.
+    /// </summary>
+    public CommunicationFramework(ICommunicationFactory factory)
+        : this(factory, AppDomain.CurrentDomain.FriendlyName, string.Empty,
+            new List<string> { Dial.Communication.Net.FlagTypes.FlagTypes.OfferULD }) {
+    }
+
+    /// <summary>
     /// Dispose needed
     /// </summary>
     public CommunicationFramework(ICommunicationFactory factory, string clientName, string clientSecureKey,

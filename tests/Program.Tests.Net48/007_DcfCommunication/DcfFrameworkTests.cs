@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using DcfCommunication;
+using DcfCommunication.Abstracts;
+using Xunit;
+
+namespace Program.Tests.Net48.DcfCommunication
+{
+    public class DcfFrameworkTests : IDisposable
+    {
+        private readonly string _outbox = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        public DcfFrameworkTests()
+        {
+            Environment.SetEnvironmentVariable("DIAL_COMMUNICATION_OUTBOX", _outbox);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("DIAL_COMMUNICATION_OUTBOX", null);
+            if (Directory.Exists(_outbox)) Directory.Delete(_outbox, true);
+        }
+
+        [Fact]
+        public void UldMessageIsDeliveredToTheRalnerenClientsOutbox()
+        {
+            byte[] uld = { 1, 2, 3, 4 };
+            using (var framework = new DcfFramework())
+            {
+                string[] ids = framework.GetRalnerenClientIds();
+                Assert.NotEmpty(ids);
+
+                IWrappedMessage message = framework.CreateMessageForSendingUlds(uld, KnownTargets.RalnerenProject);
+                Assert.True(framework.SendMessage(message, ids));
+            }
+
+            Assert.Equal(uld, File.ReadAllBytes(Directory.GetFiles(_outbox, "*.uld").Single()));
+            string text = File.ReadAllText(Directory.GetFiles(_outbox, "*.txt").Single());
+            Assert.Contains("Entity: Luminaire", text);
+            Assert.Contains("Target: Project", text);
+        }
+
+        [Fact]
+        public void NoDestinationsSendsNothing()
+        {
+            using (var framework = new DcfFramework())
+            {
+                Assert.False(framework.SendMessage(framework.CreateMessageForSendingUlds(new byte[] { 1 }, KnownTargets.Database)));
+            }
+
+            Assert.False(Directory.Exists(_outbox));
+        }
+    }
+}
