@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Program.Tests.Net48.DcfCommunication
 {
+    // The outbox folder is named by a process-wide environment variable: these classes run one at a time.
+    [Collection("Outbox")]
     public class DcfFrameworkTests : IDisposable
     {
         private readonly string _outbox = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

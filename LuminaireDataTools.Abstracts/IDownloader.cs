@@ -1,0 +1,6 @@
+namespace LuminaireDataTools.Abstracts;
+
+public interface IDownloader
+{
+    byte[] Download(string uri);
+}

@@ -1,0 +1,7 @@
+namespace LuminaireDataTools.Abstracts;
+
+public interface IPluginHelper
+{
+    bool IsRalnerenRunning();
+    string GetCorrectManufacturerName(string name);
+}

@@ -1,0 +1,6 @@
+namespace LuminaireDataTools.Abstracts;
+
+public interface IRegistryAccess
+{
+    int? GetInt(string key, string value, int? fallback = null);
+}
