@@ -52,11 +52,14 @@ namespace UnifiedLuminaireDataTools.Abstract.Sld
 
 namespace UnifiedLuminaireDataTools.Abstract.DataItem
 {
+    /// <summary>
+    /// Numbered as the catalogue's Shape3D IDs that ULDEngine sets: 1 a box, 2 round in X and Y.
+    /// </summary>
     public enum Shape3dCodes
     {
-        Undefined,
-        Rectangular,
-        Circular
+        Undefined = 0,
+        Rectangular = 1,
+        Circular = 2
     }
 
     public class UldDataItemText
