@@ -86,13 +86,13 @@ public class PdfCreator
             {
                 // First throws when the article has no group of this subtype. That aborts the
                 // remaining steps, including Equipment.
-                var group1 = article.Groups.First(g => g.NodeSubType == (int)Structure.eNode.Designapplication);
+                var group1 = article.Groups.First(g => g.NodeSubType == (int)StructureEnums.NodeSubTypes.Designapplication);
                 pdfArticle.Group1 = GetLdiName(() => group1.GetName(langId), () => group1.GetName(0));
             }
 
             if (showGroup2)
             {
-                var group2 = article.Groups.First(g => g.NodeSubType == (int)Structure.eNode.Fields);
+                var group2 = article.Groups.First(g => g.NodeSubType == (int)StructureEnums.NodeSubTypes.Fields);
                 pdfArticle.Group2 = GetLdiName(() => group2.GetName(langId), () => group2.GetName(0));
             }
 
@@ -133,7 +133,7 @@ public class PdfCreator
     /// </summary>
     private string GetIp(Structure.Article article, int langId)
     {
-        var dc = article.DesignCategories.FirstOrDefault(dc => dc.NodeSubType == (int)Structure.eNode.WatertightnessDC);
+        var dc = article.DesignCategories.FirstOrDefault(dc => dc.NodeSubType == (int)StructureEnums.NodeSubTypes.DCIP);
         var ipCode = dc?.GetName(langId);
 
         if (!string.IsNullOrEmpty(ipCode))
@@ -289,7 +289,7 @@ public class PdfCreator
             return 0;
         }
 
-        if (module.NodeSubType == (int)Structure.eNode.cModuleSimple)
+        if (module.NodeSubType == (int)StructureEnums.NodeSubTypes.cModuleSimple)
         {
             foreach (var geometry in module.Geometries)
             {
@@ -297,7 +297,7 @@ public class PdfCreator
                 {
                     foreach (var file in geometry.Files)
                     {
-                        if (file.NodeSubType == (int)Structure.eNode.BasicLdcFile)
+                        if (file.NodeSubType == (int)StructureEnums.NodeSubTypes.LDC)
                         {
                             return file.ID;
                         }
@@ -305,7 +305,7 @@ public class PdfCreator
                 }
             }
         }
-        else if (module.NodeSubType == (int)Structure.eNode.cModuleSegmented)
+        else if (module.NodeSubType == (int)StructureEnums.NodeSubTypes.cModuleSegmented)
         {
             foreach (var channel in module.Channels)
             {
@@ -313,7 +313,7 @@ public class PdfCreator
                 {
                     foreach (var file in geometry.Files)
                     {
-                        if (file.NodeSubType == (int)Structure.eNode.BasicLdcFile)
+                        if (file.NodeSubType == (int)StructureEnums.NodeSubTypes.LDC)
                         {
                             return file.ID;
                         }
@@ -337,7 +337,7 @@ public class PdfCreator
                 {
                     foreach (var file in geometry.Files)
                     {
-                        if (file.NodeSubType == (int)Structure.eNode.BasicLdcFile)
+                        if (file.NodeSubType == (int)StructureEnums.NodeSubTypes.LDC)
                         {
                             return file.ID;
                         }
@@ -347,7 +347,7 @@ public class PdfCreator
                 {
                     foreach (var file in geometry.Files)
                     {
-                        if (file.NodeSubType == (int)Structure.eNode.BasicLdcFile)
+                        if (file.NodeSubType == (int)StructureEnums.NodeSubTypes.LDC)
                         {
                             return file.ID;
                         }

@@ -572,7 +572,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetNodeSubTypeId(nodeId, transaction);
     }
 
-    public List<DesignCategory> GetDesignCategoryList(int nodeId, int langId, bool transaction)
+    public List<DesignCategory> GetDesignCategoryList(int nodeId, int langId = 0, bool transaction = false)
     {
         return Locator.Resolve<DesignCategoryRepository>().GetDesignCategoryList(nodeId, langId, transaction);
     }
@@ -652,7 +652,7 @@ public class DBA : IDisposable
         return Locator.Resolve<ArticleRepository>().GetLuminaireInfoID(mountingTypeId, shape3dId, lumDistTypeId, transaction);
     }
 
-    public DataTable GetLuminaireTable(bool transaction)
+    public DataTable GetLuminaireTable(bool transaction = false)
     {
         return Locator.Resolve<ArticleRepository>().GetLuminaireTable(transaction);
     }
@@ -724,7 +724,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().CheckLanguageDependentInformationInDB(info, transaction);
     }
 
-    public int GetNextFreeID(string table, bool transaction)
+    public int GetNextFreeID(string table, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().GetNextFreeId(table, transaction);
     }
@@ -941,7 +941,7 @@ public class DBA : IDisposable
         Locator.Resolve<SpectrumRepository>().DeleteSpectrum(spectrumId, transaction);
     }
 
-    public void DeleteNodeLinkByChildNodeType(int parentNodeId, int childNodeType, int childNodeSubType, bool transaction)
+    public void DeleteNodeLinkByChildNodeType(int parentNodeId, int childNodeType, int childNodeSubType, bool transaction = false)
     {
         Locator.Resolve<StructureRepository>().DeleteNodeLinkByChildNodeType(parentNodeId, childNodeType, childNodeSubType, transaction);
     }
@@ -952,7 +952,7 @@ public class DBA : IDisposable
         Locator.Resolve<StructureRepository>().DeleteNodeLinkByChildNodeType(parentNodeId, childNodeType, transaction);
     }
 
-    public void DeleteLink(int parentId, StructureEnums.TableNames parentTable, int childId, StructureEnums.TableNames childTable, bool transaction)
+    public void DeleteLink(int parentId, StructureEnums.TableNames parentTable, int childId, StructureEnums.TableNames childTable, bool transaction = false)
     {
         Locator.Resolve<StructureRepository>().DeleteLink(parentId, parentTable, childId, childTable, transaction);
     }
@@ -1119,7 +1119,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().CreateUpdateGuid(useTransaction);
     }
 
-    public int CreateNewNode(int nodeTypeId, int nodeSubTypeId, string label, bool transaction)
+    public int CreateNewNode(int nodeTypeId, int nodeSubTypeId, string label, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().CreateNewNode(nodeTypeId, nodeSubTypeId, label, transaction);
     }
@@ -1325,7 +1325,7 @@ public class DBA : IDisposable
         Locator.Resolve<ModuleRepository>().DeleteModule(moduleId, transaction);
     }
 
-    public void DestroyLamp(int lampId, bool transaction)
+    public void DestroyLamp(int lampId, bool transaction = false)
     {
         Locator.Resolve<LampRepository>().DestroyLamp(lampId, transaction);
     }
@@ -1378,7 +1378,7 @@ public class DBA : IDisposable
         Locator.Resolve<StructureRepository>().DeleteNode(nodeID, transaction);
     }
 
-    public int CleanUpDatabase(bool transaction)
+    public int CleanUpDatabase(bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().CleanUpDatabase( transaction);
     }
@@ -1393,7 +1393,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().CleanUpArticleInfos( transaction);
     }
 
-    public void CleanUpUnusedInfos(bool transaction)
+    public void CleanUpUnusedInfos(bool transaction = false)
     {
         Locator.Resolve<StructureRepository>().CleanUpUnusedInfos(transaction);
     }
@@ -1519,7 +1519,7 @@ public class DBA : IDisposable
     /// </summary>
     public void RepairAndCompactDatabase(TimeSpan? waitForExit = null) => Locator.Resolve<StructureRepository>().RepairAndCompactDatabase(waitForExit);
 
-    public int GetNoNodesByType(StructureEnums.NodeTypes nodeType, bool transaction)
+    public int GetNoNodesByType(StructureEnums.NodeTypes nodeType, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().GetNoNodesByType(nodeType, transaction);
     }
@@ -1594,7 +1594,7 @@ public class DBA : IDisposable
         Locator.Resolve<LampRepository>().DeleteLampMF(lampMFIDs, transaction);
     }
 
-    public IList<LampGeometry> GetEquipmentLamps(int equipmentId, bool useTransaction) => 
+    public IList<LampGeometry> GetEquipmentLamps(int equipmentId, bool useTransaction = false) => 
         Locator.Resolve<LampRepository>().GetEquipmentLamps(equipmentId, useTransaction);
 
     public void DeleteGeometryHeightLEO(List<int> geoHeightLEOIDs, bool transaction)
@@ -1667,7 +1667,7 @@ public class DBA : IDisposable
     }
 
     [Obsolete("Uses the obsolete BinaryFormatter. Please ensure EnableUnsafeBinaryFormatterSerialization is activated when this method is called", DiagnosticId = "SYSLIB0011", UrlFormat = "https://aka.ms/dotnet-warnings/SYSLIB0011")]
-    public Article GetLuminaireUsingFileCache(int nodeID, int langID)
+    public Article GetLuminaireUsingFileCache(int nodeID, int langID = 0)
     {
         Article retVal = Locator.Resolve<ArticleRepository>().GetLuminaireUsingFileCache(nodeID, langID, true);
         if (ULDEngine.WriteUserDefinedProperties)
@@ -1778,7 +1778,7 @@ public class DBA : IDisposable
     [Obsolete("Use GetLampUsingFileCache for improved performance")]
     public LampGeometry GetLamp(int nodeID, int langID, bool transaction) => Locator.Resolve<LampRepository>().GetLamp(nodeID, langID, transaction);
 
-    public LampGeometry GetLampUsingFileCache(int nodeID, int langID, bool transaction) => Locator.Resolve<LampRepository>().GetLampUsingFileCache(nodeID, langID, transaction);
+    public LampGeometry GetLampUsingFileCache(int nodeID, int langID = 0, bool transaction = false) => Locator.Resolve<LampRepository>().GetLampUsingFileCache(nodeID, langID, transaction);
 
     public LampGeometry GetLampWithoutGroups(int nodeID, int langID, bool transaction)
     {
@@ -1846,7 +1846,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetLanguageDependentInformationListWithSortNo(nodeID, langID, transaction);
     }
 
-    public LanguageDependentInformation GetLanguageDependentInformation(int ldiID, int langID, bool transaction)
+    public LanguageDependentInformation GetLanguageDependentInformation(int ldiID, int langID, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().GetLanguageDependentInformation(ldiID, langID, transaction);
     }
@@ -1906,7 +1906,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetLanguageDependentInformationList(nodeID, langID, transaction);
     }
 
-    public List<LanguageDependentInformation> GetLampTypeList(int langID, bool transaction)
+    public List<LanguageDependentInformation> GetLampTypeList(int langID, bool transaction = false)
     {
         return Locator.Resolve<LampRepository>().GetLampTypeList(langID, transaction);
     }
@@ -1921,7 +1921,7 @@ public class DBA : IDisposable
         return Locator.Resolve<MountingRepository>().GetUserDefinedMountingTypes(langID, transaction);
     }
 
-    public LanguageDependentInformation GetMountingTypeLanguageDependentInfo(int mountingTypeID, int dialDefined, int langID, bool transaction)
+    public LanguageDependentInformation GetMountingTypeLanguageDependentInfo(int mountingTypeID, int dialDefined = 1, int langID = 0, bool transaction = false)
     {
         return Locator.Resolve<MountingRepository>().GetMountingTypeLanguageDependentInfo(mountingTypeID, dialDefined, langID, transaction);
     }
@@ -2095,7 +2095,7 @@ public class DBA : IDisposable
         return Locator.Resolve<LampRepository>().GetLampList(langID, transaction, includeFakeLamps);
     }
 
-    public DataTable GetFakeLampList(int langID, bool transaction)
+    public DataTable GetFakeLampList(int langID = 0, bool transaction = false)
     {
         return Locator.Resolve<LampRepository>().GetFakeLampList(langID, transaction);
     }
@@ -2208,7 +2208,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetSubNodes(id, tableId, transaction);
     }
 
-    public List<Node> GetSubNodes(int parentNodeId, bool transaction)
+    public List<Node> GetSubNodes(int parentNodeId, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().GetSubNodes(parentNodeId, transaction);
     }
@@ -2223,7 +2223,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetSubNodes(parentNodeId, nodeType, nodeSubType, transaction);
     }
 
-    public List<Node> GetParentNodes(int childNodeId, bool transaction)
+    public List<Node> GetParentNodes(int childNodeId, bool transaction = false)
     {
         // Overloads that leave out the type or the subtype pass -1 in its place. New overloads
         // should do the same so they reach the same repository query.
@@ -2271,7 +2271,7 @@ public class DBA : IDisposable
     /// Runs directly on DBI. None of the caches held by this class are cleared or updated by this
     /// call.
     /// </summary>
-    public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction)
+    public DataTable ExecuteDBQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = null, bool transaction = false)
     {
         return _dbi.ExecuteDBQuery(sqlQuery, parameters, transaction);
     }
@@ -2280,7 +2280,7 @@ public class DBA : IDisposable
     /// Runs directly on DBI. None of the caches held by this class are cleared or updated by this
     /// call.
     /// </summary>
-    public int ExecuteDBNonQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters, bool transaction)
+    public int ExecuteDBNonQuery(string sqlQuery, OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = null, bool transaction = false)
     {
         return _dbi.ExecuteDBNonQuery(sqlQuery, parameters, transaction);
     }
@@ -2331,7 +2331,7 @@ public class DBA : IDisposable
         Locator.Resolve<DatabaseLabelRepository>().Delete(transaction);
     }
 
-    public List<Country> GetAllCountries(bool transaction)
+    public List<Country> GetAllCountries(bool transaction = false)
     {
         // Copied into a new list on each call, so changes to the list do not reach the repository.
         return Locator.Resolve<CountryRepository>().GetAll(transaction).ToList();
@@ -2339,7 +2339,7 @@ public class DBA : IDisposable
 
     public Country GetCountriyById(int nodeId, bool transaction) => Locator.Resolve<CountryRepository>().GetById(nodeId, transaction);
 
-    public void SaveCountry(Country country, bool transaction)
+    public void SaveCountry(Country country, bool transaction = false)
     {
         Locator.Resolve<CountryRepository>().Upsert(country, transaction);
     }
@@ -2373,7 +2373,7 @@ public class DBA : IDisposable
         return Locator.Resolve<RegionRepository>().GetAllWithoutCountries(transaction).ToList();
     }
 
-    public List<Region> GetTemplateRegions(bool transaction)
+    public List<Region> GetTemplateRegions(bool transaction = false)
     {
         return Locator.Resolve<RegionRepository>().GetTemplates(transaction).ToList();
     }
@@ -2382,7 +2382,7 @@ public class DBA : IDisposable
 
     public IAttributeRepository GetAttributeRepository() => Locator.Resolve<AttributeRepository>();
 
-    public void SaveRegion(Region region, bool transaction)
+    public void SaveRegion(Region region, bool transaction = false)
     {
         Locator.Resolve<RegionRepository>().Upsert(region, transaction);
     }
@@ -2413,7 +2413,7 @@ public class DBA : IDisposable
         return Locator.Resolve<StructureRepository>().GetAllRegionalizedArticleNodeIds(transaction);
     }
 
-    public void CopyRegionsFromTemplate(bool transaction)
+    public void CopyRegionsFromTemplate(bool transaction = false)
     {
         var templates = GetTemplateRegions(transaction);
 
@@ -2458,7 +2458,7 @@ public class DBA : IDisposable
 
     public bool AreReducedImagesAvailable() => Locator.Resolve<StructureRepository>().AreReducedImagesAvailable();
 
-    public NodeResult AssertNodeInDB(int nodeID, int nodeType, int nodeSubType, bool checkDeleted, bool transaction)
+    public NodeResult AssertNodeInDB(int nodeID, int nodeType, int nodeSubType, bool checkDeleted = false, bool transaction = false)
     {
         return Locator.Resolve<StructureRepository>().AssertNodeInDB(nodeID, nodeType, nodeSubType, checkDeleted, transaction);
     }

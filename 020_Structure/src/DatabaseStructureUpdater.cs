@@ -9,7 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using DBI;
+
 using DBStructureComparer;
 using Structure.FixTools;
 
@@ -72,7 +72,7 @@ namespace Structure
                 finally
                 {
                     // This removes the template file when an exception skipped the delete above.
-                    if (File.Exists(pathToTemplateDatabase)) File.Delete(pathToTemplateDatabase);
+                    if (System.IO.File.Exists(pathToTemplateDatabase)) System.IO.File.Delete(pathToTemplateDatabase);
                 }
 
                 productDatabaseAccess.CloseDBConnection();
@@ -121,7 +121,7 @@ namespace Structure
                 return true;
 
             DBStructureCompare comp = new DBStructureCompare();
-            var cmpResult = comp.Compare(templateDba.OleDbConnection, productiveDba.OleDbConnection);
+            var cmpResult = comp.Compare(templateDba.OleDbConnection, productiveDba.OleDbConnection, true);
             // The connection is reopened after the comparer has used it, before the status marker
             // and log entry are written.
             productiveDba.CloseDBConnection();
@@ -138,14 +138,14 @@ namespace Structure
 
         private void DeserializeTemplateDatabaseToFile(string pathToTemplateDatabase)
         {
-            File.WriteAllBytes(pathToTemplateDatabase, FileResource.TemplateDatabase);
+            System.IO.File.WriteAllBytes(pathToTemplateDatabase, FileResource.TemplateDatabase);
         }
 
         private void DeleteTemplateDatabase(string pathToTemplateDatabase)
         {
             try
             {
-                File.Delete(pathToTemplateDatabase);
+                System.IO.File.Delete(pathToTemplateDatabase);
             }
             catch (Exception e)
             {

@@ -98,7 +98,7 @@ namespace Structure
         /// Looks only at the first dial-defined Name entry: its own text if its language matches,
         /// else the translation for langID from its Translations; empty string if there is none.
         /// </summary>
-        public string GetName(int langID)
+        public string GetName(int langID = 0)
         {
             LanguageDependentInformation theLDI = new LanguageDependentInformation();
             string name = string.Empty;

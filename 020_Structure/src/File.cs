@@ -150,26 +150,26 @@ namespace Structure
 
         public File()
         {
-            NodeType = (int)Node.TreeNode.File;
+            NodeType = (int)StructureEnums.Node.TreeNode.File;
         }
 
         public File(string fileName)
         {
             FileName = fileName;
-            NodeType = (int)Node.TreeNode.File;
+            NodeType = (int)StructureEnums.Node.TreeNode.File;
         }
 
         public File(byte[] binaryContent)
         {
             BinaryContent = binaryContent;
-            NodeType = (int)Node.TreeNode.File;
+            NodeType = (int)StructureEnums.Node.TreeNode.File;
         }
 
         public File(string fileName, byte[] binaryContent)
         {
             FileName = fileName;
             BinaryContent = binaryContent;
-            NodeType = (int)Node.TreeNode.File;
+            NodeType = (int)StructureEnums.Node.TreeNode.File;
         }
 
         public File(int id, string fileName, byte[] binaryContent)
@@ -177,7 +177,7 @@ namespace Structure
             ID = id;
             FileName = fileName;
             BinaryContent = binaryContent;
-            NodeType = (int)Node.TreeNode.File;
+            NodeType = (int)StructureEnums.Node.TreeNode.File;
         }
     }
 

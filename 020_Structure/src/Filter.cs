@@ -13,8 +13,8 @@ namespace Structure
 
         public Filter() : base()
         {
-            NodeType = (int)Node.TreeNode.Equipment;
-            NodeSubType = (int)Node.TreeEquipmentType.Filter;
+            NodeType = (int)StructureEnums.Node.TreeNode.Equipment;
+            NodeSubType = (int)StructureEnums.Node.TreeEquipmentType.Filter;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Structure
                 {
                     if (file != null)
                     {
-                        if (file.NodeSubType == (int)Node.TreeFileType.Picture)
+                        if (file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Picture)
                         {
                             return file;
                         }
@@ -47,7 +47,7 @@ namespace Structure
                     File file = Files[i];
                     if (file != null)
                     {
-                        if (file.NodeSubType == (int)Node.TreeFileType.Picture)
+                        if (file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Picture)
                         {
                             Files[i] = value;
                             setFile = true;
@@ -59,7 +59,7 @@ namespace Structure
                 if (!setFile && value != null)
                 {
                     // Forced so that the getter finds it again.
-                    value.NodeSubType = (int)Node.TreeFileType.Picture;
+                    value.NodeSubType = (int)StructureEnums.Node.TreeFileType.Picture;
                     Files.Add(value);
                 }
             }

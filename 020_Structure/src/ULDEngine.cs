@@ -25,6 +25,7 @@ using Dial.Ralneren.UnifiedLuminaireData.Content;
 using Dial.Ralneren.LuminaireDataTools;
 using Dial.Ralneren.LuminaireDataTools.Interfaces;
 using Dial.Data.OleDatabases;
+using StructureEnums;
 using Dial.Graphics;
 using Dial.PhotometrySuite.Export.Interface.ExportFacility;
 using Dial.PhotometrySuite.Import.Factory.Internal;

@@ -9,8 +9,11 @@ namespace Examples
         {
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
+                case "structure" when args.Length == 2:
+                    return Structure(args[1]);
                 default:
                     Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe structure <new catalogue file, e.g. Catalogue.dxb>");
                     return 1;
             }
         }

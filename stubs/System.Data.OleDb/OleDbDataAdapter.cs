@@ -4,6 +4,7 @@ namespace System.Data.OleDb;
 
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 public sealed class OleDbDataAdapter : IDisposable
@@ -43,6 +44,14 @@ public sealed class OleDbDataAdapter : IDisposable
                 // Expressions have no declared type: they take the type of their first value.
                 Type type = types[i] ?? rows.Find(row => row[i] != DBNull.Value)?[i].GetType() ?? typeof(object);
                 string name = reader.GetName(i);
+                // SQLite numbers a column name that recurs inside a nested join ("Label:1"); Jet
+                // keeps the plain name when the result has it once.
+                Match numbered = Regex.Match(name, @"^(.+):\d+$");
+                if (numbered.Success && !dataTable.Columns.Contains(numbered.Groups[1].Value))
+                {
+                    name = numbered.Groups[1].Value;
+                }
+
                 // Jet names a repeated column after its table; numbering keeps it unique here.
                 for (int n = 1; dataTable.Columns.Contains(name); n++)
                 {

@@ -13,7 +13,7 @@ namespace Structure.FixTools {
     /// Merges lamps whose FixerLamp values are equal into the first such lamp seen. Equality is
     /// decided by FixerLamp's Equals, through ContainsValue and First.
     /// </summary>
-    public sealed class AbsoluteEquipmentFixer : IIssueFixer {
+    public sealed class AbsoluteEquipmentFixer : IIssueFixer, IDisposable {
         #region events
         public event Action<string> ProgressChanged;
         public event Action EquipmentUpdateFinished;

@@ -22,7 +22,7 @@ namespace Structure.FixTools
 
         public void FixIssue(string pathToDatabaseToUpdate, string connectionStringTemplate, DatabaseVersionInformation versionInformation)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
                 return;
 
             // connectionstring has to be valid by now, because otherwise the file wouldn't have been parsed

@@ -47,7 +47,7 @@ namespace Structure.FixTools
     {
       try {
         _dba.OpenDBConnection();
-        var regions = _dba.GetAllRegions( includeAllCountries: false );
+        var regions = _dba.GetAllRegions( false );
         // The name is read with GetName( 0 ) and compared exactly, case-sensitive, so "africa" or
         // a renamed region is left as it is.
         var africanRegion = regions.FirstOrDefault( x => x.GetName( 0 ) == "Africa" );

@@ -23,7 +23,7 @@ namespace Structure.FixTools
                           DatabaseVersionInformation versionInformation )
     {
       bool databaseWasNull = string.IsNullOrEmpty( pathToDatabaseToUpdate );
-      bool databaseDoesNotExist = !File.Exists( pathToDatabaseToUpdate );
+      bool databaseDoesNotExist = !System.IO.File.Exists( pathToDatabaseToUpdate );
       // A missing or empty path returns without adding an error entry.
       if( databaseWasNull || databaseDoesNotExist ) {
         return;

@@ -23,7 +23,7 @@ namespace Structure.FixTools
         {
             // A missing or empty path makes this step a silent no-op, and nothing is added to the
             // error list.
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
                 return;
 
             _pathToDatabase = pathToDatabaseToUpdate;

@@ -23,7 +23,7 @@ namespace Structure.FixTools
         public void FixIssue(string pathToDatabaseToUpdate, string connectionStringTemplate, DatabaseVersionInformation versionInformation)
         {
             // A missing or empty path does nothing and records no error.
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
                 return;
 
             // The connection is kept in a field so Upsert can use it and Dispose can release it.

@@ -21,7 +21,7 @@ namespace Structure.FixTools {
 
         public void FixIssue(string pathToDatabaseToUpdate, string connectionStringTemplate, DatabaseVersionInformation versionInformation)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
                 return;
             _pathToDatabase = pathToDatabaseToUpdate;
             _connectionStringTemplate = connectionStringTemplate;

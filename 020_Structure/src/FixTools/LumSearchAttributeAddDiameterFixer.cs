@@ -24,7 +24,7 @@ namespace Structure.FixTools
         public void FixIssue(string pathToDatabaseToUpdate, string connectionStringTemplate, DatabaseVersionInformation versionInformation)
         {
             // A missing or empty path skips the step without recording an error.
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate)) return;
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate)) return;
 
             _dba = new DBA(pathToDatabaseToUpdate, false, connectionStringTemplate);
             try

@@ -12,7 +12,7 @@ namespace Structure.FixTools
 
         public void FixIssue(string pathToDatabaseToUpdate, string connectionStringTemplate, DatabaseVersionInformation versionInformation)
         {
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate)) return;
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate)) return;
             _pathToDatabase = pathToDatabaseToUpdate;
 
             using (DBA dbWriter = new(_pathToDatabase, false, connectionStringTemplate))

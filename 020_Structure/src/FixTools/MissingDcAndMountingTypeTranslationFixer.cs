@@ -24,7 +24,7 @@ namespace Structure.FixTools
         {
             // Returns without touching anything when the path is null, empty or names no existing
             // file.
-            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !File.Exists(pathToDatabaseToUpdate))
+            if (string.IsNullOrEmpty(pathToDatabaseToUpdate) || !System.IO.File.Exists(pathToDatabaseToUpdate))
             {
                 return;
             }

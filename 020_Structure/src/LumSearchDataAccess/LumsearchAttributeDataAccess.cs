@@ -23,7 +23,7 @@ namespace Structure.LumSearchDataAccess
 
             // The database file must exist when this object is built. The check does not open a
             // connection.
-            if (!File.Exists(dba.PathToDatabaseFile))
+            if (!System.IO.File.Exists(dba.PathToDatabaseFile))
             {
                 throw new FileNotFoundException("Database path not found.", dba.PathToDatabaseFile);
             }

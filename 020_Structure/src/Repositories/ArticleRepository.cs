@@ -10,7 +10,7 @@ using System.Text;
 using Dial;
 using Dial.Data.OleDatabases;
 using Dial.Security.Cryptography;
-using DBI;
+
 using StructureEnums;
 
 namespace Structure.Repositories
@@ -22,7 +22,7 @@ namespace Structure.Repositories
     /// </summary>
     class ArticleRepository : DataRepository
     {
-        public ArticleRepository(DBI.DBI dbi)
+        public ArticleRepository(DBI dbi)
             : base(dbi)
         {
         }

@@ -130,7 +130,7 @@ namespace Structure.Repositories
                         // with the geometry it may have come from.
                         geoData.PhotoData.ID = -1;
                         int photoDataID = dbPhotoRepository.SavePhotometryData(geoData.PhotoData, transaction);
-                        structureRepository.CreateLinkIfNotExists(geoNodeId, StructureEnums.TableNames.Node, photoDataID, StructureEnums.TableNames.LampData);
+                        structureRepository.CreateLinkIfNotExists(geoNodeId, StructureEnums.TableNames.Node, photoDataID, StructureEnums.TableNames.PhotometryData);
                     }
 
                     // Geometry height LEO, Photometry LOR or MF data
@@ -255,7 +255,7 @@ namespace Structure.Repositories
                     if (geoData.PhotoData != null)
                     {
                         int photoDataID = dbPhotoRepository.SavePhotometryData(geoData.PhotoData, transaction); ;
-                        structureRepository.CreateLinkIfNotExists(geoNodeId, StructureEnums.TableNames.Node, photoDataID, StructureEnums.TableNames.LampData);
+                        structureRepository.CreateLinkIfNotExists(geoNodeId, StructureEnums.TableNames.Node, photoDataID, StructureEnums.TableNames.PhotometryData);
                     }
 
                     // Geometry height LEO, Photometry LOR or MF data

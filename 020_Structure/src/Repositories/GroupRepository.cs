@@ -13,7 +13,7 @@ namespace Structure.Repositories
     /// </summary>
     internal class GroupRepository : DataRepository
     {
-        public GroupRepository(Dial.Data.DBI dbi) : base(dbi) { }
+        public GroupRepository(DBI dbi) : base(dbi) { }
 
         /// <summary>
         /// Gets all group assignments

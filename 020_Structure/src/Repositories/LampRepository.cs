@@ -938,7 +938,7 @@ internal class LampRepository : DataRepository
 
             // Only this node's link to the shared status row is removed. The Information row
             // itself stays for the other deleted nodes.
-            _ = structureRepository.DeleteLink(nodeID, tempID, TableNames.Information, true);
+            structureRepository.DeleteLink(nodeID, tempID, TableNames.Information, true);
 
             this.EndTransaction();
             return true;
@@ -971,7 +971,7 @@ internal class LampRepository : DataRepository
             deletedInfo.InformationTypeID = (int)StructureEnums.Information.Status;
             int tempID = structureRepository.CheckInformationInDB(deletedInfo, transaction);
 
-            _ = structureRepository.DeleteLink(nodeID, tempID, TableNames.Information, transaction);
+            structureRepository.DeleteLink(nodeID, tempID, TableNames.Information, transaction);
             return true;
         }
         catch

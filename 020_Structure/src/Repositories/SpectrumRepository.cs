@@ -240,7 +240,7 @@ namespace Structure.Repositories
         {
             // Only the first link is used. Its value is treated as a spectrum ID, both as the
             // cache key and in the query below.
-            var links = Locator.Resolve<Repository.StructureRepository>().GetLinksByParentId(nodeId, (int)TableName.Spectrum, transaction);
+            var links = Locator.Resolve<StructureRepository>().GetLinksByParentId(nodeId, (int)TableNames.Spectrum, transaction);
             // A node without links gets the default spectrum without querying the Spectrum table.
             if (links.Count == 0)
                 return CreateDefaultSpectrum();

@@ -26,7 +26,7 @@ namespace Structure.Repositories {
                     return -1;
                 }
 
-                return nodeType.TypeId;
+                return nodeType.nodeTypeId;
             } else {
                 // Not used cached data
                 var query = "SELECT Node.ID, Node.NodeTypeID FROM Node WHERE Node.ID=[NodeID:]";
@@ -55,7 +55,7 @@ namespace Structure.Repositories {
                     return -1;
                 }
 
-                return nodeType.SubTypeId;
+                return nodeType.nodeSubTypeId;
             } else {
                 // Not used cached data
                 string query = "SELECT Node.ID, Node.NodeSubTypeID FROM Node WHERE Node.ID=[NodeID:]";

@@ -485,7 +485,7 @@ namespace Structure.Repositories
         }
 
         // > NODE CACHE: loads all nodes and their child nodeIds
-        internal Dictionary<int, List<Node>> GetSubNodes(bool transaction)
+        internal Dictionary<int, List<Node>> GetSubNodes(bool transaction = false)
         {
             RepositoryStorage repositoryStorage = Locator.Resolve<RepositoryStorage>();
 

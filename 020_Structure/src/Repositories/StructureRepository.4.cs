@@ -386,7 +386,7 @@ namespace Structure.Repositories
         /// <param name="parentID">Parent ID</param>
         /// <param name="childID">Child ID</param>
         /// <param name="childTableNameID">Child table name</param>
-        public void DeleteLink(int parentID, int childID, TableNames childTableNameID, bool transaction)
+        public void DeleteLink(int parentID, int childID, TableNames childTableNameID, bool transaction = false)
         {
             string queryString;
             OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters;

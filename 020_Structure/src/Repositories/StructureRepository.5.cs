@@ -383,7 +383,7 @@ namespace Structure.Repositories
             // connection assigns no list, so its step is skipped.
             if (res.AdditionalInfo is List<int> informationOrphanIds)
             {
-                _ = DeleteInformation(informationOrphanIds, transaction);
+                DeleteInformation(informationOrphanIds, transaction);
             }
             if (transaction)
             {
@@ -398,7 +398,7 @@ namespace Structure.Repositories
             }
             if (res1.AdditionalInfo is List<int> langDepInfoOrphanIds)
             {
-                _ = DeleteLangDepInformation(langDepInfoOrphanIds, transaction);
+                DeleteLangDepInformation(langDepInfoOrphanIds, transaction);
             }
             if (transaction)
             {
@@ -478,11 +478,11 @@ namespace Structure.Repositories
             }
             if (magicIsWorking)
             {
-                _ = EndTransaction();
+                EndTransaction();
             }
             else
             {
-                _ = RollBackTransaction();
+                RollBackTransaction();
             }
             return magicIsWorking;
         }
@@ -500,7 +500,7 @@ namespace Structure.Repositories
             var clearTableString = string.Format("DELETE FROM [{0}]", tableName);
             var insertString = string.Format("INSERT INTO [{0}] (ID, [Label]) VALUES ([ID:], [Label:])", tableName);
             var magicIsWorking = true;
-            _ = BeginTransaction();
+            BeginTransaction();
             try
             {
                 _ = ExecuteDBNonQuery(clearTableString, null, true);
@@ -523,11 +523,11 @@ namespace Structure.Repositories
             }
             if (magicIsWorking)
             {
-                _ = EndTransaction();
+                EndTransaction();
             }
             else
             {
-                _ = RollBackTransaction();
+                RollBackTransaction();
             }
             return magicIsWorking;
         }
@@ -544,7 +544,7 @@ namespace Structure.Repositories
             var clearTableString = string.Format("DELETE FROM [{0}]", tableName);
             var insertString = string.Format("INSERT INTO [{0}] (ID, [Label], [DialDefined]) VALUES ([ID:], [Label:], [DialDefined:])", tableName);
             var magicIsWorking = true;
-            _ = BeginTransaction();
+            BeginTransaction();
             try
             {
                 _ = ExecuteDBNonQuery(clearTableString, null, true);
@@ -567,11 +567,11 @@ namespace Structure.Repositories
             }
             if (magicIsWorking)
             {
-                _ = EndTransaction();
+                EndTransaction();
             }
             else
             {
-                _ = RollBackTransaction();
+                RollBackTransaction();
             }
             return magicIsWorking;
         }
@@ -844,7 +844,7 @@ namespace Structure.Repositories
             var bakPath = dbPath + ".BAK";
 
             // A missing database file is not an error; nothing is compacted.
-            if (!File.Exists(storage.DbPath))
+            if (!System.IO.File.Exists(storage.DbPath))
                 return;
 
             var mutexCreatedNew = false;
@@ -877,8 +877,8 @@ namespace Structure.Repositories
                     // also happens after a non-zero exit code, a timeout or an exception, because
                     // it runs in the finally block. Errors from the move are swallowed, so the
                     // original file stays if the move fails.
-                    if (File.Exists(bakPath))
-                        File.Move(bakPath, dbPath, overwrite: true);
+                    if (System.IO.File.Exists(bakPath))
+                        System.IO.File.Move(bakPath, dbPath, overwrite: true);
                 }
                 catch { //Move does not matter if file is in use or so!
                 }

@@ -5,14 +5,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Linq;
-using static StructureEnums;
+using StructureEnums;
 
 namespace Structure.Repositories
 {
     /// <summary>
     /// Provides necessary typecasting to work with the Structure database.
     /// </summary>
-    internal class StructureRepository : DataRepository
+    internal partial class StructureRepository : DataRepository
     {
         /// <summary>
         /// Returns number of nodes of specified type.

@@ -127,7 +127,7 @@ namespace Program.Tests.Net48.Structure
             Assert.Equal(CompareResult.DifferentTables | CompareResult.DifferentFields | CompareResult.CreatedTables | CompareResult.CreatedFields | CompareResult.Success, added);
             string log = Path.Combine(_folder, "compare.txt");
             Assert.True(comparer.SaveLog(ref log, false));
-            Assert.Contains("Table created: Spectrum", File.ReadAllText(log));
+            Assert.Contains("Table created: Spectrum", System.IO.File.ReadAllText(log));
 
             Assert.Equal(CompareResult.Identical | CompareResult.Success, comparer.Compare(template, string.Empty, check, string.Empty, false));
             using (DBI dbi = Open("Catalogue.dxb"))

@@ -27,10 +27,10 @@ namespace Structure.LumSearchDataAccess.XmlImporter {
         public void ImportXml() {
             // Both files are checked before anything is parsed, so a missing file never opens a
             // connection.
-            if (!File.Exists(SourceFile)) {
+            if (!System.IO.File.Exists(SourceFile)) {
                 throw new FileNotFoundException("Source file not found");
             }
-            if (!File.Exists(TargetFile)) {
+            if (!System.IO.File.Exists(TargetFile)) {
                 throw new FileNotFoundException("Target file not found");
             }
             _dba = new DBA(TargetFile);
@@ -43,7 +43,7 @@ namespace Structure.LumSearchDataAccess.XmlImporter {
         }
 
         public void ImportXml(string xmlContent) {
-            if (!File.Exists(TargetFile)) {
+            if (!System.IO.File.Exists(TargetFile)) {
                 throw new FileNotFoundException("Target file not found");
             }
             _dba = new DBA(TargetFile);
