@@ -77,8 +77,8 @@ public static class ProcessorControls
             string mutuxName = typeof(DBA).FullName + "_" + ++affinity;
             _currentMutex = new Mutex(false, mutuxName, out bool createdNewMutex);
             // The creating process grants everyone full control, so processes under other accounts
-            // can open the same name.
-            if (createdNewMutex)
+            // can open the same name. Mutex security exists on Windows only.
+            if (createdNewMutex && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 MutexSecurity mSec = new MutexSecurity();
                 MutexAccessRule rule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),

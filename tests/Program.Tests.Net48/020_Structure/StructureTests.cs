@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Structure;
+using Structure.ProcessManagement;
 using File = Structure.File;
 using StructureEnums;
 using Xunit;
@@ -146,6 +147,17 @@ namespace Program.Tests.Net48.Structure
 
             Assert.Equal(2, _dba.ArticleCacheCount);
             Assert.Equal(3, _dba.ArticleCacheMisses);
+        }
+
+        [Fact]
+        public void SingleCoreModeScopeRestoresTheModeBeforeIt()
+        {
+            using (new SingleCoreMode())
+            {
+                Assert.True(ProcessorControls.IsSingleCoreMode);
+            }
+
+            Assert.False(ProcessorControls.IsSingleCoreMode);
         }
     }
 }
