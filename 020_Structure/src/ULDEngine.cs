@@ -756,7 +756,7 @@ namespace Structure
             if (!UseM3DToolBox)
                 return result;
 
-            var m3dConverter = new M3dDescr(null);
+            var m3dConverter = new M3dDescr((IM4dDescr)null);
             m3dConverter.LoadFile((byte[])m3DFile.BinaryContent);
 
             if (m3dConverter.DataItem == null)
@@ -1052,7 +1052,7 @@ namespace Structure
             Dictionary<ILightEmittingObject, LEO> leoAssignments,
             File m3DFile)
         {
-            var m3dDescr = new M3dDescr(null);
+            var m3dDescr = new M3dDescr((IM4dDescr)null);
             m3dDescr.LoadFile(m3DFile.BinaryContent);
 
             // If the file has no data item, no corrections are made.
