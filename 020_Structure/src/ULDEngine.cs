@@ -25,6 +25,7 @@ using Dial.Ralneren.UnifiedLuminaireData.Content;
 using Dial.Ralneren.LuminaireDataTools;
 using Dial.Ralneren.LuminaireDataTools.Interfaces;
 using Dial.Data.OleDatabases;
+using StructureEnums;
 using Dial.Graphics;
 using Dial.PhotometrySuite.Export.Interface.ExportFacility;
 using Dial.PhotometrySuite.Import.Factory.Internal;
@@ -755,7 +756,7 @@ namespace Structure
             if (!UseM3DToolBox)
                 return result;
 
-            var m3dConverter = new M3dDescr(null);
+            var m3dConverter = new M3dDescr((IM4dDescr)null);
             m3dConverter.LoadFile((byte[])m3DFile.BinaryContent);
 
             if (m3dConverter.DataItem == null)
@@ -1051,7 +1052,7 @@ namespace Structure
             Dictionary<ILightEmittingObject, LEO> leoAssignments,
             File m3DFile)
         {
-            var m3dDescr = new M3dDescr(null);
+            var m3dDescr = new M3dDescr((IM4dDescr)null);
             m3dDescr.LoadFile(m3DFile.BinaryContent);
 
             // If the file has no data item, no corrections are made.
