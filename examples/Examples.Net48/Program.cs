@@ -13,14 +13,12 @@ namespace Examples
                     return M3d(args[1]);
                 case "uld" when args.Length == 3:
                     return Uld(args[1], args[2]);
-                default:
-                    Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
-                    Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
-                    Console.Error.WriteLine("       mono Examples.Net48.exe uld <file.ldt|file.ies> <file.uld>");
                 case "structure" when args.Length == 2:
                     return Structure(args[1]);
                 default:
                     Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe uld <file.ldt|file.ies> <file.uld>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe structure <new catalogue file, e.g. Catalogue.dxb>");
                     return 1;
             }
