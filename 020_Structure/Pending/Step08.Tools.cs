@@ -1,6 +1,6 @@
 // Pending until step 8 (database structure update): the tool options (ToolSettingsAccess, this
 // program's own) and the licence tool (ToolLicense, whose stand-in always refuses) are written
-// there. DatabaseStructureUpdater and ArticleRepository.GetManufacturerName name them; each
+// there. DatabaseStructureUpdater, ArticleRepository.GetManufacturerName and ULDEngine name them; each
 // member says so when called. Step 8 deletes this file.
 using System;
 
@@ -9,6 +9,13 @@ namespace Structure
     internal static class ToolSettingsAccess
     {
         public static object GetOption(string key) => throw new NotSupportedException("The tool options come in step 8.");
+
+        // Named by ULDEngine.CreateTestULDAndSendToProject (step 12).
+        public static T GetOptionSave<T>(string key, T defaultValue) => throw new NotSupportedException("The tool options come in step 8.");
+
+        public static void SetOption(string key, object value) => throw new NotSupportedException("The tool options come in step 8.");
+
+        public static void SaveSettings() => throw new NotSupportedException("The tool options come in step 8.");
     }
 
     internal static class ToolLicense

@@ -57,6 +57,12 @@ namespace Structure
 
         public List<Region> Regions { get; set; } = new List<Region>();
 
+        /// <summary>
+        /// The luminaire's user-defined properties by name, which its luminaire data (ULD) carries;
+        /// set by UserPropertyProvider when DBA loads the luminaire.
+        /// </summary>
+        public Dictionary<string, string> UserProperties { get; set; } = new Dictionary<string, string>();
+
         public string UpdateGUID
         {
             get { return GetDialDefinedInfoValue(InfoTypes.UpdateGUID, string.Empty); }
@@ -101,10 +107,31 @@ namespace Structure
         /// </summary>
         public IEnumerable<LampGeometry> GetLamps()
         {
+            return AllGeometries().OfType<LampGeometry>();
+        }
+
+        /// <summary>
+        /// Every equipment of the article, found as its lamps are.
+        /// </summary>
+        public IEnumerable<Equipment> GetEquipments()
+        {
+            return AllGeometries().OfType<Equipment>();
+        }
+
+        /// <summary>
+        /// The files, geometries, geometry combinations and optional parts directly below the article.
+        /// </summary>
+        public override IEnumerable<object> GetSubNodes()
+        {
+            return base.GetSubNodes().Concat(Geometries).Concat(GeometryCombis)
+                       .Concat(GeometryCombiOptionals).Concat(GeometryOptionals);
+        }
+
+        private IEnumerable<Geometry> AllGeometries()
+        {
             return Geometries.Concat(GeometryCombis.SelectMany(AllGeometries))
                              .Concat(GeometryCombiOptionals.SelectMany(o => o.GeometryCombis).SelectMany(AllGeometries))
-                             .Concat(GeometryOptionals.SelectMany(o => o.Geometries))
-                             .OfType<LampGeometry>();
+                             .Concat(GeometryOptionals.SelectMany(o => o.Geometries));
         }
 
         private static IEnumerable<Geometry> AllGeometries(GeometryCombi combi)

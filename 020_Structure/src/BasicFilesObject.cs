@@ -16,5 +16,15 @@ namespace Structure
             get { return m_Files; }
             set { m_Files = value; }
         }
+
+        /// <summary>
+        /// The files, and the sub nodes of the base.
+        /// </summary>
+        public override IEnumerable<object> GetSubNodes()
+        {
+            var subNodes = new List<object>(base.GetSubNodes());
+            subNodes.AddRange(Files);
+            return subNodes;
+        }
     }
 }

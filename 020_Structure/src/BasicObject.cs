@@ -46,6 +46,14 @@ namespace Structure
         }
 
         /// <summary>
+        /// The nodes held below this one; none here.
+        /// </summary>
+        public virtual IEnumerable<object> GetSubNodes()
+        {
+            return new object[0];
+        }
+
+        /// <summary>
         /// The first dial-defined information of this type, or null.
         /// </summary>
         private Information FindDialDefinedInfo(InfoTypes infoType)

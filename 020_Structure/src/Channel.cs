@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Structure
 {
@@ -8,5 +9,9 @@ namespace Structure
     [Serializable]
     public class Channel : BasicObject
     {
+        /// <summary>
+        /// The channel's equipment and lamps.
+        /// </summary>
+        public List<Geometry> Geometries { get; set; } = new List<Geometry>();
     }
 }

@@ -22,6 +22,23 @@ namespace Structure
 
         public int LampTypeID { get; set; } = -1;
 
+        /// <summary>
+        /// The lamp's own photometry: the first file whose NodeSubType is Photometry, null when there
+        /// is none.
+        /// </summary>
+        public File PhotometryFile
+        {
+            get
+            {
+                foreach (File file in Files)
+                {
+                    if (file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry)
+                        return file;
+                }
+                return null;
+            }
+        }
+
         public List<Group> Groups { get; set; } = new List<Group>();
 
         public string UpdateGUID

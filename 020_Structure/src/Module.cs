@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Structure
 {
@@ -8,5 +9,11 @@ namespace Structure
     [Serializable]
     public class Module : Geometry
     {
+        /// <summary>
+        /// The module's own geometries, such as its photometric geometry.
+        /// </summary>
+        public List<Geometry> Geometries { get; set; } = new List<Geometry>();
+
+        public List<Channel> Channels { get; set; } = new List<Channel>();
     }
 }

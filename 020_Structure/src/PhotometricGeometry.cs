@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using StructureEnums;
 
 namespace Structure
 {
@@ -15,5 +17,39 @@ namespace Structure
         public GeometryHeightLEO CHeights { get; set; }
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
+
+        /// <summary>
+        /// The photometry file (LDT or IES): the first file of the LDC subtype, null when there is
+        /// none.
+        /// </summary>
+        public File LDC
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)NodeSubTypes.LDC); }
+        }
+
+        public bool Emergency
+        {
+            get { return PhotoData != null && PhotoData.Emergency; }
+        }
+
+        public bool LampCanOverridePhotometry
+        {
+            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
+        /// <summary>
+        /// How the surface's geometry overrides the model's: the numeric content of its information
+        /// of type 69, Off when it has none.
+        /// </summary>
+        public OverrideModelGeometryEnum OverrideModelGeometryEnum
+        {
+            get
+            {
+                Information info = Infos.FirstOrDefault(i => i.InformationTypeID == OverrideModelGeometryInfoType);
+                return info != null ? (OverrideModelGeometryEnum)(int)info.NumericContent : OverrideModelGeometryEnum.Off;
+            }
+        }
+
+        public const int OverrideModelGeometryInfoType = 69;
     }
 }

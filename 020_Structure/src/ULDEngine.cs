@@ -16,9 +16,6 @@ using System.Drawing.Imaging;
 using Newtonsoft.Json;
 using CSpectrumUtilities;
 //own Assemblies
-using Dial.IO.TextReader;
-using Dial.IO.TextWriter;
-using Dial.IO.XmlSerializer;
 using Dial.Security.Cryptography;
 using Dial.Ralneren.UnifiedLuminaireData;
 using Dial.Ralneren.UnifiedLuminaireData.Content;
@@ -29,22 +26,21 @@ using StructureEnums;
 using Dial.Graphics;
 using Dial.PhotometrySuite.Export.Interface.ExportFacility;
 using Dial.PhotometrySuite.Import.Factory.Internal;
-using DIALDBI;
 using Dial.PhotometrySuite.Core.Flux;
 using Dial.PhotometrySuite.Core.Interface;
 using Dial.PhotometrySuite.Core.Interface.Flux;
 using Dial.PhotometrySuite.FileUtilities;
 using Dial.PhotometrySuite.Core.Public;
 using M3DToolBox.Abstract;
+using M3DToolBox.Abstract.DataItem;
+using M3DToolBox.Abstract.LEO;
 using M3DToolBox.Impl;
 using M3DToolBox.Impl.DataItem;
 using M3DToolBox.Impl.LEO;
 using M3DToolBox.Impl.MathTypes;
-using Dial.Ralneren.ULDAccessories;
 using Structure.Extensions;
 using Structure.PhotometryCorrection.Implementation;
 using Structure.ULDAccessories;
-using Structure.ULDAccessories.Base;
 using ULDFileType = Dial.PhotometrySuite.ULD.ULDFileType;
 
 namespace Structure

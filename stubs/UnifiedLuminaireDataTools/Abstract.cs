@@ -28,8 +28,38 @@ namespace UnifiedLuminaireDataTools.Abstract
     {
         UldCreatorFlag CreatorFlag { get; set; }
         string Manufacturer { get; set; }
+        int ArticleId { get; set; }
         IList<IUldDataItem> DataItems { get; }
+        /// <summary>
+        /// Properties the catalogue defines itself, by name.
+        /// </summary>
+        IDictionary<string, string> UserProperties { get; }
+        IList<UldFilter> Filters { get; }
+        IList<UldFilterRelation> FilterRelations { get; }
         byte[] SaveToArray();
+    }
+
+    /// <summary>
+    /// A colour filter: names and numbers by language, and its spectrum (81 values, 380-780 nm).
+    /// </summary>
+    public class UldFilter
+    {
+        public int Id { get; set; }
+        public string SpectrumName { get; set; }
+        public IDictionary<int, string> Names { get; } = new SortedDictionary<int, string>();
+        public IDictionary<int, string> Numbers { get; } = new SortedDictionary<int, string>();
+        public int SpectrumType { get; set; }
+        public double[] Spectrum { get; set; }
+    }
+
+    /// <summary>
+    /// The filters that can be put on one light-emitting object.
+    /// </summary>
+    public class UldFilterRelation
+    {
+        public int Id { get; set; }
+        public int LeoId { get; set; }
+        public IList<int> FilterIds { get; } = new List<int>();
     }
 
     /// <summary>
@@ -75,6 +105,10 @@ namespace UnifiedLuminaireDataTools.Abstract.DataItem
         UldVector Size { get; }
         IList<UldDataItemText> Texts { get; }
         IList<IUldLightEmittingObject> LightEmittingObjs { get; }
+        /// <summary>
+        /// Data items nested in this one.
+        /// </summary>
+        IList<IUldDataItem> DataItems { get; }
     }
 }
 
@@ -85,7 +119,17 @@ namespace UnifiedLuminaireDataTools.Abstract.LightEmittingObj
         IUldDataItem Parent { get; }
         bool IsEmergency { get; }
         string Name { get; set; }
+        int Id { get; set; }
+        /// <summary>
+        /// The shape of the surface, numbered as M3D's Shape2D: 1 a rectangle, 2 a circle.
+        /// </summary>
+        int Shape2D { get; set; }
         UldVector Size { get; }
+        UldVector Position { get; }
+        /// <summary>
+        /// In degrees about X, Y and Z.
+        /// </summary>
+        UldVector Rotation { get; }
         double HeightC0 { get; set; }
         double HeightC90 { get; set; }
         double HeightC180 { get; set; }

@@ -26,7 +26,11 @@ namespace UnifiedLuminaireDataTools.Impl
 
         public UldCreatorFlag CreatorFlag { get; set; }
         public string Manufacturer { get; set; }
+        public int ArticleId { get; set; }
         public IList<IUldDataItem> DataItems { get; } = new List<IUldDataItem>();
+        public IDictionary<string, string> UserProperties { get; } = new SortedDictionary<string, string>();
+        public IList<UldFilter> Filters { get; } = new List<UldFilter>();
+        public IList<UldFilterRelation> FilterRelations { get; } = new List<UldFilterRelation>();
 
         public bool IsFileReadable(string file) => File.Exists(file) && IsFileReadable(File.ReadAllBytes(file));
 
@@ -41,6 +45,7 @@ namespace UnifiedLuminaireDataTools.Impl
         {
             XElement root = Xml.Load(data, Root);
             Manufacturer = (string)root.Attribute(nameof(Manufacturer));
+            ArticleId = (int?)root.Attribute(nameof(ArticleId)) ?? 0;
             DataItems.Clear();
             foreach (XElement item in root.Elements("DataItem"))
             {
@@ -48,12 +53,49 @@ namespace UnifiedLuminaireDataTools.Impl
                 dataItem.Read(item);
                 DataItems.Add(dataItem);
             }
+
+            UserProperties.Clear();
+            foreach (XElement property in root.Elements("UserProperty"))
+                UserProperties[(string)property.Attribute("Name")] = (string)property.Attribute("Value");
+
+            Filters.Clear();
+            foreach (XElement element in root.Elements("Filter"))
+            {
+                var filter = new UldFilter
+                {
+                    Id = (int?)element.Attribute("Id") ?? 0,
+                    SpectrumName = (string)element.Attribute("SpectrumName"),
+                    SpectrumType = (int?)element.Attribute("SpectrumType") ?? 0,
+                    Spectrum = Xml.Numbers(element, "Spectrum")
+                };
+                foreach (XElement text in element.Elements("Name"))
+                    filter.Names[(int)text.Attribute("Language")] = text.Value;
+                foreach (XElement text in element.Elements("Number"))
+                    filter.Numbers[(int)text.Attribute("Language")] = text.Value;
+                Filters.Add(filter);
+            }
+
+            FilterRelations.Clear();
+            foreach (XElement element in root.Elements("FilterRelation"))
+            {
+                var relation = new UldFilterRelation { Id = (int?)element.Attribute("Id") ?? 0, LeoId = (int?)element.Attribute("LeoId") ?? 0 };
+                foreach (double id in Xml.Numbers(element, "FilterIds") ?? new double[0])
+                    relation.FilterIds.Add((int)id);
+                FilterRelations.Add(relation);
+            }
         }
 
         public byte[] SaveToArray()
         {
-            var root = new XElement(Root, Xml.Attribute(nameof(Manufacturer), Manufacturer),
-                DataItems.Select(d => ((UldDataItem)d).Write()));
+            var root = new XElement(Root, Xml.Attribute(nameof(Manufacturer), Manufacturer), Xml.Attribute(nameof(ArticleId), ArticleId),
+                DataItems.Select(d => ((UldDataItem)d).Write()),
+                UserProperties.Select(p => new XElement("UserProperty", Xml.Attribute("Name", p.Key), Xml.Attribute("Value", p.Value))),
+                Filters.Select(f => new XElement("Filter", Xml.Attribute("Id", f.Id), Xml.Attribute("SpectrumName", f.SpectrumName),
+                    Xml.Attribute("SpectrumType", f.SpectrumType), Xml.Numbers("Spectrum", f.Spectrum),
+                    f.Names.Select(n => new XElement("Name", Xml.Attribute("Language", n.Key), n.Value)),
+                    f.Numbers.Select(n => new XElement("Number", Xml.Attribute("Language", n.Key), n.Value)))),
+                FilterRelations.Select(r => new XElement("FilterRelation", Xml.Attribute("Id", r.Id), Xml.Attribute("LeoId", r.LeoId),
+                    Xml.Numbers("FilterIds", r.FilterIds.Select(i => (double)i).ToArray()))));
             using (var stream = new MemoryStream())
             {
                 new XDocument(root).Save(stream);
@@ -123,11 +165,13 @@ namespace UnifiedLuminaireDataTools.Impl.DataItem
         public UldVector Size { get; } = new UldVector();
         public IList<UldDataItemText> Texts { get; } = new List<UldDataItemText>();
         public IList<IUldLightEmittingObject> LightEmittingObjs { get; } = new List<IUldLightEmittingObject>();
+        public IList<IUldDataItem> DataItems { get; } = new List<IUldDataItem>();
 
         internal XElement Write()
             => new XElement("DataItem", Xml.Attribute(nameof(Shape), Shape), Xml.Vector(nameof(Size), Size),
                 Texts.Select(t => new XElement("Text", Xml.Attribute(nameof(t.Name), t.Name), Xml.Attribute(nameof(t.ArticleNo), t.ArticleNo))),
-                LightEmittingObjs.Select(l => ((UldLightEmittingObject)l).Write()));
+                LightEmittingObjs.Select(l => ((UldLightEmittingObject)l).Write()),
+                DataItems.Select(d => ((UldDataItem)d).Write()));
 
         internal void Read(XElement element)
         {
@@ -140,6 +184,12 @@ namespace UnifiedLuminaireDataTools.Impl.DataItem
                 var lightEmittingObject = new UldLightEmittingObject((bool?)leo.Attribute(nameof(IUldLightEmittingObject.IsEmergency)) ?? false, this);
                 lightEmittingObject.Read(leo);
                 LightEmittingObjs.Add(lightEmittingObject);
+            }
+            foreach (XElement item in element.Elements("DataItem"))
+            {
+                var dataItem = new UldDataItem(Product);
+                dataItem.Read(item);
+                DataItems.Add(dataItem);
             }
         }
     }
@@ -169,7 +219,11 @@ namespace UnifiedLuminaireDataTools.Impl.LightEmittingObj
         public IUldDataItem Parent { get; }
         public bool IsEmergency { get; }
         public string Name { get; set; }
+        public int Id { get; set; }
+        public int Shape2D { get; set; }
         public UldVector Size { get; } = new UldVector();
+        public UldVector Position { get; } = new UldVector();
+        public UldVector Rotation { get; } = new UldVector();
         public double HeightC0 { get; set; }
         public double HeightC90 { get; set; }
         public double HeightC180 { get; set; }
@@ -192,6 +246,8 @@ namespace UnifiedLuminaireDataTools.Impl.LightEmittingObj
 
         internal XElement Write()
             => new XElement("LightEmittingObj", Xml.Attribute(nameof(IsEmergency), IsEmergency), Xml.Attribute(nameof(Name), Name),
+                Xml.Attribute(nameof(Id), Id), Xml.Attribute(nameof(Shape2D), Shape2D),
+                Xml.Vector(nameof(Position), Position), Xml.Vector(nameof(Rotation), Rotation),
                 Xml.Attribute(nameof(HeightC0), HeightC0), Xml.Attribute(nameof(HeightC90), HeightC90),
                 Xml.Attribute(nameof(HeightC180), HeightC180), Xml.Attribute(nameof(HeightC270), HeightC270),
                 Xml.Attribute(nameof(IsAbsolutePhotometry), IsAbsolutePhotometry), Xml.Vector(nameof(Size), Size),
@@ -204,6 +260,10 @@ namespace UnifiedLuminaireDataTools.Impl.LightEmittingObj
         internal void Read(XElement element)
         {
             Name = (string)element.Attribute(nameof(Name));
+            Id = (int?)element.Attribute(nameof(Id)) ?? 0;
+            Shape2D = (int?)element.Attribute(nameof(Shape2D)) ?? 0;
+            Xml.Vector(element.Element(nameof(Position)), Position);
+            Xml.Vector(element.Element(nameof(Rotation)), Rotation);
             HeightC0 = Xml.Double(element, nameof(HeightC0));
             HeightC90 = Xml.Double(element, nameof(HeightC90));
             HeightC180 = Xml.Double(element, nameof(HeightC180));

@@ -1,0 +1,141 @@
+// The send verb: luminaire data (ULD) for the design program from a catalogue article (020's
+// ULDEngine over 003, 007 and the design program's stand-ins).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DcfCommunication;
+using DcfCommunication.Abstracts;
+using LuminaireDataTools.Impl;
+using Structure;
+using StructureEnums;
+using UnifiedLuminaireDataTools.Abstract;
+using File = Structure.File;
+
+namespace Examples
+{
+    internal static partial class Program
+    {
+        /// <summary>EULUMDAT of a 600 x 600 mm panel, symmetric to C0-C180, one LED of 3000 lm.</summary>
+        private const string PanelLdt =
+            "Contoso Lighting\n1\n2\n4\n90\n3\n45\nREP-7\nPanel\nPN-600\npanel.ldt\n2024-01-01\n" +
+            "600\n600\n50\n580\n580\n0\n0\n0\n0\n100\n80\n1\n0\n" +
+            "1\n1\nLED\n3000\n4000K\n80\n30\n" +
+            "0.5\n0.5\n0.5\n0.5\n0.5\n0.5\n0.5\n0.5\n0.5\n0.5\n" +
+            "0\n90\n180\n270\n0\n45\n90\n" +
+            "300\n200\n10\n310\n190\n5\n320\n180\n0\n";
+
+        // Writes a catalogue with two articles, one with a dark (invalid) photometry, and takes the
+        // article through the catalogue app's send path (DBA.GetLuminaireUsingFileCache,
+        // ULDEngine.HasArticleInvalidPhotometries, ULDEngine.CreateULDAndSendToProject), then
+        // through what the code allows without the design program's manufacturer licence.
+        private static int Send(string path)
+        {
+            DBA.CreateDatabaseFromTemplate(path);
+            using (var dba = new DBA(path))
+            {
+                dba.OpenDBConnection();
+                int panel = SaveLuminaire(dba, "Panel", "PN-600", PanelLdt);
+                int dark = SaveLuminaire(dba, "Dark panel", "PN-000", string.Join("\n", PanelLdt.Split('\n').Take(42)) + "\n0\n0\n0\n0\n0\n0\n0\n0\n0\n");
+                string outbox = Dial.Communication.Net.Framework.OutboxFolder;
+                string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "RalneRen");
+                Console.WriteLine($"outbox: {outbox}");
+                Console.WriteLine($"ULDEngine log: {logFolder}/*UldEngine.log");
+
+                Article article = dba.GetLuminaireUsingFileCache(panel, 2057);
+                Console.WriteLine($"article {article.GetNumber(0)}: invalid photometries {ULDEngine.HasArticleInvalidPhotometries(article)}");
+                int sent = UldFiles(outbox);
+                ULDEngine.CreateULDAndSendToProject(article, false, true);
+                Console.WriteLine($"CreateULDAndSendToProject: {UldFiles(outbox) - sent} ULD in the outbox; logged: {LastLogLine(logFolder, "Errormessage: ")}");
+
+                using (var framework = new DcfFramework())
+                {
+                    bool valid = framework.SendMessageWithReply(framework.CreateMessageForManufValidRequest(article.Manufacturer.ToUpperInvariant()),
+                        reply => reply != null && reply.TryGetPart("ManufName", out var part) && part.TryGetBoolPart("Valid", out bool v) && v);
+                    Console.WriteLine($"manufacturer-valid request for {article.Manufacturer.ToUpperInvariant()}: valid {valid}");
+
+                    // What the validator would let through: 007's ULD message to the design program's clients.
+                    byte[] uld = ULDEngine.CreateULDAndReturnSafearray(article);
+                    IWrappedMessage message = framework.CreateMessageForSendingUlds(uld, KnownTargets.RalnerenProject);
+                    Console.WriteLine($"ULD message ({uld.Length} bytes) delivered: {framework.SendMessage(message, framework.GetRalnerenClientIds())}");
+                }
+
+                string delivered = Directory.GetFiles(outbox, "*.uld").OrderBy(System.IO.File.GetLastWriteTimeUtc).Last();
+                string saved = Path.ChangeExtension(path, ".uld");
+                ULDEngine.CreateULDAndSaveToFile(article, saved);
+                using (var creator = new UldCreator())
+                {
+                    PrintUld("outbox", delivered, (IUldProduct)creator.CreateFromFile(delivered));
+                    PrintUld("saved", saved, (IUldProduct)creator.CreateFromFile(Path.GetFullPath(saved)));
+                }
+
+                Article darkArticle = dba.GetLuminaireUsingFileCache(dark, 2057);
+                Console.WriteLine($"article {darkArticle.GetNumber(0)}: invalid photometries {ULDEngine.HasArticleInvalidPhotometries(darkArticle)}");
+                sent = UldFiles(outbox);
+                ULDEngine.CreateULDAndSendToProject(darkArticle, false, true);
+                Console.WriteLine($"CreateULDAndSendToProject: {UldFiles(outbox) - sent} ULD in the outbox; logged: {LastLogLine(logFolder, "Errormessage: ")}");
+                Console.WriteLine($"CreateULDAndReturnSafearray: {(ULDEngine.CreateULDAndReturnSafearray(darkArticle) == null ? "null" : "bytes")}");
+                dba.CloseDBConnection();
+            }
+
+            return 0;
+        }
+
+        // An article with a housing (the data item) and a light-emitting object with its photometry
+        // file and, in a combination below it, an equipment with one lamp (saved first, then linked).
+        private static int SaveLuminaire(DBA dba, string name, string number, string ldt)
+        {
+            var housing = new Geometry { NodeSubType = (int)GeometrySubTypes.geoCustomGeometry, Shape3D = 1, SizeX = 0.6, SizeY = 0.6, SizeZ = 0.05 };
+            var surface = new PhotometricGeometry
+            {
+                NodeSubType = (int)NodeSubTypes.PhotometricDataTable,
+                PartName = "LEO 1",
+                PhotoData = new PhotometryData { PosZ = -0.02, FluxCorrectionFactor = 1 },
+                CHeights = new GeometryHeightLEO()
+            };
+            surface.Files.Add(new File("panel.ldt", Encoding.ASCII.GetBytes(ldt)) { NodeSubType = (int)NodeSubTypes.LDC });
+            var lamp = new LampGeometry();
+            lamp.SetName(0, "LED 840");
+            lamp.LampData.Power = 30;
+            lamp.LampData.Flux = 3000;
+            // A lamp is a node of its own, which a combination links.
+            lamp.ID = dba.SaveLamp(lamp, true);
+            lamp.LinkOnly = true;
+            var lampCombi = new GeometryCombi();
+            lampCombi.Geometries.AddRange(new Geometry[] { new Equipment(-1, 1, 30), lamp });
+            var leoCombi = new GeometryCombi();
+            leoCombi.Geometries.Add(surface);
+            leoCombi.GeometryCombis.Add(lampCombi);
+
+            var article = new Article { InternalIdentifier = number, Manufacturer = "Contoso Lighting" };
+            article.SetName(0, name);
+            article.SetNumber(0, number);
+            article.Geometries.Add(housing);
+            article.GeometryCombis.Add(leoCombi);
+            return dba.SaveSimpleLuminaire(article, true);
+        }
+
+        private static int UldFiles(string outbox) => Directory.Exists(outbox) ? Directory.GetFiles(outbox, "*.uld").Length : 0;
+
+        // ULDEngine writes its log into the folder, named after the program: the one written last.
+        private static string LastLogLine(string logFolder, string prefix)
+            => System.IO.File.ReadAllLines(Directory.GetFiles(logFolder, "*UldEngine.log").OrderBy(System.IO.File.GetLastWriteTimeUtc).Last())
+                  .Last(l => l.StartsWith(prefix)).Substring(prefix.Length);
+
+        private static void PrintUld(string label, string file, IUldProduct product)
+        {
+            Console.WriteLine($"{label} {file}: manufacturer {product.Manufacturer}, article id {product.ArticleId}");
+            foreach (var dataItem in product.DataItems)
+            {
+                Console.WriteLine($"  data item {dataItem.Texts.FirstOrDefault()?.Name} {dataItem.Texts.FirstOrDefault()?.ArticleNo} ({dataItem.Shape}) size: {Format(dataItem.Size)}");
+                foreach (var leo in dataItem.LightEmittingObjs)
+                {
+                    var photometry = leo.PhotometricObject;
+                    Console.WriteLine($"  LEO '{leo.Name}' id {leo.Id} size: {Format(leo.Size)}, position: {Format(leo.Position)}, lamps: {string.Join(", ", leo.LampDatas.Select(l => $"{l.NoLamps} x {l.Texts.FirstOrDefault()?.Name} {l.TotalFlux.ToString(CultureInfo.InvariantCulture)} lm {l.TotalLoad.ToString(CultureInfo.InvariantCulture)} W"))}");
+                    Console.WriteLine($"  photometry {photometry.Symmetry}: {photometry.CAngles.Length} C-planes x {photometry.GAngles.Length} gamma angles, max {photometry.IntensityValues.Max().ToString(CultureInfo.InvariantCulture)} cd/klm");
+                }
+            }
+        }
+    }
+}
