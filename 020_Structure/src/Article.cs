@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using M3DToolBox.Impl.MathTypes;
 using Structure.LUMsearchManufFeatures.Container;
 using StructureEnums;
 
@@ -93,6 +94,54 @@ namespace Structure
         public void SetNumber(int langID, string number)
         {
             SetDialDefinedLDIString(LanguageDependentInfoTypes.ArticleNumber, langID, number);
+        }
+
+        public string GetDescription(int langID)
+        {
+            return GetDialDefinedLDIString(LanguageDependentInfoTypes.ArticleDescription, langID);
+        }
+
+        /// <summary>
+        /// The article's picture: the first file whose NodeSubType is Picture, or null.
+        /// </summary>
+        public File Picture
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Picture); }
+        }
+
+        /// <summary>
+        /// The lamp data of every light-emitting object of the article's data items: each one's
+        /// own lamp data, then its optional ones.
+        /// </summary>
+        public List<LampData> GetLampData()
+        {
+            var result = new List<LampData>();
+            foreach (var leo in ULDEngine.GetDataItems(this).SelectMany(dataItem => dataItem.LEOList))
+            {
+                if (leo.LampData != null)
+                {
+                    result.Add(leo.LampData);
+                }
+
+                result.AddRange(leo.LampDataOptionals);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// The size (X, Y, Z in m) of the geometry of the first data item that has a
+        /// light-emitting object; all 0 when there is none.
+        /// </summary>
+        public Vector3D GetFirstDataItemWithLeoDimensionsInMeter()
+        {
+            var dataItem = ULDEngine.GetDataItems(this).FirstOrDefault(item => item.LEOList.Count > 0);
+            if (dataItem == null)
+            {
+                return new Vector3D();
+            }
+
+            return new Vector3D(dataItem.Geo.SizeX, dataItem.Geo.SizeY, dataItem.Geo.SizeZ);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StructureEnums;
 
 namespace Structure
@@ -23,6 +24,15 @@ namespace Structure
         public int LampTypeID { get; set; } = -1;
 
         public List<Group> Groups { get; set; } = new List<Group>();
+
+        /// <summary>
+        /// The lamp's own light distribution: the first file whose NodeSubType is Photometry, or
+        /// null.
+        /// </summary>
+        public File PhotometryFile
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
+        }
 
         public string UpdateGUID
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Structure
 {
@@ -15,5 +16,23 @@ namespace Structure
         public GeometryHeightLEO CHeights { get; set; }
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
+
+        public bool Emergency
+        {
+            get { return PhotoData != null && PhotoData.Emergency; }
+        }
+
+        public bool LampCanOverridePhotometry
+        {
+            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
+        /// <summary>
+        /// The light distribution: the first file whose NodeSubType is Photometry, or null.
+        /// </summary>
+        public File LDC
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
+        }
     }
 }

@@ -34,5 +34,13 @@ namespace M3DToolBox.Impl.MathTypes
                 Convert.ToDouble(values[2], CultureInfo.InvariantCulture))
         {
         }
+
+        /// <summary>
+        /// Each component times the factor, as a new vector (e.g. a size in m times 1000 is in mm).
+        /// </summary>
+        public static Vector3D operator *(Vector3D vector, double factor)
+        {
+            return new Vector3D(vector.X * factor, vector.Y * factor, vector.Z * factor);
+        }
     }
 }
