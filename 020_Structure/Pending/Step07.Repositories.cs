@@ -138,11 +138,24 @@ namespace Structure.Repositories
 
         public bool DeleteUser(string userName) => throw Step7();
 
-        public string GetDatabaseStatus(string property, bool transaction) => throw Step7();
+        // The status markers are read and written by step 8's structure update already, so these
+        // two are written here (a Property/Value row each) until step 7's DatabaseRepository
+        // takes their place.
+        public string GetDatabaseStatus(string property, bool transaction)
+        {
+            var p = new Dial.Data.OleDatabases.OleDatabaseCommandParameterCollection<Dial.Data.OleDatabases.OleDatabaseCommandParameter> { new Dial.Data.OleDatabases.OleDatabaseCommandParameter("Property", System.Data.OleDb.OleDbType.VarWChar, property) };
+            using var dt = ExecuteDBQuery("SELECT [Value] FROM [_DatabaseStatus] WHERE [Property] = [Property:]", p, transaction);
+            return dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0]["Value"]) : string.Empty;
+        }
 
         public DataTable GetUserTable() => throw Step7();
 
-        public void SetDataBaseStatus(string property, string value, bool transaction) => throw Step7();
+        public void SetDataBaseStatus(string property, string value, bool transaction)
+        {
+            var p = new Dial.Data.OleDatabases.OleDatabaseCommandParameterCollection<Dial.Data.OleDatabases.OleDatabaseCommandParameter> { new Dial.Data.OleDatabases.OleDatabaseCommandParameter("Property", System.Data.OleDb.OleDbType.VarWChar, property), new Dial.Data.OleDatabases.OleDatabaseCommandParameter("Value", System.Data.OleDb.OleDbType.VarWChar, value) };
+            ExecuteDBNonQuery("DELETE FROM [_DatabaseStatus] WHERE [Property] = [Property:]", p, transaction);
+            ExecuteDBNonQuery("INSERT INTO [_DatabaseStatus] ([Property], [Value]) VALUES ([Property:], [Value:])", p, transaction);
+        }
 
         private static NotSupportedException Step7() => new NotSupportedException("DatabaseRepository comes in step 7.");
     }

@@ -552,7 +552,7 @@ public class DBA : IDisposable
         return Locator.Resolve<SpectrumRepository>().GetSpectrumItems();
     }
 
-    public List<Item> GetLDCItems(bool transaction)
+    public List<Item> GetLDCItems(bool transaction = false)
     {
         return Locator.Resolve<FileRepository>().GetLDCItems(transaction);
     }
@@ -690,7 +690,7 @@ public class DBA : IDisposable
     [Obsolete("Use GetFileContentUsingFileCache for improved performance")]
     public byte[] GetFileContent(string checksum, bool transaction) =>  Locator.Resolve<FileRepository>().GetFileContent(checksum, transaction);
 
-    public byte[] GetFileContentUsingFileCache(int fileContentId, bool transaction) => Locator.Resolve<FileRepository>().GetFileContentUsingFileCache(fileContentId, transaction);
+    public byte[] GetFileContentUsingFileCache(int fileContentId, bool transaction = false) => Locator.Resolve<FileRepository>().GetFileContentUsingFileCache(fileContentId, transaction);
 
     public byte[] GetFileContentUsingFileCache(string checksum, bool transaction) => Locator.Resolve<FileRepository>().GetFileContentUsingFileCache(checksum, transaction);
  
@@ -1003,7 +1003,7 @@ public class DBA : IDisposable
 
     [Obsolete("Use GetFile(fileNodeID, true, transaction) for improved performance")]
 
-    public File GetFile(int fileNodeId, bool transaction) => Locator.Resolve<FileRepository>().GetFile(fileNodeId, transaction);
+    public File GetFile(int fileNodeId, bool transaction = false) => Locator.Resolve<FileRepository>().GetFile(fileNodeId, transaction);
         
 
     public File GetFile(int fileNodeId, bool usingCache, bool transaction) => Locator.Resolve<FileRepository>().GetFile(fileNodeId, usingCache, transaction);
@@ -1069,7 +1069,7 @@ public class DBA : IDisposable
         Locator.Resolve<TemplateRepository>().DeleteTemplate(nodeId, transaction);
     }
 
-    public int SaveFile(File file, bool transaction)
+    public int SaveFile(File file, bool transaction = false)
     {
         return Locator.Resolve<FileRepository>().SaveFile(file, transaction);
     }

@@ -460,7 +460,7 @@ namespace Structure.Repositories
                 // The table is emptied and refilled in one transaction, so a failed insert rolls
                 // back to the previous contents.
                 _ = ExecuteDBNonQuery("DELETE FROM TableName", null, true);
-                foreach (TableNames val in Enum.GetValues(typeof(TableNames)))
+                foreach (TableNames val in Enum.GetValues(typeof(TableNames)).Cast<TableNames>().Distinct())
                 {
                     var commandParams =
                             new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
@@ -853,8 +853,9 @@ namespace Structure.Repositories
             var mutex = new Mutex(false, "Structure.RepairAndCompressConsole.exe", out mutexCreatedNew);
 
             // Only the process that creates the mutex sets its access rule. Everyone gets full
-            // control so processes under other accounts can open and wait on it.
-            if (mutexCreatedNew)
+            // control so processes under other accounts can open and wait on it. Mutex security
+            // exists on Windows only.
+            if (mutexCreatedNew && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 var mutexsecurity = new MutexSecurity();
                 var mutexaccessrule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null!), MutexRights.FullControl, AccessControlType.Allow);
@@ -951,13 +952,14 @@ namespace Structure.Repositories
         private static Process CreateRepairAndCompactDatabaseProcess(string dbPath, string bakPath)
         {
             // UseShellExecute must be false for output redirection. ArgumentList passes each path
-            // as its own argument, quoted when it contains spaces.
+            // as its own argument, quoted when it contains spaces. The tool is named by its path
+            // beside this assembly: Mono looks for a bare name only in the current folder and PATH.
             return new Process()
             {
                 StartInfo =
                 {
                     WorkingDirectory = System.IO.Path.GetDirectoryName(typeof(StructureRepository).Assembly.Location) ?? string.Empty,
-                    FileName = "Structure.RepairAndCompressConsole.exe",
+                    FileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(StructureRepository).Assembly.Location) ?? string.Empty, "Structure.RepairAndCompressConsole.exe"),
                     ArgumentList = { dbPath, bakPath },
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Hidden,
