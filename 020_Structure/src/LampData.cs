@@ -3,9 +3,9 @@ using System;
 namespace Structure
 {
     /// <summary>
-    /// The lamps of a light-emitting object: an equipment with either a lamp or a module.
-    /// OptionalID numbers the optional geometry combination the data comes from (-1: none).
-    /// Sorting orders lamp data by their equipment.
+    /// The lamp data of a light-emitting object, as the luminaire data export collects it from a
+    /// geometry combination: the equipment with either a lamp or a module. Sorting follows the
+    /// equipment's order.
     /// </summary>
     [Serializable]
     public class LampData : IComparable<LampData>
@@ -16,15 +16,13 @@ namespace Structure
 
         public Module Module { get; set; }
 
+        /// <summary>
+        /// The number of the optional combination the lamp data was found in, -1 for none.
+        /// </summary>
         public int OptionalID { get; set; } = -1;
 
         public int CompareTo(LampData other)
         {
-            if (Equip == null || other?.Equip == null)
-            {
-                return 0;
-            }
-
             return Equip.CompareTo(other.Equip);
         }
     }

@@ -18,15 +18,6 @@ namespace Structure
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
 
-        /// <summary>
-        /// The photometry file (LDT or IES): the first file of the LDC subtype, null when there is
-        /// none.
-        /// </summary>
-        public File LDC
-        {
-            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)NodeSubTypes.LDC); }
-        }
-
         public bool Emergency
         {
             get { return PhotoData != null && PhotoData.Emergency; }
@@ -35,6 +26,14 @@ namespace Structure
         public bool LampCanOverridePhotometry
         {
             get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
+        /// <summary>
+        /// The light distribution: the first file whose NodeSubType is Photometry, or null.
+        /// </summary>
+        public File LDC
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
         }
 
         /// <summary>

@@ -15,6 +15,10 @@ namespace Examples
                     return Uld(args[1], args[2]);
                 case "structure" when args.Length == 2:
                     return Structure(args[1]);
+                case "datasheet" when args.Length == 3:
+                    return Datasheet(args[1], args[2]);
+                case "structure-update" when args.Length == 3:
+                    return StructureUpdate(args[1], args[2]);
                 case "send" when args.Length == 2:
                     return Send(args[1]);
                 default:
@@ -22,6 +26,8 @@ namespace Examples
                     Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe uld <file.ldt|file.ies> <file.uld>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe structure <new catalogue file, e.g. Catalogue.dxb>");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe datasheet <new catalogue file, e.g. Catalogue.dxb> <out.pdf>");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe structure-update <catalogue file> <LumSearch xml>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe send <new catalogue file, e.g. Catalogue.dxb>");
                     return 1;
             }
