@@ -5,10 +5,11 @@ namespace Structure
 {
     /// <summary>
     /// A light-emitting object of a data item, as the luminaire data export collects it from a
-    /// geometry combination: its light-emitting surface, filters and lamp data.
+    /// geometry combination: its photometric surface, its main lamp data or optional ones, and its
+    /// filters. Sorting orders LEOs by their surface's SortNo.
     /// </summary>
     [Serializable]
-    public class LEO
+    public class LEO : IComparable<LEO>
     {
         public PhotometricGeometry LightEmittingSurface { get; set; }
 
@@ -19,5 +20,10 @@ namespace Structure
         public LampData LampData { get; set; }
 
         public List<LampData> LampDataOptionals { get; set; } = new List<LampData>();
+
+        public int CompareTo(LEO other)
+        {
+            return (LightEmittingSurface?.SortNo ?? 0).CompareTo(other?.LightEmittingSurface?.SortNo ?? 0);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using StructureEnums;
 
 namespace Structure
 {
@@ -34,5 +35,20 @@ namespace Structure
         {
             get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
         }
+
+        /// <summary>
+        /// How the surface's geometry overrides the model's: the numeric content of its information
+        /// of type 69, Off when it has none.
+        /// </summary>
+        public OverrideModelGeometryEnum OverrideModelGeometryEnum
+        {
+            get
+            {
+                Information info = Infos.FirstOrDefault(i => i.InformationTypeID == OverrideModelGeometryInfoType);
+                return info != null ? (OverrideModelGeometryEnum)(int)info.NumericContent : OverrideModelGeometryEnum.Off;
+            }
+        }
+
+        public const int OverrideModelGeometryInfoType = 69;
     }
 }
