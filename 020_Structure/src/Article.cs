@@ -49,6 +49,15 @@ namespace Structure
 
         public MountingOptional MountingOptionalsNode { get; set; }
 
+        /// <summary>
+        /// The article's 3D model (an M4D with one part per data item): its first file with
+        /// NodeSubType 6, the model files' subtype (Geometry.M3D), or null.
+        /// </summary>
+        public File M4D
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == 6); }
+        }
+
         public List<Group> Groups { get; set; } = new List<Group>();
 
         public List<DesignCategory> DesignCategories { get; set; } = new List<DesignCategory>();

@@ -1,13 +1,24 @@
 using System;
+using System.Collections.Generic;
 
 namespace Structure
 {
     /// <summary>
     /// A light-emitting object of a data item, as the luminaire data export collects it from a
-    /// geometry combination.
+    /// geometry combination: its photometric solid, its main lamp data or optional lamp data, and
+    /// its filters.
     /// </summary>
     [Serializable]
     public class LEO
     {
+        public PhotometricGeometry LightEmittingSurface { get; set; }
+
+        public LampData LampData { get; set; }
+
+        public List<LampData> LampDataOptionals { get; set; } = new List<LampData>();
+
+        public Filter Filter { get; set; }
+
+        public List<Filter> FilterOptionals { get; set; } = new List<Filter>();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StructureEnums;
 
 namespace Structure
@@ -28,6 +29,14 @@ namespace Structure
         {
             get { return GetDialDefinedInfoValue(InfoTypes.UpdateGUID, string.Empty); }
             set { SetDialDefinedInfoValue(InfoTypes.UpdateGUID, value); }
+        }
+
+        /// <summary>
+        /// The lamp's own photometry: its first file whose NodeSubType is Photometry, or null.
+        /// </summary>
+        public File PhotometryFile
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
         }
 
         public string GetName(int langID = 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Structure
 {
@@ -8,5 +9,6 @@ namespace Structure
     [Serializable]
     public class Module : Geometry
     {
+        public List<Channel> Channels { get; set; } = new List<Channel>();
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using StructureEnums;
 
 namespace Structure
 {
@@ -15,5 +17,53 @@ namespace Structure
         public GeometryHeightLEO CHeights { get; set; }
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
+
+        /// <summary>
+        /// The photometry file (LDT or IES) of the surface: its first file whose NodeSubType is
+        /// LDC, or null.
+        /// </summary>
+        public File LDC
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)NodeSubTypes.LDC); }
+        }
+
+        /// <summary>
+        /// The rotation of the light distribution about the vertical axis, in degrees: the
+        /// photometry data's RotZ (0 without photometry data).
+        /// </summary>
+        public double LDCRotation
+        {
+            get { return PhotoData != null ? PhotoData.RotZ : 0; }
+        }
+
+        /// <summary>
+        /// The light distribution type (LumDistTypeID) of the photometry data, 0 without one.
+        /// </summary>
+        public int LumDistType
+        {
+            get { return PhotoData != null ? PhotoData.LumDistType : 0; }
+        }
+
+        /// <summary>
+        /// Whether a lamp's own photometry may replace the surface's (the photometry data's flag,
+        /// false without photometry data).
+        /// </summary>
+        public bool LampCanOverridePhotometry
+        {
+            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
+        /// <summary>
+        /// How the surface takes its geometry: the numeric content of its information of type 69,
+        /// as OverrideModelGeometryEnumFixer writes it; Off when there is none.
+        /// </summary>
+        public OverrideModelGeometryEnum OverrideModelGeometryEnum
+        {
+            get
+            {
+                Information info = Infos.FirstOrDefault(i => i != null && i.InformationTypeID == (int)InfoTypes.OverrideModelGeometry);
+                return info != null ? (OverrideModelGeometryEnum)(int)info.NumericContent : OverrideModelGeometryEnum.Off;
+            }
+        }
     }
 }

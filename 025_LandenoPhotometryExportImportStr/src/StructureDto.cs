@@ -1,7 +1,7 @@
 using M3DToolBox.Abstract;
 using Structure;
 
-namespace Landeno.PhotometryExport.Import.Structure;
+namespace Dial.PhotometryExport.Import.Structure;
 
 /// <summary>
 /// Bundles what the geometry and file-path steps need for one data item. Manufacturer is copied

@@ -1,16 +1,16 @@
-using Landeno.FilepathGenerator.FilepathGeneration.Structure;
-using Landeno.FilepathGenerator.FilepathGeneration.Structure.Abstractions;
-using Landeno.Infrastructure.Logging;
-using Landeno.Infrastructure.Logging.Impl;
-using Landeno.PhotometryExport.Import.Abstractions;
-using Landeno.PhotometryExport.Import.Structure.Abstractions.System;
-using Landeno.PhotometryExport.Import.Structure.Structure;
-using Landeno.PhotometryExport.Import.Structure.System;
-using Landeno.PhotometryExport.Model;
-using Landeno.PhotometryExport.Model.Enumerations;
+using Dial.FilepathGenerator.FilepathGeneration.Structure;
+using Dial.FilepathGenerator.FilepathGeneration.Structure.Abstractions;
+using Dial.Infrastructure.Logging;
+using Dial.Infrastructure.Logging.Impl;
+using Dial.PhotometryExport.Import.Abstractions;
+using Dial.PhotometryExport.Import.Structure.Abstractions.System;
+using Dial.PhotometryExport.Import.Structure.Structure;
+using Dial.PhotometryExport.Import.Structure.System;
+using Dial.PhotometryExport.Model;
+using Dial.PhotometryExport.Model.Enumerations;
 using Structure;
 
-namespace Landeno.PhotometryExport.Import.Structure;
+namespace Dial.PhotometryExport.Import.Structure;
 
 /// <summary>
 /// Builds photometry file models from articles: per data item, light-emitting part and lamp option,

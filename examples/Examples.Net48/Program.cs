@@ -15,11 +15,14 @@ namespace Examples
                     return Uld(args[1], args[2]);
                 case "structure" when args.Length == 2:
                     return Structure(args[1]);
+                case "photometry-export" when args.Length == 3:
+                    return PhotometryExport(args[1], args[2]);
                 default:
                     Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
                     Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe uld <file.ldt|file.ies> <file.uld>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe structure <new catalogue file, e.g. Catalogue.dxb>");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe photometry-export <catalogue.dxb> <folder>");
                     return 1;
             }
         }

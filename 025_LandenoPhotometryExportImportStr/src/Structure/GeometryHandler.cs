@@ -1,9 +1,9 @@
-using Landeno.Ralneren.UnifiedLuminaireData;
-using Landeno.PhotometryExport.Model;
-using Landeno.PhotometryExport.Model.Enumerations;
+using Dial.Ralneren.UnifiedLuminaireData;
+using Dial.PhotometryExport.Model;
+using Dial.PhotometryExport.Model.Enumerations;
 using Structure;
 
-namespace Landeno.PhotometryExport.Import.Structure.Structure;
+namespace Dial.PhotometryExport.Import.Structure.Structure;
 
 /// <summary>
 /// Fills housing and emitting-surface shapes and sizes. Source sizes are scaled by 1000, e.g. 0.6

@@ -1,7 +1,7 @@
 using System.Diagnostics;
-using Landeno.PhotometryExport.Import.Structure.Abstractions.System;
+using Dial.PhotometryExport.Import.Structure.Abstractions.System;
 
-namespace Landeno.PhotometryExport.Import.Structure.System;
+namespace Dial.PhotometryExport.Import.Structure.System;
 
 internal class DebuggerProvider : IDebuggerProvider
 {

@@ -1,6 +1,6 @@
-using Landeno.PhotometryExport.Import.Structure.Abstractions.System;
+using Dial.PhotometryExport.Import.Structure.Abstractions.System;
 
-namespace Landeno.PhotometryExport.Import.Structure.System;
+namespace Dial.PhotometryExport.Import.Structure.System;
 
 internal class DirectoryProvider : IDirectoryProvider
 {

@@ -110,6 +110,7 @@ namespace Dial.PhotometrySuite.Core
         public string ReportNumber { get; set; } = string.Empty;
         public string Filename { get; set; } = string.Empty;
         public double Tilt { get; set; }
+        public string DateUser { get; set; } = string.Empty;
     }
 
     internal sealed class LightEmittingObject : ILightEmittingObject
@@ -289,8 +290,6 @@ namespace Dial.PhotometrySuite.Core
 
         /// <summary>EULUMDAT type indicator (1 point source, 2 linear, 3 other point source); 0 when not read from a file.</summary>
         internal int TypeIndicator { get; set; }
-
-        internal string DateUser { get; set; } = string.Empty;
 
         /// <summary>The light output ratio a file states, in %; NaN when none is given.</summary>
         internal double StatedLor { get; set; } = double.NaN;

@@ -71,6 +71,9 @@ namespace Dial.PhotometrySuite.Core.Public
 
         /// <summary>Tilt of the luminaire during measurement, in degrees.</summary>
         double Tilt { get; set; }
+
+        /// <summary>Date and operator (the EULUMDAT date/user line).</summary>
+        string DateUser { get; set; }
     }
 
     /// <summary>One lamp set: count, type, total flux (lm), colour, colour rendering, wattage (W).</summary>

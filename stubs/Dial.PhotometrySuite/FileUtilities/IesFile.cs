@@ -159,8 +159,9 @@ namespace Dial.PhotometrySuite.FileUtilities
 
         /// <summary>
         /// Writes the data as an LM-63-2002 file with TILT=NONE, dimensions in metres. The candela
-        /// values are the intensities times the lamp flux / 1000 (ballast factor and multiplier 1);
-        /// absolute photometry has -1 lumens per lamp.
+        /// values are the intensities times the lamp flux / 1000 (ballast factor and multiplier 1),
+        /// the lamp flux being the first lamp set's; absolute photometry has -1 lumens per lamp and
+        /// keeps its own flux.
         /// </summary>
         internal static string Write(PhotometryData data)
         {
@@ -196,7 +197,7 @@ namespace Dial.PhotometrySuite.FileUtilities
 
             bool circular = data.Geometry == LdtGeometry.CylindricalSymCAxis || leo.Width == 0;
             double lamps = Math.Max(1, Math.Abs(set.NumberOfLamps));
-            double lampFlux = d.Flux * d.ConversionFactor;
+            double lampFlux = (d.IsAbsolute ? d.Flux : set.TotalFlux) * d.ConversionFactor;
             Line(string.Join(" ",
                 Numbers.Format(lamps),
                 d.IsAbsolute ? "-1" : Numbers.Format(lampFlux / lamps),

@@ -98,7 +98,6 @@ namespace Dial.PhotometrySuite.FileUtilities
                 ProductName = name,
                 ProductNumber = number,
                 TypeIndicator = ityp,
-                DateUser = dateUser,
                 StatedLor = lor,
                 Length = sizes[0],
                 Width = sizes[1],
@@ -115,6 +114,7 @@ namespace Dial.PhotometrySuite.FileUtilities
             data.Metadata.ReportNumber = reportNumber;
             data.Metadata.Filename = fileName;
             data.Metadata.Tilt = tilt;
+            data.Metadata.DateUser = dateUser;
             data.Equipments = Enumerable.Range(0, sets).Select(i => (IEquipmentMutable)new Equipment
             {
                 NumberOfLamps = Math.Abs(counts[i]),
@@ -152,7 +152,7 @@ namespace Dial.PhotometrySuite.FileUtilities
             Line(data.ProductName);
             Line(data.ProductNumber);
             Line(data.Metadata.Filename);
-            Line(data.DateUser);
+            Line(data.Metadata.DateUser);
             Line(data.Length);
             Line(data.Geometry == LdtGeometry.CylindricalSymCAxis ? 0.0 : data.Width);
             Line(data.Height);

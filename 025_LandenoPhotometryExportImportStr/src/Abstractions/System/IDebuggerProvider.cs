@@ -1,0 +1,6 @@
+namespace Dial.PhotometryExport.Import.Structure.Abstractions.System;
+
+internal interface IDebuggerProvider
+{
+    bool IsDebuggerAttached();
+}

@@ -1,0 +1,6 @@
+namespace Dial.Infrastructure.Logging;
+
+public interface ILogger
+{
+    void Error(string message);
+}
