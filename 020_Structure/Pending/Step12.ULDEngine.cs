@@ -2,11 +2,9 @@
 // the build until then. DBA reads its WriteUserDefinedProperties switch before it calls
 // UserPropertyProvider.SetUserProperties; the user-defined properties are written for the
 // luminaire data that step 12 builds, so until then the switch is off and SetUserProperties says
-// so. Step 12 deletes this file.
-//
-// Until then this file also holds, copied unchanged from src/ULDEngine.cs, what reads the data
-// items of an article from its structure (GetDataItems and the methods it calls), which the
-// photometry export (025) calls.
+// so. The datasheet (012, step 11) and Article read an article's data items through
+// GetDataItems: until then its walk over the geometry combinations (GetDataItems down to
+// GetFilter) stands here, copied unchanged from src/ULDEngine.cs. Step 12 deletes this file.
 using System;
 using System.Collections.Generic;
 using Structure;
@@ -19,8 +17,6 @@ namespace Structure
         public static bool WriteUserDefinedProperties;
         public static bool WriteAccessoryProperties;
 
-        #region public: get STRUCTURE objects (e.g. LampData, LEO ...) from DataModel
-
         private static Filter GetFilter(GeometryCombi geoCombi)
         {
             foreach (Geometry geo in geoCombi.Geometries)
@@ -32,11 +28,6 @@ namespace Structure
             }
             
             return null;
-        }
-
-        private static LampData GetLampData(GeometryCombi geoCombi)
-        {
-            return GetLampData(geoCombi, true);
         }
 
         /// <summary>
@@ -69,11 +60,6 @@ namespace Structure
             if (throwException)
                 throw new ArgumentException("No LampData found");
             return null;
-        }
-
-        public static LEO GetLEO(GeometryCombi geoCombi)
-        {
-            return GetLEO(geoCombi, true);
         }
 
         /// <summary>
@@ -213,11 +199,6 @@ namespace Structure
             return null;
         }
 
-        public static DataItem GetDataItem(GeometryCombi geoCombi)
-        {
-            return GetDataItem(geoCombi, true);
-        }
-
         public static DataItem GetDataItem(GeometryCombi geoCombi, bool throwException)
         {
             var result = new DataItem();
@@ -257,8 +238,6 @@ namespace Structure
             if (throwException) throw new ArgumentException("No DataItem found");
             return null;
         }
-        #endregion
-
         public static List<DataItem> GetDataItems(Article article)
         {
             return GetUnsortedDataItems(article);

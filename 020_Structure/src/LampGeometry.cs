@@ -25,18 +25,19 @@ namespace Structure
 
         public List<Group> Groups { get; set; } = new List<Group>();
 
-        public string UpdateGUID
-        {
-            get { return GetDialDefinedInfoValue(InfoTypes.UpdateGUID, string.Empty); }
-            set { SetDialDefinedInfoValue(InfoTypes.UpdateGUID, value); }
-        }
-
         /// <summary>
-        /// The lamp's own photometry: its first file whose NodeSubType is Photometry, or null.
+        /// The lamp's own light distribution: the first file whose NodeSubType is Photometry, or
+        /// null.
         /// </summary>
         public File PhotometryFile
         {
             get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
+        }
+
+        public string UpdateGUID
+        {
+            get { return GetDialDefinedInfoValue(InfoTypes.UpdateGUID, string.Empty); }
+            set { SetDialDefinedInfoValue(InfoTypes.UpdateGUID, value); }
         }
 
         public string GetName(int langID = 0)

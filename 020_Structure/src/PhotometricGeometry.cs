@@ -18,13 +18,22 @@ namespace Structure
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
 
+        public bool Emergency
+        {
+            get { return PhotoData != null && PhotoData.Emergency; }
+        }
+
+        public bool LampCanOverridePhotometry
+        {
+            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
         /// <summary>
-        /// The photometry file (LDT or IES) of the surface: its first file whose NodeSubType is
-        /// LDC, or null.
+        /// The light distribution: the first file whose NodeSubType is Photometry, or null.
         /// </summary>
         public File LDC
         {
-            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)NodeSubTypes.LDC); }
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
         }
 
         /// <summary>
@@ -42,15 +51,6 @@ namespace Structure
         public int LumDistType
         {
             get { return PhotoData != null ? PhotoData.LumDistType : 0; }
-        }
-
-        /// <summary>
-        /// Whether a lamp's own photometry may replace the surface's (the photometry data's flag,
-        /// false without photometry data).
-        /// </summary>
-        public bool LampCanOverridePhotometry
-        {
-            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
         }
 
         /// <summary>
