@@ -37,6 +37,23 @@ namespace Structure
         }
 
         /// <summary>
+        /// The rotation of the light distribution about the vertical axis, in degrees: the
+        /// photometry data's RotZ (0 without photometry data).
+        /// </summary>
+        public double LDCRotation
+        {
+            get { return PhotoData != null ? PhotoData.RotZ : 0; }
+        }
+
+        /// <summary>
+        /// The light distribution type (LumDistTypeID) of the photometry data, 0 without one.
+        /// </summary>
+        public int LumDistType
+        {
+            get { return PhotoData != null ? PhotoData.LumDistType : 0; }
+        }
+
+        /// <summary>
         /// How the surface's geometry overrides the model's: the numeric content of its information
         /// of type 69, Off when it has none.
         /// </summary>

@@ -21,6 +21,8 @@ namespace Examples
                     return StructureUpdate(args[1], args[2]);
                 case "send" when args.Length == 2:
                     return Send(args[1]);
+                case "photometry-export" when args.Length == 3:
+                    return PhotometryExport(args[1], args[2]);
                 default:
                     Console.Error.WriteLine("usage: mono Examples.Net48.exe <verb> ...");
                     Console.Error.WriteLine("       mono Examples.Net48.exe m3d <file.m3d>");
@@ -29,6 +31,7 @@ namespace Examples
                     Console.Error.WriteLine("       mono Examples.Net48.exe datasheet <new catalogue file, e.g. Catalogue.dxb> <out.pdf>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe structure-update <catalogue file> <LumSearch xml>");
                     Console.Error.WriteLine("       mono Examples.Net48.exe send <new catalogue file, e.g. Catalogue.dxb>");
+                    Console.Error.WriteLine("       mono Examples.Net48.exe photometry-export <catalogue.dxb> <folder>");
                     return 1;
             }
         }
