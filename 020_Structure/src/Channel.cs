@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using StructureEnums;
 
 namespace Structure
 {
@@ -8,5 +10,14 @@ namespace Structure
     [Serializable]
     public class Channel : BasicObject
     {
+        public Channel()
+        {
+            NodeType = (int)NodeTypes.Channel;
+        }
+
+        /// <summary>
+        /// The lamps and equipment of the channel, linked below it.
+        /// </summary>
+        public List<Geometry> Geometries { get; set; } = new List<Geometry>();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using StructureEnums;
 
 namespace Structure
 {
@@ -9,6 +10,12 @@ namespace Structure
     [Serializable]
     public class ModificationCombi : BasicObject
     {
+        public ModificationCombi()
+        {
+            NodeType = (int)NodeTypes.ModificationCombi;
+            NodeSubType = (int)NodeSubTypes.Accessory;
+        }
+
         public List<Modification> Modifications { get; set; } = new List<Modification>();
     }
 }

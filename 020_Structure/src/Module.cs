@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using StructureEnums;
 
 namespace Structure
 {
@@ -8,5 +10,19 @@ namespace Structure
     [Serializable]
     public class Module : Geometry
     {
+        public Module()
+        {
+            NodeType = (int)NodeTypes.Module;
+        }
+
+        /// <summary>
+        /// The module's own geometries (e.g. its light-emitting object), linked below it.
+        /// </summary>
+        public List<Geometry> Geometries { get; set; } = new List<Geometry>();
+
+        /// <summary>
+        /// In their order below the module.
+        /// </summary>
+        public List<Channel> Channels { get; set; } = new List<Channel>();
     }
 }

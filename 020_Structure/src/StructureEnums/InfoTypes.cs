@@ -37,7 +37,11 @@ namespace StructureEnums
         INFOTYPE_GROUPNAME = 27,
         INFOTYPE_GROUPDESCRIPTION = 28,
         ApplianceClass = 34,
-        IkRating = 35
+        IkRating = 35,
+        /// <summary>
+        /// The AccessoryType of an accessory, as numeric content.
+        /// </summary>
+        AccessoryType = 36
     }
 
     /// <summary>

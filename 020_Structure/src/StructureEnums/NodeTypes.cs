@@ -23,7 +23,24 @@ namespace StructureEnums
         MountingInfo = TableNames.Mounting,
         MountingOptionals = TableNames.MountingOptional,
         Region = 33,
-        Regions = Region
+        Regions = Region,
+        /// <summary>
+        /// Accessories, the modifications an accessory combination makes to a product, and
+        /// combinations of modifications. Their sub type names the product they are for:
+        /// NodeSubTypes.Accessory for luminaires, NodeSubTypes.Lamp for lamps.
+        /// </summary>
+        Accessory = 25,
+        Modification = 26,
+        ModificationCombi = 27,
+        /// <summary>
+        /// A channel of a module, linked below it.
+        /// </summary>
+        Channel = 28,
+        /// <summary>
+        /// A hierarchy (its sub type is the hierarchy's type) and the items below it.
+        /// </summary>
+        Hierarchy = 29,
+        HierarchyItem = 30
     }
 
     /// <summary>

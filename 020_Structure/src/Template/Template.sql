@@ -26,6 +26,12 @@ INSERT INTO _DatabaseStatus (Property, Value) VALUES ('MinRequiredDMTVersion', '
 -- Update detection (001's DbaMetadataReader, 006) reads it as a number: no update applied yet.
 INSERT INTO _DatabaseStatus (Property, Value) VALUES ('DBTimestamp', '0');
 
+-- The database's label, one row (DatabaseLabelRepository).
+CREATE TABLE _DatabaseLabel (InternalName TEXT(255) COLLATE NOCASE, Label TEXT(255) COLLATE NOCASE);
+
+-- Users, the password as its MD5 digest (DatabaseRepository).
+CREATE TABLE _User (UserName TEXT(255) COLLATE NOCASE, [Password] TEXT(255) COLLATE NOCASE);
+
 -- Log entries (StructureRepository.AddLoggingInformation).
 CREATE TABLE _Logging (TimeStamp DATETIME, Action LONG, ToolVersion TEXT(255) COLLATE NOCASE, Manufacturer TEXT(255) COLLATE NOCASE, Description LONGTEXT COLLATE NOCASE);
 
