@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StructureEnums;
 
 namespace Structure
 {
     /// <summary>
-    /// A channel of a module.
+    /// A channel of a module: its geometries, among them the channel's equipment and lamp.
     /// </summary>
     [Serializable]
     public class Channel : BasicObject
@@ -19,5 +20,15 @@ namespace Structure
         /// The lamps and equipment of the channel, linked below it.
         /// </summary>
         public List<Geometry> Geometries { get; set; } = new List<Geometry>();
+
+        public LampGeometry Lamp
+        {
+            get { return Geometries.OfType<LampGeometry>().FirstOrDefault(); }
+        }
+
+        public Equipment Equipment
+        {
+            get { return Geometries.OfType<Equipment>().FirstOrDefault(); }
+        }
     }
 }

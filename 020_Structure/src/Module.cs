@@ -24,5 +24,18 @@ namespace Structure
         /// In their order below the module.
         /// </summary>
         public List<Channel> Channels { get; set; } = new List<Channel>();
+
+        public string GetName(int langID = 0)
+        {
+            return GetDialDefinedLDIString(LanguageDependentInfoTypes.Name, langID);
+        }
+
+        /// <summary>
+        /// The module's total load in W, 0 when none is stored.
+        /// </summary>
+        public double TotalLoad
+        {
+            get { return GetDialDefinedInfoValue(InfoTypes.TotalLoad, 0.0); }
+        }
     }
 }
