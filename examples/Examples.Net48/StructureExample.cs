@@ -14,8 +14,9 @@ namespace Examples
     {
         // Creates a catalogue database from the template, opens it with DBA, writes an article with
         // a lamp, a light-emitting object, a housing geometry and a file, reads it back through the
-        // repositories, lists the luminaire table, reads the article through the article cache with
-        // each strategy and asks for a node that is not there.
+        // repositories (with its region and an accessory combination), sets the update timestamp,
+        // lists the luminaire table, reads the article through the article cache with each strategy
+        // and asks for a node that is not there.
         private static int Structure(string path)
         {
             DBA.CreateDatabaseFromTemplate(path);
@@ -40,6 +41,12 @@ namespace Examples
                 article.SetNumber(0, "DL-100");
                 article.Geometries.AddRange(new Geometry[] { lamp, leo, housing });
                 article.Files.Add(new File("leaflet.txt", Encoding.ASCII.GetBytes("Downlight DL-100, 1500 lm")));
+                var switzerland = new Country { CountryCode = "CH" };
+                dba.SaveCountry(switzerland);
+                var region = new Region { Countries = { switzerland } };
+                region.LangDepInfos.Add(new LanguageDependentInformation { DialDefined = 1, InformationTypeID = (int)InformationType.RegionName, Content = "DACH" });
+                dba.SaveRegion(region);
+                article.Regions.Add(region);
                 int id = dba.SaveSimpleLuminaire(article, true);
                 Console.WriteLine($"saved article node {id}");
 
@@ -61,6 +68,18 @@ namespace Examples
                 {
                     Console.WriteLine($"file: {readFile.FileName}: {Encoding.ASCII.GetString(readFile.BinaryContent)}");
                 }
+
+                foreach (Region readRegion in read.Regions)
+                {
+                    Console.WriteLine($"region: {readRegion.GetName(0)} ({string.Join(", ", readRegion.Countries.Select(c => c.CountryCode))})");
+                }
+                var lens = new Accessory();
+                lens.LangDepInfos.Add(new LanguageDependentInformation { DialDefined = 1, InformationTypeID = (int)LanguageDependentInfoTypes.Name, Content = "Lens" });
+                int combination = dba.SaveAccessoryCombination(new List<int> { dba.SaveAccessoryLuminaire(lens, false) }, false, false);
+                dba.SaveAccessoryCombiModification(id, combination, false);
+                Console.WriteLine($"accessory combinations of the article: {string.Join(", ", dba.GetAccessoryCombinationsFromSelectedLuminaire(id, false))} ({string.Join(", ", dba.GetAccessoriesFromCombination(combination, false).Select(a => dba.GetAccessory(a, false).LangDepInfos[0].Content))})");
+                dba.SetDataBaseStatus("DBTimestamp", "20240501", false);
+                Console.WriteLine($"DBTimestamp: {dba.GetDatabaseStatus("DBTimestamp", false)}");
 
                 using (DataTable luminaires = dba.GetLuminaireTable())
                 {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Dial.Data.OleDatabases;
 using Structure;
+using Information = Structure.Information;
 using StructureEnums;
 using StructureRepositories;
 using Xunit;
@@ -107,15 +108,16 @@ namespace Program.Tests.Net48.Structure
             Assert.NotEqual(-1, _dba.SaveLamp(lamp, true));
             lamp.LinkOnly = true;
             var module = Named(new Module { NodeSubType = (int)NodeSubTypes.cModuleSimple, SizeX = 0.3 }, "Strip");
-            module.Channels.Add(Named(new Channel { Geometries = { lamp } }, "Warm white"));
+            module.Infos.Add(new Information { DialDefined = 1, InformationTypeID = (int)InfoTypes.TotalLoad, NumericContent = 20 });
+            module.Channels.Add(Named(new Channel { Geometries = { new Equipment(-1, 2, 20), lamp } }, "Warm white"));
             int moduleId = _dba.SaveModule(module);
             int article = SaveArticle("LS-200", new Module { ID = moduleId });
 
             Module read = Assert.Single(_dba.GetLuminaireUsingFileCache(article, 0).Geometries.OfType<Module>());
-            Assert.Equal(("Strip", 0.3), (NameOf(read), read.SizeX));
+            Assert.Equal(("Strip", 0.3, 20.0), (read.GetName(0), read.SizeX, read.TotalLoad));
             Channel channel = Assert.Single(read.Channels);
             Assert.Equal("Warm white", NameOf(channel));
-            Assert.Equal("LED 830", channel.Geometries.OfType<LampGeometry>().Single().GetName(0));
+            Assert.Equal(("LED 830", 2), (channel.Lamp.GetName(0), channel.Equipment.NoLamps));
             Assert.Equal(new List<int> { moduleId }, _dba.SearchModuleNodes(article, false));
             Assert.Equal(channel.ID, Assert.Single(_dba.GetChannelList(moduleId, 0, false)).ID);
             Assert.Equal(1, Convert.ToInt32(_dba.GetModuleList(0, false).Rows[0]["Used"]));
