@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using StructureEnums;
 
 namespace Structure
 {
@@ -10,6 +11,14 @@ namespace Structure
     [Serializable]
     public class Channel : BasicObject
     {
+        public Channel()
+        {
+            NodeType = (int)NodeTypes.Channel;
+        }
+
+        /// <summary>
+        /// The lamps and equipment of the channel, linked below it.
+        /// </summary>
         public List<Geometry> Geometries { get; set; } = new List<Geometry>();
 
         public LampGeometry Lamp

@@ -41,7 +41,11 @@ namespace StructureEnums
         /// <summary>
         /// The OverrideModelGeometryEnum of a light-emitting surface (OverrideModelGeometryEnumFixer).
         /// </summary>
-        OverrideModelGeometry = 69
+        OverrideModelGeometry = 69,
+        /// <summary>
+        /// The AccessoryType of an accessory, as numeric content.
+        /// </summary>
+        AccessoryType = 36
     }
 
     /// <summary>
