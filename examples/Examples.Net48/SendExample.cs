@@ -28,8 +28,8 @@ namespace Examples
 
         // Writes a catalogue with two articles, one with a dark (invalid) photometry, and takes the
         // article through the catalogue app's send path (DBA.GetLuminaireUsingFileCache,
-        // ULDEngine.HasArticleInvalidPhotometries, ULDEngine.CreateULDAndSendToProject), then
-        // through what the code allows without the design program's manufacturer licence.
+        // ULDEngine.HasArticleInvalidPhotometries, ULDEngine.CreateULDAndSendToProject), asks whether
+        // the manufacturer is valid, and saves the luminaire data to a file (CreateULDAndSaveToFile).
         private static int Send(string path)
         {
             DBA.CreateDatabaseFromTemplate(path);
@@ -54,19 +54,12 @@ namespace Examples
                     bool valid = framework.SendMessageWithReply(framework.CreateMessageForManufValidRequest(article.Manufacturer.ToUpperInvariant()),
                         reply => reply != null && reply.TryGetPart("ManufName", out var part) && part.TryGetBoolPart("Valid", out bool v) && v);
                     Console.WriteLine($"manufacturer-valid request for {article.Manufacturer.ToUpperInvariant()}: valid {valid}");
-
-                    // What the validator would let through: 007's ULD message to the design program's clients.
-                    byte[] uld = ULDEngine.CreateULDAndReturnSafearray(article);
-                    IWrappedMessage message = framework.CreateMessageForSendingUlds(uld, KnownTargets.RalnerenProject);
-                    Console.WriteLine($"ULD message ({uld.Length} bytes) delivered: {framework.SendMessage(message, framework.GetRalnerenClientIds())}");
                 }
 
-                string delivered = Directory.GetFiles(outbox, "*.uld").OrderBy(System.IO.File.GetLastWriteTimeUtc).Last();
                 string saved = Path.ChangeExtension(path, ".uld");
                 ULDEngine.CreateULDAndSaveToFile(article, saved);
                 using (var creator = new UldCreator())
                 {
-                    PrintUld("outbox", delivered, (IUldProduct)creator.CreateFromFile(delivered));
                     PrintUld("saved", saved, (IUldProduct)creator.CreateFromFile(Path.GetFullPath(saved)));
                 }
 

@@ -3,8 +3,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Linq;
 using System.Text;
-using DcfCommunication;
-using DcfCommunication.Abstracts;
 using Dial.Data.OleDatabases;
 using LuminaireDataTools.Impl;
 using Structure;
@@ -93,7 +91,7 @@ namespace Program.Tests.Net48.Structure
         private static string[] Ulds(string outbox) => Directory.Exists(outbox) ? Directory.GetFiles(outbox, "*.uld") : new string[0];
 
         [Fact]
-        public void ArticleIsRefusedByTheManufacturerCheckAndItsUldTravelsAsTheUldMessage()
+        public void ArticleIsRefusedByTheManufacturerCheckAndItsUldSavedToAFileLoadsBack()
         {
             Article article = SaveAndReadLuminaire(Intensities);
             Assert.False(ULDEngine.HasArticleInvalidPhotometries(article));
@@ -102,15 +100,12 @@ namespace Program.Tests.Net48.Structure
             Assert.Empty(Ulds(_outbox));
             Assert.Contains("not sent to the project: InvalidProduct", LastLoggedError());
 
-            byte[] uld = ULDEngine.CreateULDAndReturnSafearray(article);
-            using (var framework = new DcfFramework())
-            {
-                Assert.True(framework.SendMessage(framework.CreateMessageForSendingUlds(uld, KnownTargets.RalnerenProject), framework.GetRalnerenClientIds()));
-            }
-
+            string file = Path.Combine(_folder, "panel.uld");
+            ULDEngine.CreateULDAndSaveToFile(article, file);
             using (var creator = new UldCreator())
             {
-                var product = (IUldProduct)creator.CreateFromFile(Ulds(_outbox).Single());
+                var product = (IUldProduct)creator.CreateFromFile(file);
+                Assert.NotEqual(0, product.ArticleId);
                 Assert.Equal("Contoso Lighting", product.Manufacturer);
                 IUldDataItem dataItem = product.DataItems.Single();
                 Assert.Equal("PN-600", dataItem.Texts.Single().ArticleNo);
@@ -121,6 +116,7 @@ namespace Program.Tests.Net48.Structure
                 // The catalogue's lamps replace the file's: two lamps of 3000 lm on 60 W.
                 var lamps = leo.LampDatas.Single();
                 Assert.Equal(new[] { 2, 6000, 60.0 }, new[] { lamps.NoLamps, lamps.TotalFlux, lamps.TotalLoad });
+                Assert.Equal(new double[] { 0, 90, 180, 270 }, leo.PhotometricObject.CAngles);
                 Assert.Equal(320, leo.PhotometricObject.IntensityValues.Max());
             }
         }
@@ -134,23 +130,6 @@ namespace Program.Tests.Net48.Structure
             ULDEngine.CreateULDAndSendToProject(article, false, true);
             Assert.Equal("Errormessage: Article has invalid photometry.", LastLoggedError());
             Assert.Null(ULDEngine.CreateULDAndReturnSafearray(article));
-        }
-
-        [Fact]
-        public void UldSavedToAFileLoadsBackThroughTheCreator()
-        {
-            Article article = SaveAndReadLuminaire(Intensities);
-            string file = Path.Combine(_folder, "panel.uld");
-
-            ULDEngine.CreateULDAndSaveToFile(article, file);
-
-            using (var creator = new UldCreator())
-            {
-                var product = (IUldProduct)creator.CreateFromFile(file);
-                var leo = product.DataItems.Single().LightEmittingObjs.Single();
-                Assert.Equal(new double[] { 0, 90, 180, 270 }, leo.PhotometricObject.CAngles);
-                Assert.NotEqual(0, product.ArticleId);
-            }
         }
 
         [Fact]
