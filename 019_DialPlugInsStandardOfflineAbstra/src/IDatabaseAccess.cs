@@ -34,8 +34,8 @@ public interface IDatabaseAccess
 
     void SendToRalneren(Article article);
 
-    Structure.File LoadImageFile(int fileNodeId, string databaseInternalName);
+    Structure.File? LoadImageFile(int fileNodeId, string databaseInternalName);
 
-    DBA GetDba(string databaseInternalName);
+    DBA? GetDba(string databaseInternalName);
 
 }

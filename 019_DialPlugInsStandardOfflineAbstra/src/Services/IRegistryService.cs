@@ -5,5 +5,5 @@ public interface IRegistryService
     /// <summary>
     /// Returns object, so callers cast the result to the type they expect.
     /// </summary>
-    object GetValue(string keyName, string valueName, object defaultValue);
+    object? GetValue(string keyName, string valueName, object defaultValue);
 }

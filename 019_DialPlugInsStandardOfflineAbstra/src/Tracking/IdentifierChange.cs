@@ -8,4 +8,6 @@ public enum IdentifierChange
     CustomToRalneren,
     RalnerenToCustom,
     RalnerenToRalneren,
+    DefaultToRalneren,
+    RalnerenToDefault,
 }

@@ -7,5 +7,5 @@ namespace Dial.PlugIns.Standard.Offline.Abstractions.Tracking;
 public record IdentifierSwitch(
     string RalnerenInstanceIdentifier,
     IdentifierChange identifierChange,
-    string CustomInstanceIdentifier,
-    string oldRalnerenInstanceIdentifier);
+    string? CustomInstanceIdentifier,
+    string? oldRalnerenInstanceIdentifier = null);
