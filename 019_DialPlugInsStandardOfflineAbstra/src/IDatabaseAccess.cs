@@ -3,6 +3,8 @@ using Dial.PlugIns.Models;
 using Structure;
 using Dial.PlugInComponents.Model;
 using Dial.PlugIns.Standard.Offline.Abstractions.Controller;
+using Article = Dial.PlugInComponents.Model.Article;
+using Region = Dial.PlugInComponents.Model.Region;
 
 namespace Dial.PlugIns.Standard.Offline.Abstractions;
 

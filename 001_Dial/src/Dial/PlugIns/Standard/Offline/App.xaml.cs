@@ -71,10 +71,10 @@ public partial class App : System.Windows.Application
 	        new("application.dcf", rawConfig.DcfGuid)
         ]);
 
-        _telemetryProvider.CommonApplicationMeters.Country.Add(1, new("country", RegionInfo.CurrentRegion.TwoLetterISORegionName));
+        _telemetryProvider.CommonApplicationMeters.Country.Add(1, new KeyValuePair<string, object?>("country", RegionInfo.CurrentRegion.TwoLetterISORegionName));
 
         _languageController = new LanguageController(rawConfig.SupportedLanguages, Environment.GetCommandLineArgs(), false, _telemetryProvider);
-        _telemetryProvider.CommonApplicationMeters.Language.Add(1, new("lcid", _languageController.LanguageId));
+        _telemetryProvider.CommonApplicationMeters.Language.Add(1, new KeyValuePair<string, object?>("lcid", _languageController.LanguageId));
 
         _config = configurationReader.LocalizeConfiguration(rawConfig, _languageController.LanguageId);
 

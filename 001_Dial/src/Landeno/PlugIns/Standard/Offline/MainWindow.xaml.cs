@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Landeno.Datahub.Telemetry.Abstractions;
-using Landeno.Datahub.Telemetry.Extern;
-using Landeno.PlugIns.Models;
-using Landeno.PlugIns.Standard.Offline.Controller;
-using Landeno.PlugIns.Standard.Offline.DataAccess;
-using Landeno.PlugIns.Standard.Offline.Updater;
-using Landeno.PlugIns.Standard.Offline.View;
-using Landeno.PlugIns.Standard.Offline.ViewModel;
+using Dial.Datahub.Telemetry.Abstractions;
+using Dial.PlugIns.Models;
+using Dial.PlugIns.Standard.Offline.Controller;
+using Dial.PlugIns.Standard.Offline.DataAccess;
+using Dial.PlugIns.Standard.Offline.Updater;
+using Dial.PlugIns.Standard.Offline.View;
+using Dial.PlugIns.Standard.Offline.ViewModel;
 using Microsoft.Extensions.Logging;
 
-namespace Landeno.PlugIns.Standard.Offline
+namespace Dial.PlugIns.Standard.Offline
 {
    /// <summary>
    /// Interaction logic for MainWindow.xaml

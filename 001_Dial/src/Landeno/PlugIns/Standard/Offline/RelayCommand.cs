@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows.Input;
 
-namespace Landeno.PlugIns.Standard.Offline
+namespace Dial.PlugIns.Standard.Offline
 {
    public class RelayCommand : ICommand
    {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace Landeno.PlugIns.Standard.Offline
+namespace Dial.PlugIns.Standard.Offline
 {
    /// <summary>
    /// Shows the wait cursor until disposed; nested instances restore each other in reverse order.

@@ -231,9 +231,9 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
                 {
                     UseCatalogueCache = true,
                     ArticleCacheLimit = 100L,
-                    ArticleCacheStrategy = Structure.DBA.CacheStrategy.LeastRecentlyUsed,
+                    ArticleCacheStrategy = Structure.DBA.CacheStrategy.LRU,
                     ItemCacheLimit = 1000L,
-                    ItemCacheStrategy = Structure.DBA.CacheStrategy.LeastRecentlyUsed
+                    ItemCacheStrategy = Structure.DBA.CacheStrategy.LRU
                 };
             }
             catch (Exception exception)

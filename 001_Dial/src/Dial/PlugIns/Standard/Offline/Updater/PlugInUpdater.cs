@@ -241,7 +241,7 @@ namespace Dial.PlugIns.Standard.Offline.Updater
 
                 // The XML must exist while the updater runs and is deleted only when it exits.
                 // EnableRaisingEvents is required for Exited to fire.
-                process.Exited += (_, _) => { File.Delete(xmlFilename); };
+                process.Exited += (_, _) => { System.IO.File.Delete(xmlFilename); };
                 process.Start();
             }
             catch (Exception ex)

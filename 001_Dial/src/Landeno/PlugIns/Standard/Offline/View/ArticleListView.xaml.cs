@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace Landeno.PlugIns.Standard.Offline.View
+namespace Dial.PlugIns.Standard.Offline.View
 {
    /// <summary>
    /// Interaction logic for ArticleListView.xaml

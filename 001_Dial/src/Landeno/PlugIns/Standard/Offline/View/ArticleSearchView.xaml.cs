@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Landeno.PlugIns.Standard.Offline.View
+namespace Dial.PlugIns.Standard.Offline.View
 {
    /// <summary>
    /// Interaction logic for ArticleSearchView.xaml

@@ -1,9 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Landeno.PlugIns.Standard.Offline.Controls;
+using Dial.PlugIns.Standard.Offline.Controls;
 
-namespace Landeno.PlugIns.Standard.Offline.View
+namespace Dial.PlugIns.Standard.Offline.View
 {
    public partial class FilterView
    {

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
-namespace Landeno.PlugIns.Standard.Offline.View
+namespace Dial.PlugIns.Standard.Offline.View
 {
    public partial class SplashScreen
    {

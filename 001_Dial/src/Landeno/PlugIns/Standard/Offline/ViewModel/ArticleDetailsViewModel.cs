@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Landeno.Datahub.Telemetry.Abstractions;
-using Landeno.PlugInComponents.Model;
-using Landeno.PlugIns.Backend.Abstractions.ArticleDetails;
-using Landeno.PlugIns.Backend.ArticleDetails;
-using Landeno.PlugIns.Models;
-using Landeno.PlugIns.Standard.Offline.Abstractions;
-using Landeno.PlugIns.Standard.Offline.Abstractions.Tracking;
-using Landeno.PlugIns.Standard.Offline.Export;
+using Dial.Datahub.Telemetry.Abstractions;
+using Dial.PlugInComponents.Model;
+using Dial.PlugIns.Backend.Abstractions.ArticleDetails;
+using Dial.PlugIns.Backend.ArticleDetails;
+using Dial.PlugIns.Models;
+using Dial.PlugIns.Standard.Offline.Abstractions;
+using Dial.PlugIns.Standard.Offline.Abstractions.Tracking;
+using Dial.PlugIns.Standard.Offline.Export;
 using Microsoft.Extensions.Logging;
 
-namespace Landeno.PlugIns.Standard.Offline.ViewModel
+namespace Dial.PlugIns.Standard.Offline.ViewModel
 {
    /// <summary>
    /// Shows one article and runs its Ralneren send and exports, counting sends, IES XML and datasheet
