@@ -10,6 +10,7 @@ using Dial.PhotometryExport.Import.Structure;
 using Dial.PhotometryExport.Model;
 using Dial.PhotometryExport.Model.Enumerations;
 using Dial.PhotometryExport.PhotometrySuiteWrapping;
+using static Dial.PhotometrySuite.Import.Module;
 using Dial.PlugInComponents.Model;
 using Dial.PlugInComponents.Translations;
 using Dial.PlugIns.Models;
@@ -233,7 +234,8 @@ namespace Dial.PlugIns.Standard.Offline.Export
         /// </summary>
         private static XDocument CreateIesXml(PhotometryFileModel fileModel)
         {
-            var distribution = new PhotometryFileReader().Read(fileModel.PhotometryData);
+            using var stream = new MemoryStream(fileModel.PhotometryData);
+            var distribution = CreatePhotometryParser().Parse(stream, false, 0.05).ChangeLightDistribution;
 
             var emitters = fileModel.EquipmentModels.Select(equipment => new XElement("Emitter",
                 new XElement("Quantity", equipment.NumberOfLightSources),
@@ -245,7 +247,8 @@ namespace Dial.PlugIns.Standard.Offline.Export
                 new XElement("IntensityDistribution",
                     new XElement("PhotometryType", "CIE-C"),
                     new XElement("Metric", "Luminous"),
-                    new XElement("Multiplier", 1),
+                    // The table is in cd/klm of the distribution's flux.
+                    new XElement("Multiplier", Format(distribution.Flux / 1000)),
                     new XElement("NumberHorz", distribution.CAngles.Length),
                     new XElement("NumberVert", distribution.GAngles.Length),
                     distribution.CAngles.SelectMany((c, i) => distribution.GAngles.Select((g, j) =>
