@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using StructureEnums;
 
 namespace Structure
 {
@@ -15,5 +17,55 @@ namespace Structure
         public GeometryHeightLEO CHeights { get; set; }
 
         public List<PhotometryMF> PhotometryMFs { get; set; }
+
+        public bool Emergency
+        {
+            get { return PhotoData != null && PhotoData.Emergency; }
+        }
+
+        public bool LampCanOverridePhotometry
+        {
+            get { return PhotoData != null && PhotoData.LampCanOverridePhotometry; }
+        }
+
+        /// <summary>
+        /// The light distribution: the first file whose NodeSubType is Photometry, or null.
+        /// </summary>
+        public File LDC
+        {
+            get { return Files.FirstOrDefault(file => file != null && file.NodeSubType == (int)StructureEnums.Node.TreeFileType.Photometry); }
+        }
+
+        /// <summary>
+        /// The rotation of the light distribution about the vertical axis, in degrees: the
+        /// photometry data's RotZ (0 without photometry data).
+        /// </summary>
+        public double LDCRotation
+        {
+            get { return PhotoData != null ? PhotoData.RotZ : 0; }
+        }
+
+        /// <summary>
+        /// The light distribution type (LumDistTypeID) of the photometry data, 0 without one.
+        /// </summary>
+        public int LumDistType
+        {
+            get { return PhotoData != null ? PhotoData.LumDistType : 0; }
+        }
+
+        /// <summary>
+        /// How the surface's geometry overrides the model's: the numeric content of its information
+        /// of type 69, Off when it has none.
+        /// </summary>
+        public OverrideModelGeometryEnum OverrideModelGeometryEnum
+        {
+            get
+            {
+                Information info = Infos.FirstOrDefault(i => i.InformationTypeID == OverrideModelGeometryInfoType);
+                return info != null ? (OverrideModelGeometryEnum)(int)info.NumericContent : OverrideModelGeometryEnum.Off;
+            }
+        }
+
+        public const int OverrideModelGeometryInfoType = 69;
     }
 }
