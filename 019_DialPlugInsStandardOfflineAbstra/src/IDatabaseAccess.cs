@@ -3,6 +3,8 @@ using Dial.PlugIns.Models;
 using Structure;
 using Dial.PlugInComponents.Model;
 using Dial.PlugIns.Standard.Offline.Abstractions.Controller;
+using Article = Dial.PlugInComponents.Model.Article;
+using Region = Dial.PlugInComponents.Model.Region;
 
 namespace Dial.PlugIns.Standard.Offline.Abstractions;
 
@@ -34,8 +36,8 @@ public interface IDatabaseAccess
 
     void SendToRalneren(Article article);
 
-    Structure.File LoadImageFile(int fileNodeId, string databaseInternalName);
+    Structure.File? LoadImageFile(int fileNodeId, string databaseInternalName);
 
-    DBA GetDba(string databaseInternalName);
+    DBA? GetDba(string databaseInternalName);
 
 }
