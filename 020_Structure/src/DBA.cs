@@ -203,6 +203,7 @@ public class DBA : IDisposable
             UseMountingTypeIdCache = cacheSettings.UseMountingTypeIdCache,
             UseMountingCache = cacheSettings.UseMountingCache
         };
+        repositoryStorage.OperationFailed += (sender, args) => OnOperationFailed(args);
 
         Locator = new RepositoryLocator();
         // The factory returns the same captured instance on every call. So every Use* property,

@@ -124,10 +124,13 @@ namespace Program.Tests.Net48.Structure
             Assert.Single(_dba.GetRelativeModules(0, false).Rows);
             Assert.Empty(_dba.GetAbsoluteModules(0, false).Rows);
 
-            // A channel's lamp that is not in the database: nothing is saved.
+            // A channel's lamp that is not in the database: nothing is saved, and DBA reports it.
             var missing = new LampGeometry { ID = lamp.ID + 1000, LinkOnly = true };
             var broken = new Module { Channels = { new Channel { Geometries = { missing } } } };
+            var failures = new List<DBAEventArgs>();
+            _dba.OperationFailed += (sender, args) => failures.Add(args);
             Assert.Equal(-1, _dba.SaveModule(broken));
+            Assert.Equal(2, Assert.Single(failures).MessageCode);
             Assert.Equal(-1, broken.ID);
             Assert.Single(_dba.GetModuleList(0, false).Rows);
 
