@@ -26,11 +26,8 @@ namespace Examples
         // datasheet with both group lines.
         private static int Datasheet(string catalogue, string pdf)
         {
-            DBA.CreateDatabaseFromTemplate(catalogue);
-            using (var dba = new DBA(catalogue))
+            using (DBA dba = CreateCatalogue(catalogue))
             {
-                dba.OpenDBConnection();
-
                 var ip = new DesignCategory((int)NodeSubTypes.DCIP);
                 ip.ID = dba.CreateNewNode((int)NodeTypes.DesignCategory, (int)NodeSubTypes.DCIP, string.Empty);
                 ip.SetName(0, "65");
@@ -52,8 +49,6 @@ namespace Examples
                 lamp.LampData.ColorTemperature = "3000K";
                 dba.SaveLamp(lamp, true);
                 lamp.LinkOnly = true;
-                var lampCombi = new GeometryCombi();
-                lampCombi.Geometries.AddRange(new Geometry[] { new Equipment { NoLamps = 1, TotalLoad = 20 }, lamp });
 
                 var leo = new PhotometricGeometry
                 {
@@ -62,12 +57,9 @@ namespace Examples
                     CHeights = new GeometryHeightLEO()
                 };
                 leo.Files.Add(new File("downlight.ldt", DatasheetLdt()) { NodeSubType = (int)NodeSubTypes.PhotometryFile });
-                var leoCombi = new GeometryCombi();
-                leoCombi.Geometries.Add(leo);
-                leoCombi.GeometryCombis.Add(lampCombi);
 
                 article.Geometries.Add(new Geometry { NodeSubType = (int)NodeSubTypes.Default, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.09 });
-                article.GeometryCombis.Add(leoCombi);
+                article.GeometryCombis.Add(LeoCombi(leo, new Equipment { NoLamps = 1, TotalLoad = 20 }, lamp));
                 int id = dba.SaveSimpleLuminaire(article, true);
 
                 // The search attributes the datasheet reads its dimensions from, in m.

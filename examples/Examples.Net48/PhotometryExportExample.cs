@@ -28,10 +28,8 @@ namespace Examples
         {
             if (!System.IO.File.Exists(catalogue))
             {
-                DBA.CreateDatabaseFromTemplate(catalogue);
-                using (var dba = new DBA(catalogue))
+                using (DBA dba = CreateCatalogue(catalogue))
                 {
-                    dba.OpenDBConnection();
                     Console.WriteLine($"saved article node {dba.SaveSimpleLuminaire(CreateArticleWithPhotometry(dba), true)}");
                     dba.CloseDBConnection();
                 }
@@ -96,17 +94,11 @@ namespace Examples
             lamp.ID = dba.SaveLamp(lamp, true);
             lamp.LinkOnly = true;
 
-            var lampCombi = new GeometryCombi();
-            lampCombi.Geometries.AddRange(new Geometry[] { equipment, lamp });
-            var leoCombi = new GeometryCombi();
-            leoCombi.Geometries.Add(surface);
-            leoCombi.GeometryCombis.Add(lampCombi);
-
             var article = new Article { InternalIdentifier = "PL-600", Manufacturer = "Contoso Lighting", MountingNode = new Mounting { MountingType = 1 } };
             article.SetName(0, "Panel");
             article.SetNumber(0, "PL-600");
             article.Geometries.Add(housing);
-            article.GeometryCombis.Add(leoCombi);
+            article.GeometryCombis.Add(LeoCombi(surface, equipment, lamp));
             return article;
         }
 

@@ -32,10 +32,8 @@ namespace Examples
         // the manufacturer is valid, and saves the luminaire data to a file (CreateULDAndSaveToFile).
         private static int Send(string path)
         {
-            DBA.CreateDatabaseFromTemplate(path);
-            using (var dba = new DBA(path))
+            using (DBA dba = CreateCatalogue(path))
             {
-                dba.OpenDBConnection();
                 int panel = SaveLuminaire(dba, "Panel", "PN-600", PanelLdt);
                 int dark = SaveLuminaire(dba, "Dark panel", "PN-000", string.Join("\n", PanelLdt.Split('\n').Take(42)) + "\n0\n0\n0\n0\n0\n0\n0\n0\n0\n");
                 string outbox = Dial.Communication.Net.Framework.OutboxFolder;
@@ -95,17 +93,12 @@ namespace Examples
             // A lamp is a node of its own, which a combination links.
             lamp.ID = dba.SaveLamp(lamp, true);
             lamp.LinkOnly = true;
-            var lampCombi = new GeometryCombi();
-            lampCombi.Geometries.AddRange(new Geometry[] { new Equipment(-1, 1, 30), lamp });
-            var leoCombi = new GeometryCombi();
-            leoCombi.Geometries.Add(surface);
-            leoCombi.GeometryCombis.Add(lampCombi);
 
             var article = new Article { InternalIdentifier = number, Manufacturer = "Contoso Lighting" };
             article.SetName(0, name);
             article.SetNumber(0, number);
             article.Geometries.Add(housing);
-            article.GeometryCombis.Add(leoCombi);
+            article.GeometryCombis.Add(LeoCombi(surface, new Equipment(-1, 1, 30), lamp));
             return dba.SaveSimpleLuminaire(article, true);
         }
 

@@ -19,11 +19,8 @@ namespace Examples
         // and asks for a node that is not there.
         private static int Structure(string path)
         {
-            DBA.CreateDatabaseFromTemplate(path);
-            using (var dba = new DBA(path))
+            using (DBA dba = CreateCatalogue(path))
             {
-                dba.OpenDBConnection();
-
                 var lamp = new LampGeometry();
                 lamp.SetName(0, "LED 840");
                 lamp.LampData.Power = 12.5;

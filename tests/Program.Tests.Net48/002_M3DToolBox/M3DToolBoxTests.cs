@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using M3DToolBox.Abstract;
@@ -19,28 +18,16 @@ using Xunit;
 
 namespace Program.Tests.Net48.M3DToolBox
 {
-    public class M3DToolBoxTests : IDisposable
+    public class M3DToolBoxTests : TestFolder
     {
         private const uint Red = 0x0000FF;
         private const uint Blue = 0xFF0000;
         private const uint Green = 0x00FF00;
 
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public M3DToolBoxTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void AnM3DWithModelLeosTextureAndPreviewLoadsBackEqual()
         {
-            var picture = Path.Combine(_folder, "wood.png");
+            var picture = Path.Combine(Folder, "wood.png");
             using (var image = new Image<Rgba32>(300, 150))
                 image.SaveAsPng(picture);
             var m3d = NewM3D("Downlight", new Vector3D(0.6, 0.3, 0.1), "LEO 1", "LEO 2");
@@ -87,7 +74,7 @@ namespace Program.Tests.Net48.M3DToolBox
             m4d.DataItems.Add(NewM3D("Housing", new Vector3D(1, 1, 0.2), "LEO A"));
             m4d.DataItems.Add(NewM3D("Arm", new Vector3D(0.1, 0.5, 0.1)));
             m4d.Previews.Add(new Preview(m4d) { Picture = new byte[] { 9 } });
-            var file = Path.Combine(_folder, "package.m4d");
+            var file = Path.Combine(Folder, "package.m4d");
             m4d.SaveFile(file);
 
             var loaded = new M4dDescr();
@@ -126,7 +113,7 @@ namespace Program.Tests.Net48.M3DToolBox
             Assert.Throws<InvalidM3DException>(() => new M3dDescr().LoadFile(m4d.SaveToArray()));
             Assert.Throws<InvalidM4DException>(() => new M4dDescr().LoadFile(m3dBytes));
 
-            var file = Path.Combine(_folder, "damaged.m3d");
+            var file = Path.Combine(Folder, "damaged.m3d");
             using (var cf = global::M3DToolBox.CompoundFile.CompoundFile.Create(file, OpenMcdf.Version.V3))
             {
                 using (var stream = cf.RootStorage.CreateStream("TransformationData"))

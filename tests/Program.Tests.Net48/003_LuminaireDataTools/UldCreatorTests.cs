@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using LuminaireDataTools.Impl;
@@ -9,12 +8,8 @@ using Xunit;
 
 namespace Program.Tests.Net48.LuminaireDataTools
 {
-    public class UldCreatorTests : IDisposable
+    public class UldCreatorTests : TestFolder
     {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-
-        public void Dispose() => Directory.Delete(_folder, true);
-
         /// <summary>EULUMDAT, symmetric to C0-C180: a luminaire of 600 x 300 x 50 mm, LEO 500 x 200 mm.</summary>
         private const string Ldt =
             "Example Lighting\n1\n2\n4\n90\n3\n45\nREP-7\nPanel 1\nPN-001\npanel.ldt\n2024-01-01\n" +
@@ -27,9 +22,9 @@ namespace Program.Tests.Net48.LuminaireDataTools
         [Fact]
         public void ProductFromAnLdtIsSavedAsUldAndLoadsBack()
         {
-            var ldt = Path.Combine(_folder, "panel.ldt");
+            var ldt = Path.Combine(Folder, "panel.ldt");
             File.WriteAllText(ldt, Ldt);
-            var uld = Path.Combine(_folder, "panel.uld");
+            var uld = Path.Combine(Folder, "panel.uld");
 
             using (var creator = new UldCreator())
             {

@@ -14,24 +14,18 @@ namespace Program.Tests.Net48.Updater
     /// <summary>
     /// The update server is a folder reached through file:// URLs.
     /// </summary>
-    public class UpdateManagerTests : IDisposable
+    public class UpdateManagerTests : TestFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _server;
         private readonly string _database;
         private readonly CatalogueExecutableInformation _catalogue;
 
         public UpdateManagerTests()
         {
-            _server = Directory.CreateDirectory(Path.Combine(_folder, "server")).FullName;
-            _database = Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "catalogue")).FullName, "Catalogue.dxb");
+            _server = Directory.CreateDirectory(Path.Combine(Folder, "server")).FullName;
+            _database = Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "catalogue")).FullName, "Catalogue.dxb");
             File.WriteAllText(_database, "old");
             _catalogue = new CatalogueExecutableInformation(typeof(UpdateManagerTests).Assembly.Location, string.Empty);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
         }
 
         private string Url(string fileName) => new Uri(Path.Combine(_server, fileName)).AbsoluteUri;
@@ -52,7 +46,7 @@ namespace Program.Tests.Net48.Updater
 
         private StandardCatalogueDatabaseUpdateManager DatabaseManager(long databaseTimestamp, params long[] timestamps)
         {
-            return new StandardCatalogueDatabaseUpdateManager(WriteIndex(timestamps), _catalogue, Path.Combine(_folder, "catalogue", "Update"), _database, databaseTimestamp);
+            return new StandardCatalogueDatabaseUpdateManager(WriteIndex(timestamps), _catalogue, Path.Combine(Folder, "catalogue", "Update"), _database, databaseTimestamp);
         }
 
         /// <summary>
@@ -80,7 +74,7 @@ namespace Program.Tests.Net48.Updater
             Assert.Null(Run(manager));
 
             Assert.Equal(new long[] { 150, 200 }, offered.Select(update => update.Timestamp));
-            Assert.Empty(Directory.GetFiles(Path.Combine(_folder, "catalogue", "Update")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Folder, "catalogue", "Update")));
             Assert.Equal("old", File.ReadAllText(_database));
         }
 
@@ -94,7 +88,7 @@ namespace Program.Tests.Net48.Updater
             Assert.Equal(FinishStatus.Succeeded, Run(manager));
 
             Assert.False(requested);
-            Assert.Empty(Directory.GetFiles(Path.Combine(_folder, "catalogue", "Update")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Folder, "catalogue", "Update")));
         }
 
         [Fact]
@@ -106,8 +100,8 @@ namespace Program.Tests.Net48.Updater
             Assert.Equal(FinishStatus.Succeeded, Run(manager));
 
             Assert.Equal("new 300", File.ReadAllText(_database));
-            Assert.Equal("old", File.ReadAllText(Path.Combine(_folder, "catalogue", "Update", "Backup", "Catalogue.dxb")));
-            Assert.Empty(Directory.GetFiles(Path.Combine(_folder, "catalogue", "Update")));
+            Assert.Equal("old", File.ReadAllText(Path.Combine(Folder, "catalogue", "Update", "Backup", "Catalogue.dxb")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Folder, "catalogue", "Update")));
         }
 
         [Fact]
@@ -129,7 +123,7 @@ namespace Program.Tests.Net48.Updater
         public void NewerCatalogueVersionIsOfferedAndDecliningAborts()
         {
             new CatalogueUpdateReleaseInformation { Version = "99.0", DownloadUrl = Url("Setup.exe") }.Save(Path.Combine(_server, "Info.bin"));
-            var manager = new StandardCatalogueUpdateManager(Url("Info.bin"), _catalogue, Path.Combine(_folder, "catalogue", "Update"));
+            var manager = new StandardCatalogueUpdateManager(Url("Info.bin"), _catalogue, Path.Combine(Folder, "catalogue", "Update"));
             CatalogueUpdateReleaseInformation offered = null;
             manager.DownloadRequest += (_, e) => { offered = (CatalogueUpdateReleaseInformation)e.Optional; manager.Cancel(); };
 

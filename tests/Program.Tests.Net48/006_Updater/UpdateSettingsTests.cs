@@ -8,29 +8,17 @@ using Xunit;
 
 namespace Program.Tests.Net48.Updater
 {
-    public class UpdateSettingsTests : IDisposable
+    public class UpdateSettingsTests : TestFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public UpdateSettingsTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
-
         private string Build(string catalogueUpdateInformationUrl)
         {
-            var fileName = Path.Combine(_folder, "UpdateInfo.xml");
+            var fileName = Path.Combine(Folder, "UpdateInfo.xml");
             new UpdateXmlBuilder(new UpdateInformation
             {
                 CatalogueExecutablePath = "/opt/catalogue/Catalogue.exe",
                 CatalogueStartupArguments = "app.exe \"7\"",
                 CatalogueUpdateInformationUrl = catalogueUpdateInformationUrl,
-                ErrorLogPath = Path.Combine(_folder, "logs", "Error.log"),
+                ErrorLogPath = Path.Combine(Folder, "logs", "Error.log"),
                 DatabaseUpdateInformation = new[]
                 {
                     new DatabaseUpdateInformation { CatalogueDatabaseUpdateIndexUrl = "http://127.0.0.1/a/Index.bin", DatabasePath = "/data/a/Catalogue.dxb", UpdateLabel = "A", UpdateFolderPath = "/data/a/Update" },
@@ -51,7 +39,7 @@ namespace Program.Tests.Net48.Updater
                 Assert.Equal("/opt/catalogue/Catalogue.exe", entry.CatalogueExecutableFilename);
                 Assert.Equal("app.exe \"7\"", entry.CatalogueStartupArguments);
                 Assert.Equal("http://127.0.0.1/CatalogueUpdateInformation.bin", entry.CatalogueUpdateInformationUrl);
-                Assert.Equal(Path.Combine(_folder, "logs", "Error.log"), entry.ErrorLogFileName);
+                Assert.Equal(Path.Combine(Folder, "logs", "Error.log"), entry.ErrorLogFileName);
             });
             Assert.Equal("http://127.0.0.1/b/Index.bin", data[1].CatalogueDatabaseUpdateIndexUrl);
             Assert.Equal("/data/b/Catalogue.dxb", data[1].CatalogueDatabaseLocation);
@@ -81,7 +69,7 @@ namespace Program.Tests.Net48.Updater
         {
             var exception = Assert.Throws<ArgumentException>(() => XmlUpdateDataParser.Parse(Build(string.Empty)));
 
-            Assert.Contains(exception.Message, File.ReadAllText(Path.Combine(_folder, "logs", "Error.log")));
+            Assert.Contains(exception.Message, File.ReadAllText(Path.Combine(Folder, "logs", "Error.log")));
         }
 
         [Fact]

@@ -6,25 +6,13 @@ using Xunit;
 
 namespace Program.Tests.Net48.RepairAndCompressConsole
 {
-    public class RepairAndCompressConsoleTests : IDisposable
+    public class RepairAndCompressConsoleTests : TestFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public RepairAndCompressConsoleTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void CompactsTheDatabaseIntoTheTargetAndExitsZero()
         {
-            string source = Path.Combine(_folder, "Catalogue.dxb");
-            string target = Path.Combine(_folder, "Compacted.dxb");
+            string source = Path.Combine(Folder, "Catalogue.dxb");
+            string target = Path.Combine(Folder, "Compacted.dxb");
             Query(source, "CREATE TABLE Article (Id INTEGER, Name TEXT); INSERT INTO Article VALUES (1, 'Downlight'), (2, 'Spot');");
 
             Assert.Equal(0, Run(source, target));
@@ -34,9 +22,9 @@ namespace Program.Tests.Net48.RepairAndCompressConsole
         [Fact]
         public void ExitsOneForAWrongArgumentCountOrAMissingSource()
         {
-            Assert.Equal(1, Run(Path.Combine(_folder, "a.dxb")));
-            Assert.Equal(1, Run(Path.Combine(_folder, "missing.dxb"), Path.Combine(_folder, "b.dxb")));
-            Assert.False(File.Exists(Path.Combine(_folder, "b.dxb")));
+            Assert.Equal(1, Run(Path.Combine(Folder, "a.dxb")));
+            Assert.Equal(1, Run(Path.Combine(Folder, "missing.dxb"), Path.Combine(Folder, "b.dxb")));
+            Assert.False(File.Exists(Path.Combine(Folder, "b.dxb")));
         }
 
         private static object Query(string file, string sql)

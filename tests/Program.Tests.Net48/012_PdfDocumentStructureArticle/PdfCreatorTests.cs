@@ -1,17 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.Data.OleDb;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Dial.Data.OleDatabases;
-using Microsoft.Extensions.Logging;
 using PdfDocument.Model;
 using PdfDocument.StructureArticle;
-using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.PixelFormats;
 using Structure;
 using StructureEnums;
 using Xunit;
@@ -19,10 +14,8 @@ using File = Structure.File;
 
 namespace Program.Tests.Net48.PdfDocumentStructureArticle
 {
-    public class PdfCreatorTests : IDisposable
+    public class PdfCreatorTests : TestCatalogue
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly DBA _dba;
         private readonly ListLogger _logger = new ListLogger();
 
         private readonly PdfManufacturerInfo _manufacturer = new PdfManufacturerInfo
@@ -32,30 +25,15 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
             ManufacturerMail = "info@contoso.example"
         };
 
-        public PdfCreatorTests()
-        {
-            Directory.CreateDirectory(_folder);
-            string path = Path.Combine(_folder, "Catalogue.dxb");
-            DBA.CreateDatabaseFromTemplate(path);
-            _dba = new DBA(path);
-            _dba.OpenDBConnection();
-        }
-
-        public void Dispose()
-        {
-            _dba.Dispose();
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void WritesTheDatasheetOfAStoredArticleWithTheGroupLineAskedFor()
         {
             var article = SaveArticle(complete: true);
-            var pdf = Path.Combine(_folder, "Datasheet.pdf");
+            var pdf = Path.Combine(Folder, "Datasheet.pdf");
 
-            new PdfCreator(_dba, _manufacturer, _logger).CreatePdf(article, 0, pdf, true, false);
+            new PdfCreator(Dba, _manufacturer, _logger).CreatePdf(article, 0, pdf, true, false);
 
-            var text = Text(pdf);
+            var text = TestPdf.Text(pdf);
             foreach (var line in new[] { "Downlight 200", "DL-200-830", "IP65", "Dimensions: 200x200x90", "C0 - C180",
                 "1x LED 830: 20W", "Office lighting", "Contoso Lighting", "1 Light Street, Lightville", "info@contoso.example" })
             {
@@ -70,11 +48,11 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
         public void WritesADatasheetForAnArticleWithoutPictureOrPhotometry()
         {
             var article = SaveArticle(complete: false);
-            var pdf = Path.Combine(_folder, "Plain.pdf");
+            var pdf = Path.Combine(Folder, "Plain.pdf");
 
-            new PdfCreator(_dba, _manufacturer, _logger).CreatePdf(article, 0, pdf);
+            new PdfCreator(Dba, _manufacturer, _logger).CreatePdf(article, 0, pdf);
 
-            var text = Text(pdf);
+            var text = TestPdf.Text(pdf);
             Assert.Contains("DL-200-830", text);
             Assert.DoesNotContain("C0 - C180", text);
             Assert.StartsWith("Can't create PdfArticle", Assert.Single(_logger.Errors));
@@ -88,9 +66,9 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
         private Article SaveArticle(bool complete)
         {
             var ip = new DesignCategory((int)NodeSubTypes.DCIP);
-            ip.ID = _dba.CreateNewNode((int)NodeTypes.DesignCategory, (int)NodeSubTypes.DCIP, string.Empty);
+            ip.ID = Dba.CreateNewNode((int)NodeTypes.DesignCategory, (int)NodeSubTypes.DCIP, string.Empty);
             ip.SetName(0, "65");
-            _dba.SaveLangDepInfoList(ip, false);
+            Dba.SaveLangDepInfoList(ip, false);
             ip.LinkOnly = true;
 
             var article = new Article { InternalIdentifier = "DL-200-830", Manufacturer = "Contoso Lighting" };
@@ -102,35 +80,23 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
 
             if (complete)
             {
-                article.Files.Add(new File("downlight.png", Png()) { NodeSubType = (int)StructureEnums.Node.TreeFileType.Picture });
-
-                var lamp = new LampGeometry();
-                lamp.SetName(0, "LED 830");
-                lamp.LampData.Power = 20;
-                lamp.LampData.Flux = 2000;
-                _dba.SaveLamp(lamp, true);
-                lamp.LinkOnly = true;
-                var lampCombi = new GeometryCombi();
-                lampCombi.Geometries.AddRange(new Geometry[] { new Equipment { NoLamps = 1, TotalLoad = 20 }, lamp });
+                article.Files.Add(new File("downlight.png", TestPdf.Png()) { NodeSubType = (int)StructureEnums.Node.TreeFileType.Picture });
 
                 var leo = new PhotometricGeometry { NodeSubType = (int)NodeSubTypes.PhotometricDataTable, PhotoData = new PhotometryData(), CHeights = new GeometryHeightLEO() };
                 leo.Files.Add(new File("downlight.ldt", Ldt()) { NodeSubType = (int)NodeSubTypes.PhotometryFile });
-                var leoCombi = new GeometryCombi();
-                leoCombi.Geometries.Add(leo);
-                leoCombi.GeometryCombis.Add(lampCombi);
 
                 article.Geometries.Add(new Geometry { NodeSubType = (int)NodeSubTypes.Default, SizeX = 0.2, SizeY = 0.2, SizeZ = 0.09 });
-                article.GeometryCombis.Add(leoCombi);
+                article.GeometryCombis.Add(LeoCombi(leo, new Equipment { NoLamps = 1, TotalLoad = 20 }, SaveLamp("LED 830", 20, 2000)));
             }
 
-            int id = _dba.SaveSimpleLuminaire(article, true);
+            int id = Dba.SaveSimpleLuminaire(article, true);
             if (complete)
             {
                 SaveAttribute(id, 1, "9e40b171b6f840afa4bb35c3de401aa3", 0.2);
                 SaveAttribute(id, 2, "3e76e2c678d54090ad506d147a37df5e", 0.09);
             }
 
-            return _dba.GetLuminaireUsingFileCache(id, 0);
+            return Dba.GetLuminaireUsingFileCache(id, 0);
         }
 
         private Group SaveGroup(NodeSubTypes subType, string name)
@@ -140,36 +106,26 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
             {
                 Content = new LanguageDependentInformation { InformationTypeID = (int)InfoTypes.INFOTYPE_GROUPNAME, DialDefined = 1, LangID = 0, Content = name }
             });
-            group.ID = _dba.SaveGroup(group, true);
+            group.ID = Dba.SaveGroup(group, true);
             group.LinkOnly = true;
             return group;
         }
 
         private void SaveAttribute(int articleNodeId, int attributeId, string replicationId, double value)
         {
-            _dba.ExecuteDBNonQuery("INSERT INTO LS_Attribute (AttributeID, ReplicationId) VALUES ([AttributeID:], [ReplicationId:])",
+            Dba.ExecuteDBNonQuery("INSERT INTO LS_Attribute (AttributeID, ReplicationId) VALUES ([AttributeID:], [ReplicationId:])",
                 new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                 {
                     new("[AttributeID:]", OleDbType.Integer, attributeId),
                     new("[ReplicationId:]", OleDbType.VarChar, replicationId)
                 });
-            _dba.ExecuteDBNonQuery("INSERT INTO LS_AttributeValues (ArticleNodeId, AttributeID, SingleValue) VALUES ([ArticleNodeId:], [AttributeID:], [SingleValue:])",
+            Dba.ExecuteDBNonQuery("INSERT INTO LS_AttributeValues (ArticleNodeId, AttributeID, SingleValue) VALUES ([ArticleNodeId:], [AttributeID:], [SingleValue:])",
                 new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
                 {
                     new("[ArticleNodeId:]", OleDbType.Integer, articleNodeId),
                     new("[AttributeID:]", OleDbType.Integer, attributeId),
                     new("[SingleValue:]", OleDbType.Double, value)
                 });
-        }
-
-        private static byte[] Png()
-        {
-            using (var image = new Image<Rgba32>(4, 2, new Rgba32(200, 50, 50)))
-            using (var stream = new MemoryStream())
-            {
-                image.SaveAsPng(stream);
-                return stream.ToArray();
-            }
         }
 
         /// <summary>
@@ -184,45 +140,6 @@ namespace Program.Tests.Net48.PdfDocumentStructureArticle
                 1, 1, "LED", 2000, "3000K", "80", 20
             }.Concat(Enumerable.Repeat((object)0.5, 10)).Concat(new object[] { 0, 0, 90, 180, 250, 0, 0 });
             return Encoding.ASCII.GetBytes(string.Join("\r\n", lines.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))) + "\r\n");
-        }
-
-        /// <summary>
-        /// The PDF's text, once pdftoppm has rendered its first page.
-        /// </summary>
-        private static string Text(string pdf)
-        {
-            Run("pdftoppm", $"-r 30 -png -f 1 -l 1 \"{pdf}\" \"{pdf}\"");
-            Assert.True(new FileInfo(pdf + "-1.png").Length > 0);
-            return Run("pdftotext", $"-layout \"{pdf}\" -");
-        }
-
-        private static string Run(string program, string arguments)
-        {
-            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var process = Process.Start(start))
-            {
-                var output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
-        }
-
-        private class ListLogger : ILogger
-        {
-            public List<string> Errors { get; } = new List<string>();
-
-            public IDisposable BeginScope<TState>(TState state) => null;
-
-            public bool IsEnabled(LogLevel logLevel) => true;
-
-            public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
-            {
-                if (logLevel == LogLevel.Error)
-                {
-                    Errors.Add(formatter(state, exception));
-                }
-            }
         }
     }
 }

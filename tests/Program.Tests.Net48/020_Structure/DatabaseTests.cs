@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.Data.OleDb;
 using System.IO;
@@ -10,20 +9,8 @@ using Xunit;
 
 namespace Program.Tests.Net48.Structure
 {
-    public class DatabaseTests : IDisposable
+    public class DatabaseTests : TestFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public DatabaseTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
-
         private static OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> Parameters(params OleDatabaseCommandParameter[] parameters)
         {
             var collection = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
@@ -33,7 +20,7 @@ namespace Program.Tests.Net48.Structure
 
         private DBI Open(string name, params string[] statements)
         {
-            var dbi = new DBI(Path.Combine(_folder, name));
+            var dbi = new DBI(Path.Combine(Folder, name));
             dbi.OpenDBConnection();
             foreach (string statement in statements)
             {
@@ -109,8 +96,8 @@ namespace Program.Tests.Net48.Structure
         [Fact]
         public void ComparisonReportsTheMissingTableAndColumnAndAddsThemWhenAsked()
         {
-            string template = Path.Combine(_folder, "Template.tmp");
-            string check = Path.Combine(_folder, "Catalogue.dxb");
+            string template = Path.Combine(Folder, "Template.tmp");
+            string check = Path.Combine(Folder, "Catalogue.dxb");
             Open("Template.tmp",
                 "CREATE TABLE Lamp (ID INT, Name VARCHAR(255), Flux DOUBLE, CONSTRAINT PK_Lamp PRIMARY KEY (ID))",
                 "CREATE TABLE Spectrum (ID INT, Data MEMO)").CloseDBConnection();
@@ -125,7 +112,7 @@ namespace Program.Tests.Net48.Structure
 
             CompareResult added = comparer.Compare(template, string.Empty, check, string.Empty, true);
             Assert.Equal(CompareResult.DifferentTables | CompareResult.DifferentFields | CompareResult.CreatedTables | CompareResult.CreatedFields | CompareResult.Success, added);
-            string log = Path.Combine(_folder, "compare.txt");
+            string log = Path.Combine(Folder, "compare.txt");
             Assert.True(comparer.SaveLog(ref log, false));
             Assert.Contains("Table created: Spectrum", System.IO.File.ReadAllText(log));
 
@@ -141,8 +128,8 @@ namespace Program.Tests.Net48.Structure
         [Fact]
         public void AColumnOfAnotherTypeIsAlteredInPlaceOfAdded()
         {
-            string template = Path.Combine(_folder, "Template.tmp");
-            string check = Path.Combine(_folder, "Catalogue.dxb");
+            string template = Path.Combine(Folder, "Template.tmp");
+            string check = Path.Combine(Folder, "Catalogue.dxb");
             Open("Template.tmp", "CREATE TABLE Lamp (ID INT, Flux DOUBLE)").CloseDBConnection();
             Open("Catalogue.dxb", "CREATE TABLE Lamp (ID INT, Flux VARCHAR(255))", "INSERT INTO Lamp VALUES (1, '2.5')").CloseDBConnection();
 

@@ -1,37 +1,16 @@
-using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Text;
 using Structure;
-using Structure.ProcessManagement;
 using File = Structure.File;
 using StructureEnums;
 using Xunit;
 
 namespace Program.Tests.Net48.Structure
 {
-    public class StructureTests : IDisposable
+    public class StructureTests : TestCatalogue
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly DBA _dba;
-
-        public StructureTests()
-        {
-            Directory.CreateDirectory(_folder);
-            string path = Path.Combine(_folder, "Catalogue.dxb");
-            DBA.CreateDatabaseFromTemplate(path);
-            _dba = new DBA(path);
-            _dba.OpenDBConnection();
-        }
-
-        public void Dispose()
-        {
-            _dba.Dispose();
-            Directory.Delete(_folder, true);
-        }
-
         private int SaveArticle(string name, string number)
         {
             var lamp = new LampGeometry();
@@ -54,7 +33,7 @@ namespace Program.Tests.Net48.Structure
             article.Geometries.Add(leo);
             article.Geometries.Add(housing);
             article.Files.Add(new File("leaflet.pdf", Encoding.ASCII.GetBytes("%PDF-1.4 leaflet")));
-            return _dba.SaveSimpleLuminaire(article, true);
+            return Dba.SaveSimpleLuminaire(article, true);
         }
 
         [Fact]
@@ -62,7 +41,7 @@ namespace Program.Tests.Net48.Structure
         {
             int id = SaveArticle("Downlight", "DL-100");
 
-            Article article = _dba.GetLuminaireUsingFileCache(id, 0);
+            Article article = Dba.GetLuminaireUsingFileCache(id, 0);
 
             Assert.Equal("Downlight", article.GetName(0));
             Assert.Equal("DL-100", article.GetNumber(0));
@@ -87,7 +66,7 @@ namespace Program.Tests.Net48.Structure
             SaveArticle("Downlight", "DL-100");
             SaveArticle("Spotlight", "SP-200");
 
-            using (DataTable table = _dba.GetLuminaireTable())
+            using (DataTable table = Dba.GetLuminaireTable())
             {
                 var rows = table.Rows.Cast<DataRow>().Select(row => row["InternalIdentifier"] + " " + row["Content"] + " " + row["ArticleNumber"]);
                 Assert.Equal(new[] { "DL-100 Downlight DL-100", "SP-200 Spotlight SP-200" }, rows.OrderBy(x => x));
@@ -99,8 +78,8 @@ namespace Program.Tests.Net48.Structure
         {
             int id = SaveArticle("Downlight", "DL-100");
 
-            Assert.Equal(DBA.NodeResult.Success, _dba.AssertNodeInDB(id, (int)NodeTypes.Articles, (int)NodeSubTypes.Default));
-            Assert.Equal(DBA.NodeResult.NodeNotFound, _dba.AssertNodeInDB(id + 1000, (int)NodeTypes.Articles, (int)NodeSubTypes.Default));
+            Assert.Equal(DBA.NodeResult.Success, Dba.AssertNodeInDB(id, (int)NodeTypes.Articles, (int)NodeSubTypes.Default));
+            Assert.Equal(DBA.NodeResult.NodeNotFound, Dba.AssertNodeInDB(id + 1000, (int)NodeTypes.Articles, (int)NodeSubTypes.Default));
         }
 
         [Theory]
@@ -110,54 +89,43 @@ namespace Program.Tests.Net48.Structure
         public void FullArticleCacheDropsTheArticleItsStrategyChooses(DBA.CacheStrategy strategy, int dropped)
         {
             int[] ids = { SaveArticle("A", "1"), SaveArticle("B", "2"), SaveArticle("C", "3"), SaveArticle("D", "4") };
-            _dba.UseCatalogueCache = true;
-            _dba.ArticleCacheStrategy = strategy;
-            _dba.ArticleCacheLimit = 3;
+            Dba.UseCatalogueCache = true;
+            Dba.ArticleCacheStrategy = strategy;
+            Dba.ArticleCacheLimit = 3;
 
             // A, B and C are added in this order; then C is used twice, A twice and B once more:
             // A is the oldest, B the least used and C the longest unused. D then needs a place.
             foreach (int index in new[] { 0, 1, 2, 2, 2, 0, 0, 1, 3 })
             {
-                _dba.GetSimpleLuminaire(ids[index], 0);
+                Dba.GetSimpleLuminaire(ids[index], 0);
             }
-            Assert.Equal(3, _dba.ArticleCacheCount);
-            Assert.Equal(5, _dba.ArticleCacheHits);
+            Assert.Equal(3, Dba.ArticleCacheCount);
+            Assert.Equal(5, Dba.ArticleCacheHits);
 
             foreach (int index in new[] { 0, 1, 2 }.Where(i => i != dropped))
             {
-                _dba.GetSimpleLuminaire(ids[index], 0);
+                Dba.GetSimpleLuminaire(ids[index], 0);
             }
-            Assert.Equal(7, _dba.ArticleCacheHits);
-            _dba.GetSimpleLuminaire(ids[dropped], 0);
-            Assert.Equal(5, _dba.ArticleCacheMisses);
+            Assert.Equal(7, Dba.ArticleCacheHits);
+            Dba.GetSimpleLuminaire(ids[dropped], 0);
+            Assert.Equal(5, Dba.ArticleCacheMisses);
         }
 
         [Fact]
         public void RandomArticleCacheStaysWithinItsLimit()
         {
             int[] ids = { SaveArticle("A", "1"), SaveArticle("B", "2"), SaveArticle("C", "3") };
-            _dba.UseCatalogueCache = true;
-            _dba.ArticleCacheStrategy = DBA.CacheStrategy.Random;
-            _dba.ArticleCacheLimit = 2;
+            Dba.UseCatalogueCache = true;
+            Dba.ArticleCacheStrategy = DBA.CacheStrategy.Random;
+            Dba.ArticleCacheLimit = 2;
 
             foreach (int id in ids)
             {
-                _dba.GetSimpleLuminaire(id, 0);
+                Dba.GetSimpleLuminaire(id, 0);
             }
 
-            Assert.Equal(2, _dba.ArticleCacheCount);
-            Assert.Equal(3, _dba.ArticleCacheMisses);
-        }
-
-        [Fact]
-        public void SingleCoreModeScopeRestoresTheModeBeforeIt()
-        {
-            using (new SingleCoreMode())
-            {
-                Assert.True(ProcessorControls.IsSingleCoreMode);
-            }
-
-            Assert.False(ProcessorControls.IsSingleCoreMode);
+            Assert.Equal(2, Dba.ArticleCacheCount);
+            Assert.Equal(3, Dba.ArticleCacheMisses);
         }
     }
 }

@@ -13,17 +13,15 @@ using Xunit;
 
 namespace Program.Tests.Net48.Structure
 {
-    public class StructureUpdateTests : IDisposable
+    public class StructureUpdateTests : TestFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _path;
         private readonly int _articleId;
 
         // A catalogue with one article (a lamp and a triangular housing), made from the template.
         public StructureUpdateTests()
         {
-            Directory.CreateDirectory(_folder);
-            _path = Path.Combine(_folder, "Catalogue.dxb");
+            _path = Path.Combine(Folder, "Catalogue.dxb");
             DBA.CreateDatabaseFromTemplate(_path);
             using (var dba = new DBA(_path))
             {
@@ -38,11 +36,6 @@ namespace Program.Tests.Net48.Structure
                 article.Geometries.AddRange(new Geometry[] { lamp, housing });
                 _articleId = dba.SaveSimpleLuminaire(article, true);
             }
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
         }
 
         private string Query(string sql)
@@ -116,7 +109,7 @@ namespace Program.Tests.Net48.Structure
         [Fact]
         public void LumSearchXmlIsImportedAndReadBackWithAnArticleValue()
         {
-            string xml = Path.Combine(_folder, "LumSearch.xml");
+            string xml = Path.Combine(Folder, "LumSearch.xml");
             System.IO.File.WriteAllText(xml,
                 "<LumSearch><ArticleAttributeGroups><ArticleAttributeGroup Id=\"1\" ReplicationId=\"grp-light\"><InternalName>Light</InternalName>" +
                 "<LocalizedNames><Name><Locale>de</Locale><Text>Licht</Text></Name></LocalizedNames></ArticleAttributeGroup></ArticleAttributeGroups>" +

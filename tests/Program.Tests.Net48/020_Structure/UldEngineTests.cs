@@ -16,7 +16,7 @@ namespace Program.Tests.Net48.Structure
 {
     // The outbox folder is named by a process-wide environment variable: these classes run one at a time.
     [Collection("Outbox")]
-    public class UldEngineTests : IDisposable
+    public class UldEngineTests : TestCatalogue
     {
         /// <summary>EULUMDAT of a 600 x 600 mm panel, symmetric to C0-C180, one LED of 3000 lm.</summary>
         private const string Ldt =
@@ -28,25 +28,18 @@ namespace Program.Tests.Net48.Structure
 
         private const string Intensities = "300\n200\n10\n310\n190\n5\n320\n180\n0\n";
 
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
         private readonly string _outbox;
-        private readonly DBA _dba;
 
         public UldEngineTests()
         {
-            _outbox = Path.Combine(_folder, "outbox");
+            _outbox = Path.Combine(Folder, "outbox");
             Environment.SetEnvironmentVariable("DIAL_COMMUNICATION_OUTBOX", _outbox);
-            string path = Path.Combine(_folder, "Catalogue.dxb");
-            DBA.CreateDatabaseFromTemplate(path);
-            _dba = new DBA(path);
-            _dba.OpenDBConnection();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _dba.Dispose();
             Environment.SetEnvironmentVariable("DIAL_COMMUNICATION_OUTBOX", null);
-            Directory.Delete(_folder, true);
+            base.Dispose();
         }
 
         // A housing (the data item) and a LEO with its photometry file and, in a combination below
@@ -61,24 +54,14 @@ namespace Program.Tests.Net48.Structure
                 CHeights = new GeometryHeightLEO()
             };
             surface.Files.Add(new File("panel.ldt", Encoding.ASCII.GetBytes(Ldt + intensities)) { NodeSubType = (int)NodeSubTypes.LDC });
-            var lamp = new LampGeometry();
-            lamp.SetName(0, "LED 840");
-            lamp.LampData.Flux = 3000;
-            lamp.ID = _dba.SaveLamp(lamp, true);
-            lamp.LinkOnly = true;
-            var lampCombi = new GeometryCombi();
-            lampCombi.Geometries.AddRange(new Geometry[] { new Equipment(-1, 2, 60), lamp });
-            var leoCombi = new GeometryCombi();
-            leoCombi.Geometries.Add(surface);
-            leoCombi.GeometryCombis.Add(lampCombi);
 
             var article = new Article { InternalIdentifier = "PN-600", Manufacturer = "Contoso Lighting" };
             article.SetName(0, "Panel");
             article.SetNumber(0, "PN-600");
             article.Geometries.Add(new Geometry { NodeSubType = (int)GeometrySubTypes.geoCustomGeometry, Shape3D = 1, SizeX = 0.6, SizeY = 0.6, SizeZ = 0.05 });
-            article.GeometryCombis.Add(leoCombi);
+            article.GeometryCombis.Add(LeoCombi(surface, new Equipment(-1, 2, 60), SaveLamp("LED 840", 0, 3000)));
             change?.Invoke(article);
-            return _dba.GetLuminaireUsingFileCache(_dba.SaveSimpleLuminaire(article, true), 2057);
+            return Dba.GetLuminaireUsingFileCache(Dba.SaveSimpleLuminaire(article, true), 2057);
         }
 
         private static string LastLoggedError()
@@ -100,7 +83,7 @@ namespace Program.Tests.Net48.Structure
             Assert.Empty(Ulds(_outbox));
             Assert.Contains("not sent to the project: InvalidProduct", LastLoggedError());
 
-            string file = Path.Combine(_folder, "panel.uld");
+            string file = Path.Combine(Folder, "panel.uld");
             ULDEngine.CreateULDAndSaveToFile(article, file);
             using (var creator = new UldCreator())
             {
@@ -140,7 +123,7 @@ namespace Program.Tests.Net48.Structure
                 new OleDatabaseCommandParameter("ID", OleDbType.Integer, 900),
                 new OleDatabaseCommandParameter("Label", OleDbType.VarChar, "Protection")
             };
-            _dba.ExecuteDBNonQuery("INSERT INTO InformationType (ID, Label, DialDefined) VALUES ([ID:], [Label:], 0)", parameters);
+            Dba.ExecuteDBNonQuery("INSERT INTO InformationType (ID, Label, DialDefined) VALUES ([ID:], [Label:], 0)", parameters);
             Article article = SaveAndReadLuminaire(Intensities,
                 a => a.Infos.Add(new global::Structure.Information { InformationTypeID = 900, Content = "IP65" }));
 

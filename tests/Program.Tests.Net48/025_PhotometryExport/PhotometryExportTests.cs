@@ -16,7 +16,7 @@ using ImportModule = Dial.PhotometrySuite.Import.Module;
 
 namespace Program.Tests.Net48.PhotometryExport
 {
-    public class PhotometryExportTests : IDisposable
+    public class PhotometryExportTests : TestFolder
     {
         // A C0-C180 symmetric EULUMDAT file: 1000 lm, C0 to C270, gamma 0 to 90.
         private static readonly string Ldt = string.Join("\r\n",
@@ -25,18 +25,6 @@ namespace Program.Tests.Net48.PhotometryExport
             "1", "1", "LED", "1000", "4000K", "80", "12",
             "0.5", "0.5", "0.5", "0.5", "0.5", "0.5", "0.5", "0.5", "0.5", "0.5",
             "0", "90", "180", "270", "0", "45", "90", "300", "200", "10", "310", "190", "5", "320", "180", "0") + "\r\n";
-
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-
-        public PhotometryExportTests()
-        {
-            Directory.CreateDirectory(_folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
 
         private static LampGeometry Lamp(string name, double flux)
         {
@@ -77,18 +65,18 @@ namespace Program.Tests.Net48.PhotometryExport
 
         private string[] Export(Article article, FileType fileType, double rotation = 0)
         {
-            var settings = new ExportSettings(fileType, string.Empty, new DirectoryInfo(_folder), 0, false, true, rotation);
+            var settings = new ExportSettings(fileType, string.Empty, new DirectoryInfo(Folder), 0, false, true, rotation);
             foreach (var fileModel in new StructureImporter(new ConsoleLoggerFactory()).Parse(article, settings))
             {
                 new PhotometryFileWriter().Write(fileModel);
             }
 
-            return Directory.GetFiles(_folder).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+            return Directory.GetFiles(Folder).Select(Path.GetFileName).OrderBy(name => name).ToArray();
         }
 
         private IPhotometryData Read(string fileName)
         {
-            using (var stream = System.IO.File.OpenRead(Path.Combine(_folder, fileName)))
+            using (var stream = System.IO.File.OpenRead(Path.Combine(Folder, fileName)))
             {
                 return ImportModule.CreatePhotometryParser().Parse(stream, false, 0.05);
             }
@@ -97,7 +85,7 @@ namespace Program.Tests.Net48.PhotometryExport
         [Fact]
         public void AnArticleOfACatalogueExportsOneLdtNamedByThePatternWithItsGeometryAndFlux()
         {
-            string catalogue = Path.Combine(_folder, "Catalogue.dxb");
+            string catalogue = Path.Combine(Folder, "Catalogue.dxb");
             DBA.CreateDatabaseFromTemplate(catalogue);
             Article article;
             using (var dba = new DBA(catalogue))
@@ -143,7 +131,7 @@ namespace Program.Tests.Net48.PhotometryExport
         [Fact]
         public void AFileTypeOtherThanLdtOrIesIsRefused()
         {
-            var settings = new ExportSettings(0, string.Empty, new DirectoryInfo(_folder), 0, false, true, 0);
+            var settings = new ExportSettings(0, string.Empty, new DirectoryInfo(Folder), 0, false, true, 0);
 
             Assert.Throws<InvalidOperationException>(() => new StructureImporter(new ConsoleLoggerFactory()).Parse(Article(Lamp("LED 840", 1500)), settings));
         }
