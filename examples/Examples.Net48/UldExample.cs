@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Dial.PhotometrySuite.Import;
 using LuminaireDataTools.Impl;
 using UnifiedLuminaireDataTools.Abstract;
 
@@ -16,7 +17,18 @@ namespace Examples
         {
             using (var creator = new UldCreator())
             {
-                if (!(creator.CreateFromFile(Path.GetFullPath(photometryFile)) is IUldProduct product))
+                IUldProduct product;
+                try
+                {
+                    product = creator.CreateFromFile(Path.GetFullPath(photometryFile)) as IUldProduct;
+                }
+                catch (ParserException e)
+                {
+                    Console.Error.WriteLine($"{photometryFile} cannot be read: {e.Message}");
+                    return 2;
+                }
+
+                if (product == null)
                 {
                     Console.Error.WriteLine($"{photometryFile} is no photometry file");
                     return 2;
