@@ -184,11 +184,9 @@ namespace Dial.PlugIns.Standard.Offline.Export
                         return;
                     }
 
-                    var dba = _databaseAccess.GetDba(article.Database.InternalName)
-                              ?? throw new InvalidOperationException($"No catalogue for article {GetArticleKey(article)}");
                     using (new Structure.ProcessManagement.SingleCoreMode())
                     {
-                        var luminaire = dba.GetLuminaireUsingFileCache(article.NodeId, _databaseAccess.LanguageId);
+                        var (dba, luminaire) = ReadLuminaire(article);
                         new PdfCreator(dba, GetManufacturerInfo(), _telemetryProvider.CreateLogger<PdfCreator>())
                             .CreatePdf(luminaire, _databaseAccess.LanguageId, dialog.FileName);
                     }
@@ -212,17 +210,24 @@ namespace Dial.PlugIns.Standard.Offline.Export
         }
 
         /// <summary>
+        /// The article's catalogue and its luminaire as read from it, in the app's language.
+        /// </summary>
+        private (Structure.DBA Dba, Structure.Article Luminaire) ReadLuminaire(Article article)
+        {
+            var dba = _databaseAccess.GetDba(article.Database.InternalName)
+                      ?? throw new InvalidOperationException($"No catalogue for article {GetArticleKey(article)}");
+            return (dba, dba.GetLuminaireUsingFileCache(article.NodeId, _databaseAccess.LanguageId));
+        }
+
+        /// <summary>
         /// Reads the article's luminaire from its catalogue and turns it into photometry file
         /// models, their file paths in the folder.
         /// </summary>
         private IEnumerable<PhotometryFileModel> GetPhotometryFileModels(Article article, FileType fileType, string folder)
         {
-            var dba = _databaseAccess.GetDba(article.Database.InternalName)
-                      ?? throw new InvalidOperationException($"No catalogue for article {GetArticleKey(article)}");
-
             using (new Structure.ProcessManagement.SingleCoreMode())
             {
-                var luminaire = dba.GetLuminaireUsingFileCache(article.NodeId, _databaseAccess.LanguageId);
+                var (_, luminaire) = ReadLuminaire(article);
                 var exportSettings = new ExportSettings(fileType, string.Empty, new DirectoryInfo(folder), _databaseAccess.LanguageId, false, true, 0);
                 return new StructureImporter().Parse(luminaire, exportSettings).ToList();
             }
