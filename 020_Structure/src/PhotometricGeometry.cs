@@ -55,17 +55,15 @@ namespace Structure
 
         /// <summary>
         /// How the surface's geometry overrides the model's: the numeric content of its information
-        /// of type 69, Off when it has none.
+        /// of type OverrideModelGeometry, Off when it has none.
         /// </summary>
         public OverrideModelGeometryEnum OverrideModelGeometryEnum
         {
             get
             {
-                Information info = Infos.FirstOrDefault(i => i.InformationTypeID == OverrideModelGeometryInfoType);
+                Information info = Infos.FirstOrDefault(i => i.InformationTypeID == (int)InfoTypes.OverrideModelGeometry);
                 return info != null ? (OverrideModelGeometryEnum)(int)info.NumericContent : OverrideModelGeometryEnum.Off;
             }
         }
-
-        public const int OverrideModelGeometryInfoType = 69;
     }
 }

@@ -32,12 +32,9 @@ namespace Dial.Communication.Net
         public Framework(string clientName, string clientSecureKey, List<string> flags, Action<Message> messageReceived, bool connect)
         {
             ClientName = clientName;
-            Flags = flags ?? new List<string>();
         }
 
         public string ClientName { get; }
-
-        public List<string> Flags { get; }
 
         public static string OutboxFolder
         {

@@ -1,6 +1,5 @@
 // Stand-in for the parts of the Dial.PhotometrySuite library that its callers name but whose
-// members they do not call: the LiTG calculator, the error base class, the ULD file types and the
-// chart event arguments.
+// members they do not call: the LiTG calculator, the error base class, and the ULD file types.
 using System;
 
 namespace Dial.PhotometrySuite.Analytics
@@ -41,13 +40,5 @@ namespace Dial.PhotometrySuite.ULD
     {
         Uld,
         Sld,
-    }
-}
-
-namespace Dial.PhotometrySuite.Charts.EventArgs
-{
-    /// <summary>Sent when a chart has been drawn.</summary>
-    public class ChartCreatedEventArgs : System.EventArgs
-    {
     }
 }

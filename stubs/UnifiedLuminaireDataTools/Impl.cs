@@ -337,13 +337,11 @@ namespace UnifiedLuminaireDataTools.Impl.Photometry
 namespace UnifiedLuminaireDataTools.Impl.Sld
 {
     /// <summary>
-    /// An SLD document is kept as it was read.
+    /// An SLD document is read and checked; nothing here asks for its content.
     /// </summary>
     public class SldProduct : ISldProduct
     {
         internal const string Root = "SLD";
-
-        private XElement _content;
 
         public bool IsFileReadable(string file) => File.Exists(file) && IsFileReadable(File.ReadAllBytes(file));
 
@@ -351,6 +349,6 @@ namespace UnifiedLuminaireDataTools.Impl.Sld
 
         public void LoadFile(string file) => LoadFile(File.ReadAllBytes(file));
 
-        public void LoadFile(byte[] data) => _content = Xml.Load(data, Root);
+        public void LoadFile(byte[] data) => Xml.Load(data, Root);
     }
 }

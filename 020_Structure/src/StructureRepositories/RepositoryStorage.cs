@@ -11,12 +11,10 @@ namespace StructureRepositories
     /// </summary>
     internal class RepositoryStorage
     {
+        /// <summary>DBA hands in its DBI; the repositories take their own, so it is not kept.</summary>
         public RepositoryStorage(DBI dbi)
         {
-            Dbi = dbi;
         }
-
-        public DBI Dbi { get; }
 
         public string DbPath { get; set; }
 

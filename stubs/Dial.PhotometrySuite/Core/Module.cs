@@ -20,7 +20,7 @@ namespace Dial.PhotometrySuite.Core
         /// <summary>
         /// cAngles are all C-planes of the full circle; intensities (cd/klm) run plane by plane, one
         /// value per gamma angle, either for the planes the symmetry keeps (as in an LDT file) or
-        /// for all planes. The threshold is the tolerance a later flux check may use.
+        /// for all planes.
         /// </summary>
         public static ILightDistribution CreateLightDistribution(
             string name,
@@ -43,7 +43,7 @@ namespace Dial.PhotometrySuite.Core
             var table = rows.Length == cAngles.Length
                 ? rows
                 : LightDistribution.Expand(cAngles, symmetry, LightDistribution.StoredPlanes(cAngles.Length, symmetry), rows);
-            return new LightDistribution(cAngles, gAngles, table, symmetry, flux, isAbsolute) { Name = name, Threshold = threshold };
+            return new LightDistribution(cAngles, gAngles, table, symmetry, flux, isAbsolute);
         }
 
         public static ILightEmittingObject CreateLightEmittingObject(ILightDistribution lightDistribution)
@@ -146,8 +146,6 @@ namespace Dial.PhotometrySuite.Core
         public double Flux { get; internal set; }
         public bool IsAbsolute { get; }
         public double ConversionFactor { get; set; } = 1;
-        internal string Name { get; set; }
-        internal double Threshold { get; set; }
 
         public bool DoesIdOmegaDifferFromLampFlux(double tolerance)
         {
@@ -263,7 +261,6 @@ namespace Dial.PhotometrySuite.Core
         public PhotometryData(LightEmittingObject leo, LorReturnMode lorReturnMode)
         {
             Leos.Add(leo);
-            LorReturnMode = lorReturnMode;
         }
 
         public IPhotometryDataChangeModel ChangeModel => this;
@@ -284,7 +281,6 @@ namespace Dial.PhotometrySuite.Core
         public IList<ILightEmittingObject> Leos { get; } = new List<ILightEmittingObject>();
         public IList<IEquipmentMutable> Equipments { get; set; } = new List<IEquipmentMutable>();
 
-        internal LorReturnMode LorReturnMode { get; }
         internal LightEmittingObject Leo => (LightEmittingObject)Leos[0];
         internal LightDistribution Distribution => Leo.Distribution;
 

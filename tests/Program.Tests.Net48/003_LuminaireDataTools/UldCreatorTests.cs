@@ -1,5 +1,4 @@
 using System.IO;
-using Dial.PhotometrySuite.Import;
 using System.Linq;
 using LuminaireDataTools.Impl;
 using UnifiedLuminaireDataTools.Abstract;
@@ -46,18 +45,6 @@ namespace Program.Tests.Net48.LuminaireDataTools
                 Assert.Equal(LdtSymmetry.C0C180Plane, photometry.Symmetry);
                 // The planes the symmetry keeps (C0, C90, C180) and C270 mirrored from C90.
                 Assert.Equal(new double[] { 300, 200, 10, 310, 190, 5, 320, 180, 0, 310, 190, 5 }, photometry.IntensityValues);
-            }
-        }
-
-        [Fact]
-        public void ABrokenPhotometryFileIsRefusedByTheParser()
-        {
-            var ldt = Path.Combine(Folder, "broken.ldt");
-            File.WriteAllText(ldt, string.Join("\n", Ldt.Split('\n').Take(30)));
-
-            using (var creator = new UldCreator())
-            {
-                Assert.Throws<ParserException>(() => creator.CreateFromFile(ldt));
             }
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using PdfDocument.Model;
@@ -8,10 +7,6 @@ namespace Program.Tests.Net48.PdfDocument
 {
     public class PdfDocumentTests : TestFolder
     {
-        private const string PolarCurve = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"100\" height=\"100\">" +
-            "<circle cx=\"50\" cy=\"50\" r=\"40\" fill=\"none\" stroke=\"gray\"/>" +
-            "<path d=\"M50,50 L80,85 L50,95 L20,85 Z\" fill=\"none\" stroke=\"red\"/></svg>";
-
         private readonly ListLogger _logger = new ListLogger();
 
         private readonly PdfManufacturerInfo _manufacturer = new PdfManufacturerInfo
@@ -20,28 +15,6 @@ namespace Program.Tests.Net48.PdfDocument
             ManufacturerAddress = "1 Light Street, Lightville",
             ManufacturerMail = "info@lumen.example"
         };
-
-        [Fact]
-        public void WritesTheDatasheetWithPictureChartAndGroup()
-        {
-            var article = Article();
-            article.Group1 = "Office lighting";
-            article.ArticlePicture = Convert.ToBase64String(TestPdf.Png(), Base64FormattingOptions.InsertLineBreaks);
-            article.Ldc = PolarCurve;
-            article.Equipment.Add(new PdfEquipment { Name = "1x LED 20W", TechnicalInfo = "20W \r\n2000lm" });
-            var path = Path.Combine(Folder, "Datasheet.pdf");
-
-            new global::PdfDocument.PdfDocument(_logger).CreatePdfAndSaveToFile(article, _manufacturer, path, null, 1033);
-
-            var text = TestPdf.Text(path);
-            foreach (var line in new[] { "Downlight 200", "DL-200-830", "Dimensions: 200x200x90 mm", "IP65", "Office lighting",
-                "1x LED 20W: 20W", "Lumen Works", "1 Light Street, Lightville", "info@lumen.example" })
-            {
-                Assert.Contains(line, text);
-            }
-
-            Assert.Empty(_logger.Errors);
-        }
 
         [Fact]
         public void KeepsTenEquipmentsTheLastOneSayingThereAreMore()

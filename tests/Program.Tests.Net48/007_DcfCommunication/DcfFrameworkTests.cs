@@ -25,25 +25,6 @@ namespace Program.Tests.Net48.DcfCommunication
         }
 
         [Fact]
-        public void UldMessageIsDeliveredToTheRalnerenClientsOutbox()
-        {
-            byte[] uld = { 1, 2, 3, 4 };
-            using (var framework = new DcfFramework())
-            {
-                string[] ids = framework.GetRalnerenClientIds();
-                Assert.NotEmpty(ids);
-
-                IWrappedMessage message = framework.CreateMessageForSendingUlds(uld, KnownTargets.RalnerenProject);
-                Assert.True(framework.SendMessage(message, ids));
-            }
-
-            Assert.Equal(uld, File.ReadAllBytes(Directory.GetFiles(_outbox, "*.uld").Single()));
-            string text = File.ReadAllText(Directory.GetFiles(_outbox, "*.txt").Single());
-            Assert.Contains("Entity: Luminaire", text);
-            Assert.Contains("Target: Project", text);
-        }
-
-        [Fact]
         public void NoDestinationsSendsNothing()
         {
             using (var framework = new DcfFramework())

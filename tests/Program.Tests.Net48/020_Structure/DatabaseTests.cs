@@ -47,8 +47,10 @@ namespace Program.Tests.Net48.Structure
                     new OleDatabaseCommandParameter("[Flux:]", OleDbType.Double, id * 1.5),
                     new OleDatabaseCommandParameter("[Visible:]", OleDbType.Boolean, id != 2),
                     new OleDatabaseCommandParameter("[Content:]", OleDbType.Binary, new byte[] { (byte)id, 0 })), false));
-                dbi.ExecuteDBNonQueryRaw($"INSERT INTO NodeLink VALUES (0, {id})", false);
-                dbi.ExecuteDBNonQueryRaw($"INSERT INTO Info VALUES ({id}, \"Text of {id}\")", false);
+                dbi.ExecuteDBNonQuery("INSERT INTO NodeLink VALUES (0, [ID:])", Parameters(new OleDatabaseCommandParameter("ID", OleDbType.Integer, id)), false);
+                dbi.ExecuteDBNonQuery("INSERT INTO Info VALUES ([ID:], [Text:])", Parameters(
+                    new OleDatabaseCommandParameter("ID", OleDbType.Integer, id),
+                    new OleDatabaseCommandParameter("Text", OleDbType.LongVarWChar, "Text of " + id)), false);
             }
 
             // Nested joins, IIf, Left, TOP and text compared without case, as the repositories send them.
