@@ -63,18 +63,18 @@ public class ArticleStructureGenerator
     public ConcurrentDictionary<int, Region> Regions { get; } = new();
 
     /// <summary>
-    /// Reads the search table, on a thread-pool thread when runInBackground is true, else before
-    /// returning.
+    /// Reads the search table before returning when readBeforeReturning is true, else on a
+    /// thread-pool thread.
     /// </summary>
-    public void ReadArticles(bool runInBackground)
+    public void ReadArticles(bool readBeforeReturning)
     {
-        if (runInBackground)
+        if (readBeforeReturning)
         {
-            Task.Run(Read);
+            Read();
         }
         else
         {
-            Read();
+            Task.Run(Read);
         }
     }
 

@@ -27,7 +27,7 @@ internal static class SampleCatalogue
         List<Article> articles = null;
         generator.StructureCreated += () => articles = generator.Articles.Values.OrderBy(a => a.NodeId).ToList();
         generator.OnError += exception => throw exception;
-        generator.ReadArticles(false);
+        generator.ReadArticles(true);
         new DataCorrector(Logs, Source).CorrectArticleInfos(articles);
         return articles;
     }

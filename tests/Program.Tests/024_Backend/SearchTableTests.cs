@@ -71,7 +71,7 @@ public class SearchTableTests : IDisposable
         generator.OnError += exception => error = exception;
         generator.StructureCreated += () => created = true;
 
-        generator.ReadArticles(false);
+        generator.ReadArticles(true);
 
         Assert.IsType<System.Xml.XmlException>(error);
         Assert.False(created);

@@ -453,8 +453,8 @@ public partial class App : System.Windows.Application
 		{
 			// A generated id is persisted only once and is then reused on every launch without a
 			// RalneRen instance id.
-			var customInstanceId = Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId ?? $"{Guid.NewGuid()}";
-			if (Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId == null)
+			var customInstanceId = string.IsNullOrEmpty(Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId) ? $"{Guid.NewGuid()}" : Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId;
+			if (string.IsNullOrEmpty(Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId))
 			{
 				Dial.PlugIns.Standard.Offline.Properties.Settings.Default.LastCustomInstanceId = customInstanceId;
 				Dial.PlugIns.Standard.Offline.Properties.Settings.Default.Save();

@@ -27,7 +27,6 @@ namespace Dial.PlugIns.Standard.Offline.ViewModel
         private const string NoSelection = "-";
 
         private readonly DatabaseAccess _databaseAccess;
-        private readonly IDatahubTelemetryProvider _telemetryProvider;
         private readonly ILogger _logger;
         private readonly FilterService _filterService;
 
@@ -77,7 +76,12 @@ namespace Dial.PlugIns.Standard.Offline.ViewModel
             get => _selectedRegion;
             set
             {
-                _selectedRegion = value ?? string.Empty;
+                if (value == null)
+                {
+                    return;
+                }
+
+                _selectedRegion = value;
                 RaisePropertyChanged(nameof(SelectedRegion));
                 Properties.Settings.Default.LastRegion = _selectedRegion;
                 Properties.Settings.Default.Save();
@@ -133,7 +137,6 @@ namespace Dial.PlugIns.Standard.Offline.ViewModel
         public FilterViewModel(DatabaseAccess databaseAccess, LocalizedConfiguration config, List<SearchTableLocationInformation> searchTablePaths, IDatahubTelemetryProvider telemetryProvider)
         {
             _databaseAccess = databaseAccess;
-            _telemetryProvider = telemetryProvider;
             _logger = telemetryProvider.CreateLogger<FilterViewModel>();
             _filterService = new FilterService(telemetryProvider.DatahubLoggerFactory, telemetryProvider.InstrumentationSource);
 
