@@ -84,7 +84,7 @@ namespace Dial.Ralneren.M3DToolBox
                 _m3DDescr.Transformation.Position.Z
             };
             // Expects the same three-element object[] layout the getter returns.
-            set => (_m3DDescr.Transformation ?? new Transformation()).Position = new Vector3D(value as object[]);
+            set => (_m3DDescr.Transformation ??= new Transformation()).Position = new Vector3D(value as object[]);
         }
 
         public object Rotation
@@ -94,7 +94,7 @@ namespace Dial.Ralneren.M3DToolBox
                 _m3DDescr.Transformation.Rotation.Y,
                 _m3DDescr.Transformation.Rotation.Z
             };
-            set => (_m3DDescr.Transformation ?? new Transformation()).Rotation = new Vector3D(value as object[]);
+            set => (_m3DDescr.Transformation ??= new Transformation()).Rotation = new Vector3D(value as object[]);
         }
 
         public object Size
@@ -104,7 +104,7 @@ namespace Dial.Ralneren.M3DToolBox
                 _m3DDescr.Transformation.Size.Y,
                 _m3DDescr.Transformation.Size.Z
             };
-            set => (_m3DDescr.Transformation ?? new Transformation()).Size = new Vector3D(value as object[]);
+            set => (_m3DDescr.Transformation ??= new Transformation()).Size = new Vector3D(value as object[]);
         }
 
         public object XAxisRotateParams
