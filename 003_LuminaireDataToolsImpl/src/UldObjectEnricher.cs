@@ -56,9 +56,10 @@ public sealed class UldObjectEnricher : IUldObjectEnricher
       var model = photometryData.ChangeModel;
       dataItem.Shape = model.Geometry == LdtGeometry.CylindricalSymCAxis ? Shape3dCodes.Circular : Shape3dCodes.Rectangular;
       dataItem.Texts.Add(new UldDataItemText { Name = model.ProductName, ArticleNo = model.ProductNumber });
-      // As the exporter writes them back: the length is the data item's Y, the width its X.
+      // As the exporter writes them back: the length is the data item's Y, the width its X; a round
+      // one is as wide as its diameter, the length.
       dataItem.Size.Y = model.Length / 1000;
-      dataItem.Size.X = model.Width / 1000;
+      dataItem.Size.X = (dataItem.Shape == Shape3dCodes.Circular ? model.Length : model.Width) / 1000;
       dataItem.Size.Z = model.Height / 1000;
     }
 
@@ -95,8 +96,10 @@ public sealed class UldObjectEnricher : IUldObjectEnricher
       var model = photometryData.ChangeModel;
       var photometryLeo = model.Leos[0];
       leo.Name = model.ProductName;
+      // A luminous area of width 0 is a circle (shape 2) of the length as diameter, else a rectangle (1).
+      leo.Shape2D = photometryLeo.Width == 0 ? 2 : 1;
       leo.Size.X = photometryLeo.Length / 1000;
-      leo.Size.Y = photometryLeo.Width / 1000;
+      leo.Size.Y = (leo.Shape2D == 2 ? photometryLeo.Length : photometryLeo.Width) / 1000;
       leo.HeightC0 = photometryLeo.HeightC0 / 1000;
       leo.HeightC90 = photometryLeo.HeightC90 / 1000;
       leo.HeightC180 = photometryLeo.HeightC180 / 1000;

@@ -43,7 +43,7 @@ namespace Examples
                     foreach (var leo in dataItem.LightEmittingObjs)
                     {
                         var photometry = leo.PhotometricObject;
-                        Console.WriteLine($"LEO '{leo.Name}' size: {Format(leo.Size)}, lamps: {string.Join(", ", leo.LampDatas.Select(l => $"{l.NoLamps} x {l.Texts.FirstOrDefault()?.Name} {l.TotalFlux.ToString(CultureInfo.InvariantCulture)} lm"))}");
+                        Console.WriteLine($"LEO '{leo.Name}' (shape {leo.Shape2D}) size: {Format(leo.Size)}, lamps: {string.Join(", ", leo.LampDatas.Select(l => $"{l.NoLamps} x {l.Texts.FirstOrDefault()?.Name} {l.TotalFlux.ToString(CultureInfo.InvariantCulture)} lm"))}");
                         Console.WriteLine($"photometry {photometry.Symmetry}: {photometry.CAngles.Length} C-planes x {photometry.GAngles.Length} gamma angles, max {photometry.IntensityValues.Max().ToString(CultureInfo.InvariantCulture)} cd/klm");
                     }
                 }

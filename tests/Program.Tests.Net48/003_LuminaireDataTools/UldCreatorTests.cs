@@ -40,12 +40,31 @@ namespace Program.Tests.Net48.LuminaireDataTools
                 Assert.Equal(0.6, dataItem.Size.Y, 6);
                 var leo = dataItem.LightEmittingObjs.Single();
                 Assert.Equal(0.5, leo.Size.X, 6);
+                Assert.Equal(1, leo.Shape2D);
                 Assert.Equal(3000, leo.LampDatas.Single().TotalFlux);
                 var photometry = leo.PhotometricObject;
                 Assert.Equal(ldt, photometry.Url);
                 Assert.Equal(LdtSymmetry.C0C180Plane, photometry.Symmetry);
                 // The planes the symmetry keeps (C0, C90, C180) and C270 mirrored from C90.
                 Assert.Equal(new double[] { 300, 200, 10, 310, 190, 5, 320, 180, 0, 310, 190, 5 }, photometry.IntensityValues);
+            }
+        }
+
+        [Fact]
+        public void ARoundLuminaireGivesACircularDataItemAndLeoOfItsDiameter()
+        {
+            // Width 0: a luminaire of 200 mm diameter, 90 mm high, and a round luminous area of 150 mm.
+            var ldt = Path.Combine(Folder, "round.ldt");
+            File.WriteAllText(ldt, Ldt.Replace("600\n300\n50\n500\n200\n", "200\n0\n90\n150\n0\n"));
+
+            using (var creator = new UldCreator())
+            {
+                var dataItem = ((IUldProduct)creator.CreateFromFile(ldt)).DataItems.Single();
+                Assert.Equal(Shape3dCodes.Circular, dataItem.Shape);
+                Assert.Equal(new[] { 0.2, 0.2, 0.09 }, new[] { dataItem.Size.X, dataItem.Size.Y, dataItem.Size.Z });
+                var leo = dataItem.LightEmittingObjs.Single();
+                Assert.Equal(2, leo.Shape2D);
+                Assert.Equal(new[] { 0.15, 0.15 }, new[] { leo.Size.X, leo.Size.Y });
             }
         }
 
