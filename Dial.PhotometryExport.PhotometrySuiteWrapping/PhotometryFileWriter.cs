@@ -1,6 +1,7 @@
 using System.Text;
 using Dial.PhotometryExport.Model;
 using Dial.PhotometryExport.Model.Enumerations;
+using Dial.PhotometrySuite.Core;
 using Dial.PhotometrySuite.Core.Public;
 using Dial.PhotometrySuite.Export.Interface.ExportFacility;
 using CoreModule = Dial.PhotometrySuite.Core.Module;
@@ -86,33 +87,41 @@ public class PhotometryFileWriter
 
     /// <summary>
     /// The plane measured at C lies at C + rotation in the luminaire, e.g. C0 at C90 for 90. The
-    /// planes are sorted from 0 again and written without symmetry.
+    /// file keeps all but its distribution, whose planes stay at the file's angles, written without
+    /// symmetry, each with the turned intensities there, linear between the two nearest turned planes.
     /// </summary>
     private static IPhotometryData Rotate(IPhotometryData data, double rotation)
     {
         var distribution = data.ChangeLightDistribution;
-        var planes = distribution.CAngles
-            .Select((angle, i) => new { Angle = ((angle + rotation) % 360 + 360) % 360, Intensities = distribution.Intensities[i] })
-            .OrderBy(plane => plane.Angle)
-            .ToArray();
         var rotatedDistribution = CoreModule.CreateLightDistribution(
             string.Empty,
-            planes.Select(plane => plane.Angle).ToArray(),
+            distribution.CAngles,
             distribution.GAngles,
-            planes.SelectMany(plane => plane.Intensities).ToArray(),
+            distribution.CAngles.SelectMany(angle => Intensities(distribution, angle - rotation)).ToArray(),
             SymmetryType.None,
             distribution.Flux,
             distribution.IsAbsolute,
             0.05);
         rotatedDistribution.ConversionFactor = distribution.ConversionFactor;
 
-        var rotated = CoreModule.CreatePhotometryData(CoreModule.CreateLightEmittingObject(rotatedDistribution));
-        rotated.ChangeModel.DirectRatios = data.ChangeModel.DirectRatios;
-        rotated.ChangeModel.Equipments = data.ChangeModel.Equipments;
-        rotated.ChangeModel.Metadata.ReportNumber = data.ChangeModel.Metadata.ReportNumber;
-        rotated.ChangeModel.Metadata.Filename = data.ChangeModel.Metadata.Filename;
-        rotated.ChangeModel.Metadata.Tilt = data.ChangeModel.Metadata.Tilt;
-        rotated.ChangeModel.Metadata.DateUser = data.ChangeModel.Metadata.DateUser;
-        return rotated;
+        // The light-emitting object's sizes and heights are all set from the model afterwards.
+        data.ChangeModel.Leos[0] = CoreModule.CreateLightEmittingObject(rotatedDistribution);
+        return data;
+    }
+
+    /// <summary>
+    /// The intensities at an angle of the distribution (planes sorted from 0), linear between the
+    /// plane at or below it and the next one, the first again past the last.
+    /// </summary>
+    private static double[] Intensities(ILightDistribution distribution, double angle)
+    {
+        var angles = distribution.CAngles;
+        angle = (angle % 360 + 360) % 360;
+        int below = Array.FindLastIndex(angles, c => c <= angle);
+        below = below < 0 ? angles.Length - 1 : below;
+        int above = (below + 1) % angles.Length;
+        double span = ((angles[above] - angles[below]) % 360 + 360) % 360;
+        double t = span > 0 ? ((angle - angles[below]) % 360 + 360) % 360 / span : 0;
+        return distribution.Intensities[below].Zip(distribution.Intensities[above], (from, to) => from + (to - from) * t).ToArray();
     }
 }

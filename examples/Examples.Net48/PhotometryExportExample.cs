@@ -21,9 +21,9 @@ namespace Examples
     internal static partial class Program
     {
         // Creates the catalogue database when it does not exist yet, with an article whose data
-        // item (600 x 300 x 80 mm) has a light-emitting object with a stored LDT file and a lamp
-        // (2 x 1500 lm). Exports the first article of the catalogue into the folder as LDT and IES,
-        // as the catalogue app does, and prints what each written file says.
+        // item (600 x 300 x 80 mm) has a light-emitting object with a stored LDT file, turned 30°
+        // (RotZ), and a lamp (2 x 1500 lm). Exports the first article of the catalogue into the
+        // folder as LDT and IES, as the catalogue app does, and prints what each written file says.
         private static int PhotometryExport(string catalogue, string folder)
         {
             if (!System.IO.File.Exists(catalogue))
@@ -59,11 +59,16 @@ namespace Examples
             {
                 using (var stream = System.IO.File.OpenRead(path))
                 {
-                    var data = ImportModule.CreatePhotometryParser().Parse(stream, false, 0.05).ChangeModel;
+                    var photometry = ImportModule.CreatePhotometryParser().Parse(stream, false, 0.05);
+                    var data = photometry.ChangeModel;
                     var set = data.Equipments[0];
+                    var distribution = photometry.ChangeLightDistribution;
                     Console.WriteLine($"{Path.GetFileName(path)}: {data.Manufacturer} {data.ProductNumber} {data.ProductName}, "
                         + $"luminaire {data.Length} x {data.Width} x {data.Height} mm, surface {data.Leos[0].Length} x {data.Leos[0].Width} mm, "
                         + $"{set.NumberOfLamps} x {set.LampType}: {set.TotalFlux} lm, {set.Wattage} W");
+                    // An LDT file's second line is its type indicator.
+                    Console.WriteLine($"  {(path.EndsWith(".ldt") ? $"type indicator {System.IO.File.ReadLines(path).ElementAt(1)}, " : string.Empty)}"
+                        + $"C-planes {string.Join(" ", distribution.CAngles)}, at gamma 45: {string.Join(" ", distribution.Intensities.Select(plane => Math.Round(plane[1], 2)))} cd/klm");
                 }
             }
 
@@ -80,7 +85,7 @@ namespace Examples
                 Shape2D = 1,
                 SizeX = 0.5,
                 SizeY = 0.2,
-                PhotoData = new PhotometryData { FluxCorrectionFactor = 1 },
+                PhotoData = new PhotometryData { FluxCorrectionFactor = 1, RotZ = 30 },
                 CHeights = new GeometryHeightLEO { HeightC0 = 0.01, HeightC90 = 0.01, HeightC180 = 0.01, HeightC270 = 0.01 },
             };
             surface.Files.Add(new File("panel.ldt", Encoding.UTF8.GetBytes(Ldt())) { NodeSubType = (int)NodeSubTypes.LDC });
@@ -102,17 +107,17 @@ namespace Examples
             return article;
         }
 
-        // An EULUMDAT file of a C0-C180 symmetric panel: 1000 lm, C0 to C270, gamma 0 to 90.
+        // An EULUMDAT file of a C0-C180 symmetric linear panel: 1000 lm, C0 to C315, gamma 0 to 90.
         private static string Ldt()
         {
             var values = new object[]
             {
-                "Photometry lab", 1, 2, 4, 90, 3, 45, "REP-7", "Panel", "PL", "panel.ldt", "2024-01-01 lab",
+                "Photometry lab", 2, 2, 8, 45, 3, 45, "REP-7", "Panel", "PL", "panel.ldt", "2024-01-01 lab",
                 600, 300, 80, 500, 200, 0, 0, 0, 0, 100, 80, 1, 0,
                 1, 1, "LED", 1000, "4000K", "80", 12,
             }.Concat(Enumerable.Repeat((object)0.5, 10))
-                .Concat(new object[] { 0, 90, 180, 270, 0, 45, 90 })
-                .Concat(new object[] { 300, 200, 10, 310, 190, 5, 320, 180, 0 });
+                .Concat(new object[] { 0, 45, 90, 135, 180, 225, 270, 315, 0, 45, 90 })
+                .Concat(new object[] { 300, 200, 10, 300, 220, 8, 300, 240, 6, 300, 260, 4, 300, 280, 2 });
             return string.Join("\r\n", values.Select(value => Convert.ToString(value, CultureInfo.InvariantCulture))) + "\r\n";
         }
     }

@@ -119,13 +119,16 @@ namespace Program.Tests.Net48.PhotometryExport
         }
 
         [Fact]
-        public void TheSettingsRotationTurnsTheCPlanes()
+        public void TheSettingsRotationTurnsTheDistributionOnTheFilesPlanesAndKeepsTheRestOfTheFile()
         {
-            Export(Article(Lamp("LED 840", 1500)), FileType.Ldt, 90);
+            Export(Article(Lamp("LED 840", 1500)), FileType.Ldt, 30);
 
+            // The type indicator (1) stays, and so do the planes: C0 lies two thirds of the way from
+            // the turned C270 (at C300) to the turned C0 (at C30).
+            Assert.Equal("1", System.IO.File.ReadLines(Path.Combine(Folder, "PL-600_LED 840.ldt")).ElementAt(1));
             var distribution = Read("PL-600_LED 840.ldt").ChangeLightDistribution;
             Assert.Equal(new double[] { 0, 90, 180, 270 }, distribution.CAngles);
-            Assert.Equal(new double[] { 300, 200, 10 }, distribution.Intensities[1]);
+            Assert.Equal(new[] { 303.333, 196.667, 8.333 }, distribution.Intensities[0].Select(i => Math.Round(i, 3)));
         }
 
         [Fact]
