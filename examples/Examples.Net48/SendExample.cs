@@ -29,7 +29,8 @@ namespace Examples
         // Writes a catalogue with two articles, one with a dark (invalid) photometry, and takes the
         // article through the catalogue app's send path (DBA.GetLuminaireUsingFileCache,
         // ULDEngine.HasArticleInvalidPhotometries, ULDEngine.CreateULDAndSendToProject), asks whether
-        // the manufacturer is valid, and saves the luminaire data to a file (CreateULDAndSaveToFile).
+        // the manufacturer is valid, saves the luminaire data to a file (CreateULDAndSaveToFile, refused
+        // by the same check) and prints the product ULDEngine creates (CreateULDAndReturnSafearray).
         private static int Send(string path)
         {
             using (DBA dba = CreateCatalogue(path))
@@ -55,10 +56,21 @@ namespace Examples
                 }
 
                 string saved = Path.ChangeExtension(path, ".uld");
-                ULDEngine.CreateULDAndSaveToFile(article, saved);
+                System.IO.File.Delete(saved);
+                try
+                {
+                    ULDEngine.CreateULDAndSaveToFile(article, saved);
+                }
+                catch (InvalidOperationException e)
+                {
+                    Console.WriteLine($"CreateULDAndSaveToFile: {e.Message}");
+                }
+
+                Console.WriteLine($"{saved} written: {System.IO.File.Exists(saved)}");
                 using (var creator = new UldCreator())
                 {
-                    PrintUld("saved", saved, (IUldProduct)creator.CreateFromFile(Path.GetFullPath(saved)));
+                    creator.TryCreateUldFromBinary(ULDEngine.CreateULDAndReturnSafearray(article), out IUldProduct product);
+                    PrintUld("CreateULDAndReturnSafearray", product);
                 }
 
                 Article darkArticle = dba.GetLuminaireUsingFileCache(dark, 2057);
@@ -109,9 +121,9 @@ namespace Examples
             => System.IO.File.ReadAllLines(Directory.GetFiles(logFolder, "*UldEngine.log").OrderBy(System.IO.File.GetLastWriteTimeUtc).Last())
                   .Last(l => l.StartsWith(prefix)).Substring(prefix.Length);
 
-        private static void PrintUld(string label, string file, IUldProduct product)
+        private static void PrintUld(string label, IUldProduct product)
         {
-            Console.WriteLine($"{label} {file}: manufacturer {product.Manufacturer}, article id {product.ArticleId}");
+            Console.WriteLine($"{label}: manufacturer {product.Manufacturer}, article id {product.ArticleId}");
             foreach (var dataItem in product.DataItems)
             {
                 Console.WriteLine($"  data item {dataItem.Texts.FirstOrDefault()?.Name} {dataItem.Texts.FirstOrDefault()?.ArticleNo} ({dataItem.Shape}) size: {Format(dataItem.Size)}");

@@ -1,7 +1,7 @@
 // Stand-in for the design program's luminaire-data COM library (Dial.Ralneren.LuminaireDataTools):
 // the creator, which reads a product from bytes, sends it to the design program's project and
-// saves it as a file. Reading and sending are done by this program's 003 (UldCreator: validation
-// of the manufacturer, then 007's ULD message).
+// saves it as a file. Reading, sending and the save check are done by this program's 003
+// (UldCreator: validation of the manufacturer, then 007's ULD message; ProductValidator).
 using System;
 using System.IO;
 using Dial.Ralneren.LuminaireDataTools.Interfaces;
@@ -23,6 +23,7 @@ namespace Dial.Ralneren.LuminaireDataTools
     public class ULDCreatorClass : ULDCreator, IDisposable
     {
         private readonly IUldCreator _creator = new UldCreator();
+        private readonly IProductValidator _validator = new ProductValidator();
 
         public IProductDisp6 Product { get; set; }
 
@@ -49,14 +50,21 @@ namespace Dial.Ralneren.LuminaireDataTools
                 throw new InvalidOperationException("The luminaire data was not sent to the project: " + status + ".");
         }
 
+        /// <summary>
+        /// A product that may not be saved as a file (003's save check) writes nothing and fails as
+        /// one that was not sent.
+        /// </summary>
         public void SaveULD(string fileName)
         {
+            if (!_validator.IsProductValidToSaveFile((Product as ProductClass)?.Synchronized()))
+                throw new InvalidOperationException("The luminaire data was not saved to the file: " + DispatchStatus.InvalidProduct + ".");
             File.WriteAllBytes(fileName, (byte[])Product.SaveSafeArray());
         }
 
         public void Dispose()
         {
             _creator.Dispose();
+            _validator.Dispose();
         }
     }
 }

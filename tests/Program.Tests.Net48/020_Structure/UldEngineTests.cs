@@ -74,7 +74,7 @@ namespace Program.Tests.Net48.Structure
         private static string[] Ulds(string outbox) => Directory.Exists(outbox) ? Directory.GetFiles(outbox, "*.uld") : new string[0];
 
         [Fact]
-        public void ArticleIsRefusedByTheManufacturerCheckAndItsUldSavedToAFileLoadsBack()
+        public void ArticleIsRefusedByTheManufacturerCheckForSendingAndSavingAndItsUldHoldsTheArticle()
         {
             Article article = SaveAndReadLuminaire(Intensities);
             Assert.False(ULDEngine.HasArticleInvalidPhotometries(article));
@@ -84,10 +84,13 @@ namespace Program.Tests.Net48.Structure
             Assert.Contains("not sent to the project: InvalidProduct", LastLoggedError());
 
             string file = Path.Combine(Folder, "panel.uld");
-            ULDEngine.CreateULDAndSaveToFile(article, file);
+            Assert.Contains("not saved to the file: InvalidProduct",
+                Assert.Throws<InvalidOperationException>(() => ULDEngine.CreateULDAndSaveToFile(article, file)).Message);
+            Assert.False(System.IO.File.Exists(file));
+
             using (var creator = new UldCreator())
             {
-                var product = (IUldProduct)creator.CreateFromFile(file);
+                Assert.True(creator.TryCreateUldFromBinary(ULDEngine.CreateULDAndReturnSafearray(article), out IUldProduct product));
                 Assert.NotEqual(0, product.ArticleId);
                 Assert.Equal("Contoso Lighting", product.Manufacturer);
                 IUldDataItem dataItem = product.DataItems.Single();
