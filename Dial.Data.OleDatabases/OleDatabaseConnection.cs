@@ -54,9 +54,12 @@ public sealed class OleDatabaseConnection : IDisposable
         this.EndTransaction();
     }
 
+    /// <summary>
+    /// Does nothing when no transaction is pending.
+    /// </summary>
     public void RollbackTransaction()
     {
-        this.Transaction.Rollback();
+        this.Transaction?.Rollback();
         this.EndTransaction();
     }
 
