@@ -204,6 +204,7 @@ public class DBA : IDisposable
             UseMountingCache = cacheSettings.UseMountingCache
         };
         repositoryStorage.OperationFailed += (sender, args) => OnOperationFailed(args);
+        repositoryStorage.OperationDebug += (sender, args) => OnOperationDebug(args);
 
         Locator = new RepositoryLocator();
         // The factory returns the same captured instance on every call. So every Use* property,

@@ -13,7 +13,7 @@ namespace Examples
     internal static partial class Program
     {
         // Creates a catalogue database from the template, opens it with DBA, writes an article with
-        // a lamp, a light-emitting object, a housing geometry and a file, reads it back through the
+        // a lamp (with a new spectrum, which DBA reports as a debug event), a light-emitting object, a housing geometry and a file, reads it back through the
         // repositories (with its region and an accessory combination), sets the update timestamp,
         // lists the luminaire table, reads the article through the article cache with each strategy
         // and asks for a node that is not there.
@@ -26,6 +26,8 @@ namespace Examples
                 lamp.LampData.Power = 12.5;
                 lamp.LampData.Flux = 1500;
                 lamp.LampData.IsAbsolutePhotometry = true;
+                lamp.SpectrumRef = new Spectrum(dba.GetNextFreeID("Spectrum"), "LED 840", "380 0\n450 1\n550 0.8\n780 0", (int)SpectrumTypes.SPD);
+                dba.OperationDebug += (sender, e) => Console.WriteLine($"debug event of {e.MethodeName}: {e.Message}");
                 var leo = new PhotometricGeometry
                 {
                     NodeSubType = (int)NodeSubTypes.PhotometricDataTable,
@@ -51,7 +53,7 @@ namespace Examples
                 Console.WriteLine($"article: {read.GetName(0)} {read.GetNumber(0)} by {read.Manufacturer}");
                 foreach (LampGeometry readLamp in read.GetLamps())
                 {
-                    Console.WriteLine($"lamp: {readLamp.GetName(0)}, {readLamp.LampData.Power} W, {readLamp.LampData.Flux} lm");
+                    Console.WriteLine($"lamp: {readLamp.GetName(0)}, {readLamp.LampData.Power} W, {readLamp.LampData.Flux} lm, spectrum {readLamp.SpectrumRef.Label}");
                 }
                 foreach (PhotometricGeometry readLeo in read.Geometries.OfType<PhotometricGeometry>())
                 {
