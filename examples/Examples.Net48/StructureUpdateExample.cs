@@ -40,6 +40,7 @@ namespace Examples
                 Console.WriteLine($"  {error.UserMessage} {error.Exception?.Message}");
             }
             Console.WriteLine($"after: {Query(status)}; lamp and triangle: {Query(data)}");
+            Console.WriteLine($"lamp data: {Query("SELECT * FROM LampData")}");
             Console.WriteLine($"log: {Query("SELECT Description FROM _Logging")}");
 
             using (var dba = new DBA(path, updateStructure: true))

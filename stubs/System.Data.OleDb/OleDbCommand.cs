@@ -3,6 +3,7 @@
 namespace System.Data.OleDb;
 
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -54,6 +55,11 @@ public sealed class OleDbCommand : IDisposable
             // Enumerations are bound as their number.
             if (value is Enum)
                 value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
+
+            // Jet converts a value to the parameter's type: a text to a date in the current culture.
+            OleDbType type = this.Parameters.Items[i].OleDbType;
+            if (value is string text && (type == OleDbType.Date || type == OleDbType.DBDate || type == OleDbType.DBTimeStamp))
+                value = Convert.ToDateTime(text, CultureInfo.CurrentCulture);
 
             // JetSql numbers the ? markers in the order they stand in the text.
             command.Parameters.Add(new SqliteParameter("@p" + (i + 1), value ?? DBNull.Value));

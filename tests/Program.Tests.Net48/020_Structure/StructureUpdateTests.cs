@@ -107,6 +107,29 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void LampSavedHereIsReadBackByTheLampFixersOfAnOlderVersion()
+        {
+            // Last opened with 3.10.2.0: the fixers of the lamp table read its rows.
+            using (var dba = new DBA(_path))
+            using (new DbaConnectionScope(dba))
+            {
+                dba.ExecuteDBNonQuery("UPDATE _DatabaseStatus SET [Value] = '3.10.2.0' WHERE Property = 'MinRequiredDMTVersion'");
+            }
+
+            var updater = new DatabaseStructureUpdater();
+            Assert.True(updater.UpdateDatabase(_path));
+
+            Assert.Empty(updater.GetErrors());
+            using (var dba = new DBA(_path))
+            using (new DbaConnectionScope(dba))
+            using (DataTable lamps = dba.ExecuteDBQuery("SELECT * FROM LampData"))
+            {
+                Assert.Equal(1000d, Assert.Single(lamps.Rows.Cast<DataRow>())["Flux"]);
+                Assert.Equal(DateTime.UtcNow, (DateTime)lamps.Rows[0]["LastModified"], TimeSpan.FromMinutes(5));
+            }
+        }
+
+        [Fact]
         public void LumSearchXmlIsImportedAndReadBackWithAnArticleValue()
         {
             string xml = Path.Combine(Folder, "LumSearch.xml");
