@@ -26,15 +26,20 @@ namespace Examples
             "0\n90\n180\n270\n0\n45\n90\n" +
             "300\n200\n10\n310\n190\n5\n320\n180\n0\n";
 
-        // Writes a catalogue with two articles, one with a dark (invalid) photometry, and takes the
-        // article through the catalogue app's send path (DBA.GetLuminaireUsingFileCache,
+        // Writes a catalogue with two articles, one with a dark (invalid) photometry, the other with
+        // a filter with its spectrum, and takes the article through the catalogue app's send path (DBA.GetLuminaireUsingFileCache,
         // ULDEngine.HasArticleInvalidPhotometries, ULDEngine.CreateULDAndSendToProject), asks whether
         // the manufacturer is valid, and saves the luminaire data to a file (CreateULDAndSaveToFile).
         private static int Send(string path)
         {
             using (DBA dba = CreateCatalogue(path))
             {
-                int panel = SaveLuminaire(dba, "Panel", "PN-600", PanelLdt);
+                // A filter is a node of its own, saved with its spectrum, which a combination links.
+                var filter = new Filter { SpectrumRef = new Spectrum(dba.GetNextFreeID("Spectrum"), "Amber", "380 0.05\n500 0.2\n580 0.9\n780 0.95") };
+                filter.SetName(0, "Amber filter");
+                filter.ID = dba.SaveFilter(filter, false);
+                filter.LinkOnly = true;
+                int panel = SaveLuminaire(dba, "Panel", "PN-600", PanelLdt, filter);
                 int dark = SaveLuminaire(dba, "Dark panel", "PN-000", string.Join("\n", PanelLdt.Split('\n').Take(42)) + "\n0\n0\n0\n0\n0\n0\n0\n0\n0\n");
                 string outbox = Dial.Communication.Net.Framework.OutboxFolder;
                 string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "RalneRen");
@@ -43,6 +48,10 @@ namespace Examples
 
                 Article article = dba.GetLuminaireUsingFileCache(panel, 2057);
                 Console.WriteLine($"article {article.GetNumber(0)}: invalid photometries {ULDEngine.HasArticleInvalidPhotometries(article)}");
+                foreach (Filter readFilter in article.GeometryCombis.SelectMany(c => c.Geometries).OfType<Filter>())
+                {
+                    Console.WriteLine($"filter {readFilter.GetName(0)}: spectrum {readFilter.SpectrumRef.Label} ({readFilter.SpectrumRef.Content.Replace("\n", "; ")})");
+                }
                 int sent = UldFiles(outbox);
                 ULDEngine.CreateULDAndSendToProject(article, false, true);
                 Console.WriteLine($"CreateULDAndSendToProject: {UldFiles(outbox) - sent} ULD in the outbox; logged: {LastLogLine(logFolder, "Errormessage: ")}");
@@ -74,8 +83,9 @@ namespace Examples
         }
 
         // An article with a housing (the data item) and a light-emitting object with its photometry
-        // file and, in a combination below it, an equipment with one lamp (saved first, then linked).
-        private static int SaveLuminaire(DBA dba, string name, string number, string ldt)
+        // file and, in a combination below it, an equipment with one lamp (saved first, then linked),
+        // and the filters given.
+        private static int SaveLuminaire(DBA dba, string name, string number, string ldt, params Filter[] filters)
         {
             var housing = new Geometry { NodeSubType = (int)GeometrySubTypes.geoCustomGeometry, Shape3D = 1, SizeX = 0.6, SizeY = 0.6, SizeZ = 0.05 };
             var surface = new PhotometricGeometry
@@ -99,6 +109,7 @@ namespace Examples
             article.SetNumber(0, number);
             article.Geometries.Add(housing);
             article.GeometryCombis.Add(LeoCombi(surface, new Equipment(-1, 1, 30), lamp));
+            article.GeometryCombis[0].Geometries.AddRange(filters);
             return dba.SaveSimpleLuminaire(article, true);
         }
 
@@ -121,6 +132,10 @@ namespace Examples
                     Console.WriteLine($"  LEO '{leo.Name}' id {leo.Id} size: {Format(leo.Size)}, position: {Format(leo.Position)}, lamps: {string.Join(", ", leo.LampDatas.Select(l => $"{l.NoLamps} x {l.Texts.FirstOrDefault()?.Name} {l.TotalFlux.ToString(CultureInfo.InvariantCulture)} lm {l.TotalLoad.ToString(CultureInfo.InvariantCulture)} W"))}");
                     Console.WriteLine($"  photometry {photometry.Symmetry}: {photometry.CAngles.Length} C-planes x {photometry.GAngles.Length} gamma angles, max {photometry.IntensityValues.Max().ToString(CultureInfo.InvariantCulture)} cd/klm");
                 }
+            }
+            foreach (var filter in product.Filters)
+            {
+                Console.WriteLine($"  filter {filter.Id} {filter.Names.Values.FirstOrDefault()}: spectrum {filter.SpectrumName}, {filter.Spectrum.Length} values (380 nm: {filter.Spectrum[0].ToString(CultureInfo.InvariantCulture)}, 580 nm: {filter.Spectrum[40].ToString(CultureInfo.InvariantCulture)}), on LEO {string.Join(", ", product.FilterRelations.Where(r => r.FilterIds.Contains(filter.Id)).Select(r => r.LeoId))}");
             }
         }
     }

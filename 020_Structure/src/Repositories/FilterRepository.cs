@@ -5,8 +5,8 @@ using StructureEnums;
 namespace Structure.Repositories
 {
     /// <summary>
-    /// Filters: geometry nodes of the Filter sub type, saved and read as geometries, kept below the
-    /// geometry equipment list and only marked when deleted (LibraryNodes).
+    /// Filters: geometry nodes of the Filter sub type, saved and read as geometries with their
+    /// spectrum, kept below the geometry equipment list and only marked when deleted (LibraryNodes).
     /// </summary>
     internal class FilterRepository : DataRepository
     {
@@ -34,6 +34,23 @@ namespace Structure.Repositories
             {
                 structureRepository.CreateLinkIfNotExists(LibraryNodes.GeometryEquipmentListNodeId, TableNames.Node, id, TableNames.Node, 0, transaction);
             }
+
+            // The spectrum is linked as a lamp's is: one not in the database yet is saved first
+            // when it has an ID, a label and content.
+            structureRepository.DeleteLinkByChildType(id, (int)TableNames.Spectrum, transaction);
+            if (filter.SpectrumRef is not null)
+            {
+                SpectrumRepository spectrumRepository = Locator.Resolve<SpectrumRepository>();
+                if (spectrumRepository.GetSpectrum(filter.SpectrumRef.ID, transaction).ID == -1)
+                {
+                    if (filter.SpectrumRef.ID == -1 || string.IsNullOrEmpty(filter.SpectrumRef.Label) || string.IsNullOrEmpty(filter.SpectrumRef.Content)
+                        || !spectrumRepository.SaveSpectrum(filter.SpectrumRef, transaction))
+                    {
+                        throw new ReferenceNotFoundException("Spectrum not found.");
+                    }
+                }
+                structureRepository.CreateLinkIfNotExists(id, TableNames.Node, filter.SpectrumRef.ID, TableNames.Spectrum, 0, transaction);
+            }
             return id;
         }
 
@@ -55,6 +72,7 @@ namespace Structure.Repositories
             Filter filter = new Filter
             {
                 ID = filterNodeID,
+                SpectrumRef = Locator.Resolve<SpectrumRepository>().GetSpectrumByNodeId(filterNodeID, transaction),
                 GeoData = geometryRepository.GetGeometryData(filterNodeID, transaction),
                 Infos = structureRepository.GetInformationList(filterNodeID, transaction),
                 LangDepInfos = structureRepository.GetLanguageDependentInformationList(filterNodeID, 0, transaction),

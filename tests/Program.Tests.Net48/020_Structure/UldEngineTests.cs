@@ -105,6 +105,28 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void FilterOfTheLightEmittingObjectIsReadWithItsSpectrumAndWrittenIntoTheUld()
+        {
+            var filter = new Filter { SpectrumRef = new Spectrum(Dba.GetNextFreeID("Spectrum"), "Amber", "380 0.05\n580 0.9\n780 0.95") };
+            filter.SetName(0, "Amber filter");
+            filter.ID = Dba.SaveFilter(filter, false);
+            filter.LinkOnly = true;
+            Article article = SaveAndReadLuminaire(Intensities, a => a.GeometryCombis[0].Geometries.Add(filter));
+
+            Filter read = Assert.Single(article.GeometryCombis[0].Geometries.OfType<Filter>());
+            Assert.Equal(("Amber", "380 0.05\n580 0.9\n780 0.95"), (read.SpectrumRef.Label, read.SpectrumRef.Content));
+            string file = Path.Combine(Folder, "panel.uld");
+            ULDEngine.CreateULDAndSaveToFile(article, file);
+            using (var creator = new UldCreator())
+            {
+                var product = (IUldProduct)creator.CreateFromFile(file);
+                UldFilter uldFilter = Assert.Single(product.Filters);
+                Assert.Equal(("Amber", 81, 0.9), (uldFilter.SpectrumName, uldFilter.Spectrum.Length, uldFilter.Spectrum[40]));
+                Assert.Equal(new[] { uldFilter.Id }, Assert.Single(product.FilterRelations).FilterIds);
+            }
+        }
+
+        [Fact]
         public void ArticleWithADarkPhotometryIsNeitherSentNorCreated()
         {
             Article article = SaveAndReadLuminaire("0\n0\n0\n0\n0\n0\n0\n0\n0\n");
