@@ -191,9 +191,8 @@ public partial class App : System.Windows.Application
 				"RalneRen Plugins\\" + manufacturerOpkName);
 
 			_searchTablePathsAll = searchTableLocator.GetSearchTablePaths(appDataPath, _languageController.LanguageId, SearchTableFileFormats.Unknown);
-			// DatabaseHasArticles rethrows, so one unreadable database aborts the whole filter;
-			// the catch below then leaves _searchTablePathsAll filled and _searchTablePaths still
-			// empty.
+			// DatabaseHasArticles logs an unreadable database and treats it as having no articles,
+			// so the remaining databases are still kept.
 			_searchTablePaths = _searchTablePathsAll.Where(DatabaseHasArticles).ToList();
 		}
 		catch (Exception ex)
@@ -246,7 +245,7 @@ public partial class App : System.Windows.Application
 		catch (Exception ex)
 		{
             _logger.UnhandledException(ex);
-            throw;
+            return false;
         }
 		finally
 		{
