@@ -195,6 +195,7 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
                 // Created here so the instance can log even when it was obtained through the
                 // parameterless GetInstance.
                 _logger = telemetryProvider.CreateLogger<DatabaseAccess>();
+                _telemetryProvider = telemetryProvider;
                 _logger?.MethodCalled();
                 IsBusy = true;
                 _languageController = languageController;
@@ -306,6 +307,7 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
             {
                 _logger?.MethodCalled();
 
+                var isLast = false;
                 // A named mutex is shared by every process in the session that opens the same
                 // name, not only this instance.
                 using (var mutex = new Mutex(false, nameof(LoadProducts)))
@@ -319,6 +321,7 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
                         // Skipped if either merge throws, and then the total below is never
                         // reached.
                         _nrLoadedDatabases++;
+                        isLast = _nrLoadedDatabases == _nrDatabases;
                     }
                     catch (Exception e)
                     {
@@ -335,7 +338,7 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
 
                 // Only the completion that brings the count to the total runs the correction and
                 // raises ArticlesRead, once for all catalogues.
-                if (_nrLoadedDatabases == _nrDatabases)
+                if (isLast)
                 {
                     // Runs over the merged list from every catalogue.
                     new DataCorrector(_telemetryProvider.DatahubLoggerFactory, _telemetryProvider.InstrumentationSource).CorrectArticleInfos(Articles);
