@@ -7,7 +7,12 @@ public static class StreamExtensions
         var buffer = new byte[input.Length];
         _ = input.Seek(0, SeekOrigin.Begin);
 
-        _ = input.Read(buffer, 0, buffer.Length);
+        var offset = 0;
+        int read;
+        while (offset < buffer.Length && (read = input.Read(buffer, offset, buffer.Length - offset)) > 0)
+        {
+            offset += read;
+        }
 
         return buffer;
     }
