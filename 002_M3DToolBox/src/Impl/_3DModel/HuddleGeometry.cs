@@ -174,7 +174,7 @@ public class HuddleGeometry : IHuddleGeometry
         // PERF: Serialize the entire surface into a single span to reduce Write calls on the stream.
         var length = MxdSizeCalculator.SizeOfStream(surface);
         Span<byte> span =
-            stackalloc byte[length];
+            new byte[length];
 
         var pos = 0;
         System.Buffers.Binary.BinaryPrimitives.WriteInt32LittleEndian(span.Slice(pos, sizeof(int)),
