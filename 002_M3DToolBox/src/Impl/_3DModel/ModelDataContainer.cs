@@ -224,7 +224,7 @@ public class ModelDataContainer : IModelDataContainer
         }
         else
         {
-            writer.BaseStream.SetLength(Data.Length);
+            writer.BaseStream.SetLength(writer.BaseStream.Position + Data.Length);
             writer.BaseStream.Write(Data, 0, Data.Length);
         }
     }
