@@ -26,7 +26,7 @@ internal sealed class WrappedFrameworkWindows : IWrappedFramework {
         // This guard keeps Dispose and the finalizer from disposing the Dial framework twice.
         if (_disposed) return;
         _disposed = true;
-        _framework.Dispose();
+        _framework?.Dispose();
     }
 
     public void Dispose() {
