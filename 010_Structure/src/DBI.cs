@@ -113,7 +113,7 @@ public sealed class DBI : IDisposable
     #endregion
 
     #region Getters And Setters
-    public OleDbConnection? OleDbConnection => this.OleDatabaseConnection.Reference;
+    public OleDbConnection? OleDbConnection => this.OleDatabaseConnection?.Reference;
 
     public OleDatabaseConnection? OleDatabaseConnection { get; private set; }
     #endregion
