@@ -13,7 +13,7 @@ namespace PdfDocument.StructureArticle;
 /// </summary>
 public class PdfCreator
 {
-    private readonly PdfDocument _pdfDocument;
+    private PdfDocument _pdfDocument;
     private readonly PictureRepository _pictureRepository;
     private Structure.DBA _dba;
     private PdfManufacturerInfo _pdfManufacturerInfo;
@@ -54,6 +54,7 @@ public class PdfCreator
         finally
         {
             _pdfDocument?.Dispose();
+            _pdfDocument = new PdfDocument(_logger);
         }
     }
 
