@@ -271,7 +271,7 @@ namespace Structure
         {
             // Both values are formatted with the current culture, so 58.5 W gives "58.5" or "58,5"
             // and so a different hash depending on the machine.
-            return MD5Hash.ComputeHash(NoLamps.ToString() + TotalLoad.ToString(System.Globalization.CultureInfo.CurrentCulture));
+            return MD5Hash.ComputeHash(NoLamps.ToString() + "|" + TotalLoad.ToString(System.Globalization.CultureInfo.CurrentCulture));
         }
     }
 }
