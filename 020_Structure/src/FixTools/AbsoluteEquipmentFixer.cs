@@ -31,7 +31,6 @@ namespace Structure.FixTools {
         private readonly Dictionary<int, FixerLamp> _mergedLamps = new Dictionary<int, FixerLamp>();
         private readonly Dictionary<int, FixerLamp> _unusedLamps = new Dictionary<int, FixerLamp>();
         private DBA _dba;
-        private Dictionary<int, List<Node>> _allSubnodes;
         private StructureRepository _structureRepository;
         #endregion
 
@@ -102,21 +101,14 @@ namespace Structure.FixTools {
                 var existingKey = _mergedLamps.First(x=>x.Value.Equals(fixerLamp)).Key;
                 // The ContainsValue check above guarantees that First finds the earlier prototype.
                 foreach (var parentId in parents.Select(x=>x.Id)) {
-                    // The repository and subnode map are fetched once. The map is a snapshot taken
-                    // at the first duplicate and is not refreshed as links change.
+                    // The repository is fetched once.
                     if (_structureRepository == null) {
                         _structureRepository = _dba.Locator.Resolve<StructureRepository>();
                     }
-                    if (_allSubnodes == null) {
-                        _allSubnodes = _structureRepository.GetSubNodes();
-                    }
-                    // Every parent must have a LampsNode entry in that snapshot, otherwise the
-                    // lookup throws and the run aborts.
-                    var lampEquipmentId = _allSubnodes[parentId].First(x => x.SubType == StructureEnums.NodeSubTypes.LampsNode).Id;
                     // The old link is removed before the prototype is linked.
                     // CreateLinkIfNotExists avoids a second link when a parent already points to
                     // the prototype.
-                    _structureRepository.DeleteLink(parentId, lampEquipmentId, StructureEnums.TableNames.Node);
+                    _structureRepository.DeleteLink(parentId, lampID, StructureEnums.TableNames.Node);
                     _structureRepository.CreateLinkIfNotExists(parentId, StructureEnums.TableNames.Node, existingKey, StructureEnums.TableNames.Node);
                 }
                 // The duplicate is destroyed only after all its parents have been relinked.
