@@ -37,7 +37,7 @@ internal sealed class CorrectLampPowerForAbsolutePhotometries : IIssueFixer
                         // Only rows whose Load equals Flux are touched. For example, Load 40 and
                         // Flux 40 with an equipment value of 36 sets Load to 36. Load 40 with Flux
                         // 35 stays as it is.
-                        if (Convert.ToInt32(absoluteLampData["Load"]) == Convert.ToInt32(absoluteLampData["Flux"]))
+                        if (!absoluteLampData.IsNull("Flux") && Convert.ToInt32(absoluteLampData["Load"]) == Convert.ToInt32(absoluteLampData["Flux"]))
                         {
                             int equipmentLoad = GetEquipmentLoad(dba, Convert.ToInt32(absoluteLampData["ID"]));
                             // A missing equipment value (-1) and a value of 0 are both skipped.
