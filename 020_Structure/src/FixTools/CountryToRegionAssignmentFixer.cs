@@ -59,7 +59,7 @@ namespace Structure.FixTools
         this._errors.Add( new ErrorItem( exception, "Exception occured in RemoveReferenceBetweenAfricaAndSwitzerland()" ) );
       }
       finally {
-        this._dba.CloseDBConnection();
+        this._dba?.CloseDBConnection();
       }
     }
 
