@@ -52,8 +52,12 @@ namespace Structure.FixTools
 
     private void CreateCountries( DBA productDatabaseAccess, DBA templateDatabaseAccess ) {
       var allTemplateCountries = templateDatabaseAccess.GetAllCountries();
+      var existingCountryCodes = productDatabaseAccess.GetAllCountries().Select( c => c.CountryCode ).ToList();
 
       foreach( var country in allTemplateCountries ) {
+        if( existingCountryCodes.Contains( country.CountryCode ) ) {
+          continue;
+        }
         country.ID = -1;
         productDatabaseAccess.SaveCountry( country );
       }
