@@ -56,7 +56,7 @@ namespace Structure.FixTools
             string valStr = val.ToString();
             // Values that are neither string nor int are bound as Double. Only the check query
             // inlines values: strings are quoted with quotes doubled (O'Neil becomes 'O''Neil'),
-            // and other values use ToString.
+            // null values are checked with IS NULL, and other values use ToString.
             OleDbType valType = OleDbType.Double;
 
             // The placeholders take the "[Column:]" form, for example "[Name:]", one per insert
@@ -74,7 +74,7 @@ namespace Structure.FixTools
             oleDbCommandParameters.Add( new OleDatabaseCommandParameter( paramPlaces[i], valType, val ) );
             bool isCheckColumn = checkColumns.Contains( insertColumns[i] );
             if( isCheckColumn ) {
-              checkQ += insertColumns[i] + "=" + valStr + " AND ";
+              checkQ += insertColumns[i] + ( val == null || val is DBNull ? " IS NULL" : "=" + valStr ) + " AND ";
             }
           }
 
