@@ -17,15 +17,17 @@ namespace Structure.FixTools
       using( var productScope = new DbaConnectionScope( productDatabaseAccess ) ) {
         var lampTypesInDccfg = productScope.Dba.GetLampTypeList( 0 );
         foreach( var lampType in lampTypesInDccfg ) {
-          // The list is read once. With three or more equal entries only the highest ID is
-          // removed, and each member of the group triggers this branch again. Example: IDs 12 and
+          // The list is read once. Each entry of a group other than the one with the lowest ID is
+          // removed when it is visited. Example: IDs 12 and
           // 40 for "LED" and "led" keep 12 and remove 40.
           if( lampTypesInDccfg.Count( l => l.Content.ToLower().Equals( lampType.Content.ToLower() ) ) > 1 ) {
             var idsToCorrect = lampTypesInDccfg
                 .Where( l => l.Content.ToLower().Equals( lampType.Content.ToLower() ) ).Select( d => d.ID ).ToArray();
             int correctId = idsToCorrect.Min();
-            int badId = idsToCorrect.Max();
-            CleanDuplicates( correctId, badId, productScope.Dba );
+            int badId = lampType.ID;
+            if( badId != correctId ) {
+              CleanDuplicates( correctId, badId, productScope.Dba );
+            }
           }
         }
       }
