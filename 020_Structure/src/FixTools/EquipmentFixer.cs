@@ -78,7 +78,7 @@ namespace Structure.FixTools
         }
         public bool UpdateRequired(DatabaseVersionInformation versionInformation)
         {
-            if (Helper.IsSecondVersionBigger(versionInformation.LastOpenendWithDmsVersion, "3.3.9.9"))
+            if (!Helper.IsSecondVersionBigger(versionInformation.LastOpenendWithDmsVersion, "3.3.9.9"))
                 if (Helper.IsSecondVersionBigger(versionInformation.LastOpenendWithDmsVersion, "3.4.0.6"))
                     return true;
             return false;
