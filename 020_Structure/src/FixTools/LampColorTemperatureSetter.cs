@@ -171,7 +171,7 @@ namespace Structure.FixTools {
             }
             if (lampColorNumeric < 1000 && lampColorNumeric > 900)
             {
-                colorTemperature = (lampColorNumeric - 900)*1000;
+                colorTemperature = (lampColorNumeric - 900)*100;
             }
             return colorTemperature;
         }
