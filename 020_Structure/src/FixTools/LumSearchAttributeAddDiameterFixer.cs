@@ -79,7 +79,7 @@ namespace Structure.FixTools
 
             var attributeQuery = "INSERT INTO LS_Attribute (" +
                 "AttributeID, AttributeGroupID, ReplicationID, InternalName, ParentID, AttributeType) " +
-                "VALUES ([attributeGroupID:],[replicationID:], [internalName:], [parentID:], [attributeType:], [attributeID:])";
+                "VALUES ([attributeID:], [attributeGroupID:], [replicationID:], [internalName:], [parentID:], [attributeType:])";
 
             // Every text row uses AttributeID 1300 to point at the attribute inserted first.
             var englishParams = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
