@@ -20,7 +20,7 @@ namespace Structure.FixTools
                 var sqlStatement =
                     "UPDATE NodeLink SET NodeLink.ParentID = {3} WHERE (NodeLink.ChildID IN" +
                     "     (SELECT Node.ID FROM Node" +
-                    "         WHERE NodeTypeId IN ({0})" +
+                    "         WHERE NodeSubTypeID IN ({0})" +
                     "         OR NodeSubTypeID = {1}))" +
                     " AND NodeLink.ParentID = {2};";
                 var commandText = string.Format(sqlStatement, string.Join(", ", regionSubNodeTypes), (int)NodeSubTypes.DcLampCatalog,
