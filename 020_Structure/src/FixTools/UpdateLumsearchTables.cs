@@ -261,7 +261,7 @@ namespace Structure.FixTools
             var lsAttributeGroupReplicationIds = new List<string>();
 
             // A failure stops copying at the failing row. Rows inserted before it stay, and
-            // nothing is added to _errors.
+            // the failure is recorded in _errors.
             try
             {
                 const string sqlStatement = "SELECT * FROM LS_AttributeGroup";
@@ -341,9 +341,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                /*Intentionally left blank*/
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsGroupsTable()."));
             }
         }
 
@@ -356,7 +356,7 @@ namespace Structure.FixTools
         {
             var lsAttributeReplicationIds = new List<string>();
 
-            // As with the groups, a failure stops copying at the failing row without any entry in
+            // As with the groups, a failure stops copying at the failing row and is recorded in
             // _errors.
             try
             {
@@ -451,9 +451,9 @@ namespace Structure.FixTools
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                /*Intentionally left blank*/
+                _errors.Add(new ErrorItem(ex, "Exception occured in UpdateLsAttributesTable()."));
             }
         }
 
@@ -472,6 +472,14 @@ namespace Structure.FixTools
         {
             try
             {
+                var pendingIds = new List<int>();
+                int tempBase;
+                using (DataTable maxTable = productDba.ExecuteDBQuery("SELECT MAX(AttributeID) FROM LS_AttributeValues;"))
+                {
+                    object maxValue = maxTable.Rows[0][0];
+                    tempBase = (maxValue == DBNull.Value ? 0 : Convert.ToInt32(maxValue)) + 1;
+                }
+
                 // An empty list leaves LS_AttributeValues untouched.
                 foreach (Tuple<int, int, string> tuple in lsAttributeValues)
                 {
@@ -499,6 +507,13 @@ namespace Structure.FixTools
                             // rewritten.
                             if (newAttributeId != lsAttributeId)
                             {
+                                int tempIndex = pendingIds.IndexOf(newAttributeId);
+                                if (tempIndex < 0)
+                                {
+                                    pendingIds.Add(newAttributeId);
+                                    tempIndex = pendingIds.Count - 1;
+                                }
+
                                 // Matching on both ArticleNodeID and the old AttributeID confines
                                 // the update to the value rows of this tuple's article.
                                 string sqlStatement3 =
@@ -508,7 +523,7 @@ namespace Structure.FixTools
                                                            new OleDatabaseCommandParameter(
                                                                "[NewAttributeId:]",
                                                                OleDbType.Integer,
-                                                               newAttributeId),
+                                                               tempBase + tempIndex),
                                                            new OleDatabaseCommandParameter(
                                                                "[ArticleNodeID:]", OleDbType.Integer, articleNodeId),
                                                            new OleDatabaseCommandParameter(
@@ -519,11 +534,27 @@ namespace Structure.FixTools
                         }
                     }
                 }
+
+                // Rows were first moved to ids above every existing one, so no remapped row could
+                // match a later tuple's old id. Now they receive their final ids.
+                for (int i = 0; i < pendingIds.Count; i++)
+                {
+                    var finalParams = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
+                                          {
+                                              new OleDatabaseCommandParameter(
+                                                  "[NewAttributeId:]", OleDbType.Integer, pendingIds[i]),
+                                              new OleDatabaseCommandParameter(
+                                                  "[TempAttributeId:]", OleDbType.Integer, tempBase + i)
+                                          };
+                    productDba.ExecuteDBNonQuery(
+                        "UPDATE LS_AttributeValues SET AttributeID = [NewAttributeId:] WHERE AttributeID = [TempAttributeId:];",
+                        finalParams);
+                }
             }
             catch (Exception ex)
             {
-                // A failure aborts the remaining remapping. Rows updated before it keep their new
-                // ids.
+                // A failure aborts the remaining remapping. Rows updated before it keep the ids
+                // written so far.
                 _errors.Add(new ErrorItem(ex, "Exception occured in MapLsAttributeValues()."));
             }
         }
