@@ -90,6 +90,7 @@ namespace Structure
         public GeometryData(GeometryData other) : this()
         {
             this.ID = other.ID;
+            this.GeometryTypeID = other.GeometryTypeID;
             this.Shape2D = other.Shape2D;
             this.Shape3D = other.Shape3D;
             this.SizeX = other.SizeX;
