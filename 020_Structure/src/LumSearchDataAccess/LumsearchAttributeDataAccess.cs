@@ -234,7 +234,14 @@ namespace Structure.LumSearchDataAccess
                 // paths.
                 if (GetLocalizedAttributeInitData(useTransaction).TryGetValue(attributeReplicationId, out var attributeRow))
                 {
-                    return attributeRow;
+                    return new ArticleAttribute
+                    {
+                        ReplicationId = attributeRow.ReplicationId,
+                        LocalizedDisplayName = attributeRow.LocalizedDisplayName,
+                        Id = attributeRow.Id,
+                        Type = attributeRow.Type,
+                        Translations = attributeRow.Translations.ToList()
+                    };
                 }
 
                 return null;
