@@ -297,8 +297,8 @@ namespace Structure.Repositories
         /// <summary>
         /// This saves an article and returns its node ID. With newNode true, it creates the node,
         /// the Article row and all links. With newNode false, it rewrites the links of the existing
-        /// node given by luminaire.ID. Any exception thrown inside either branch leaves the
-        /// transaction open, because no rollback is issued here.
+        /// node given by luminaire.ID. Any exception thrown inside either branch after the
+        /// transaction is opened rolls it back and is rethrown.
         /// </summary>
         public int SaveSimpleLuminaire(Article luminaire, bool newNode)
         {
@@ -341,6 +341,8 @@ namespace Structure.Repositories
             if (newNode)
             {
                 BeginTransaction();
+                try
+                {
                 foreach (Information info in luminaire.Infos)
                 {
                     // Only the first UpdateGUID information row with DialDefined 1 is examined. If
@@ -518,6 +520,12 @@ namespace Structure.Repositories
                 {
                     throw new Exception("Article-Node-Creation failed");
                 }
+                }
+                catch
+                {
+                    RollBackTransaction();
+                    throw;
+                }
             }
             else
             {
@@ -532,6 +540,8 @@ namespace Structure.Repositories
                 // and we already have an article if we are in the process of updating
                 // so we do not need to create an new Article-Info
                 BeginTransaction();
+                try
+                {
                 SaveArticleStatus(luminaire.ID, luminaire.Status, true);
                 // This is keyed by ArticleInfoID. When that is -1, the statement matches no row,
                 // and the affected count is not checked.
@@ -692,6 +702,12 @@ namespace Structure.Repositories
                 this.SaveAssignedRegions(luminaire.ID, luminaire.Regions);
                 EndTransaction();
                 return luminaire.ID;
+                }
+                catch
+                {
+                    RollBackTransaction();
+                    throw;
+                }
             }
         }
 
@@ -1003,7 +1019,7 @@ namespace Structure.Repositories
                 {
                     // A row is removed only when it carries every excluded bit together. With
                     // excluded flags 2 and 8, status 10 is removed and status 2 is kept.
-                    if ((Convert.ToInt32(result.Rows[i][4]) & lstatusNot) == lstatusNot)
+                    if (lstatusNot != 0 && (Convert.ToInt32(result.Rows[i][4]) & lstatusNot) == lstatusNot)
                     {
                         result.Rows.RemoveAt(i);
                         continue;
@@ -1424,6 +1440,10 @@ namespace Structure.Repositories
             // The IDs are ints and are written straight into the IN list. For example, [4, 9]
             // gives "In (4, 9)".
             var ids = string.Join(", ", langDepInfoIds);
+            if (ids.Length == 0)
+            {
+                yield break;
+            }
             const string statement = @"SELECT DISTINCT Link.ChildID
                                       FROM (LanguageDependentInfo INNER JOIN (Node INNER JOIN LanguageDependentInfoLink ON Node.ID = LanguageDependentInfoLink.ParentID) ON LanguageDependentInfo.ID = LanguageDependentInfoLink.ChildID) INNER JOIN Link ON (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID) AND (Node.ID = Link.ParentID)
                                       WHERE (((LanguageDependentInfo.ID) In (%IDS%)) AND ((Node.NodeTypeID)=0));";
@@ -1465,12 +1485,13 @@ namespace Structure.Repositories
             var designCategoryRepository = Locator.Resolve<DesignCategoryRepository>();
             var regionRepository = Locator.Resolve<RegionRepository>();
 
-            // The cache is keyed by node ID alone. A hit returns the same Article instance that
-            // was stored, whatever langID, includeRegions or storage flags the later call uses.
-            if (repositoryStorage.UseCatalogueCache && repositoryStorage.ArticleCache.ContainsKey(nodeID))
+            // The cache is keyed by node ID and langID. A hit returns the same Article instance
+            // that was stored, whatever includeRegions or storage flags the later call uses.
+            string cacheKey = nodeID + "_" + langID;
+            if (repositoryStorage.UseCatalogueCache && repositoryStorage.ArticleCache.ContainsKey(cacheKey))
             {
                 repositoryStorage.ArticleCacheStats[0] += 1;
-                return (Article)repositoryStorage.ArticleCache.GetItem(nodeID);
+                return (Article)repositoryStorage.ArticleCache.GetItem(cacheKey);
             }
 
             // Lamps are already loaded before the articles themselves i.e.
@@ -1630,7 +1651,7 @@ namespace Structure.Repositories
             if (repositoryStorage.UseCatalogueCache)
             {
                 repositoryStorage.ArticleCacheStats[1] += 1;
-                repositoryStorage.ArticleCache.Add(nodeID, result);
+                repositoryStorage.ArticleCache.Add(cacheKey, result);
             }
 
             return result;
