@@ -81,11 +81,11 @@ namespace Structure.Repositories
 		/// <returns>Design category (if existing) or null</returns>
 		public DesignCategory GetDesignCategory(int nodeID, int langID, bool transaction)
 		{
-			string cacheKey = "designCategory_" + nodeID.ToString();
+			string cacheKey = "designCategory_" + nodeID.ToString() + "_" + langID.ToString();
 			StructureRepository sr = Locator.Resolve<StructureRepository>();
 			RepositoryStorage repositoryStorage = Locator.Resolve<RepositoryStorage>();
-			// The cache key holds only the node ID, so a hit returns whatever object was stored
-			// first for this ID, whatever langID is passed now. The returned object is the shared
+			// The cache key holds the node ID and the language ID, so a hit returns the object
+			// stored first for this ID and language. The returned object is the shared
 			// cached instance, not a copy.
 			if (repositoryStorage.UseCatalogueCache && repositoryStorage.ObjectCache.TryGetItem(cacheKey, out var item))
 			{
