@@ -1459,8 +1459,8 @@ namespace Structure.Repositories
                 {
                     return null;
                 }
-                using (var ms = new MemoryStream(binaryContent))
-                    return Image.FromStream(ms);
+                var ms = new MemoryStream(binaryContent);
+                return Image.FromStream(ms);
             }
         }
 
