@@ -772,7 +772,7 @@ namespace Structure.Repositories
                     new OleDatabaseCommandParameter("Rotatable", System.Data.OleDb.OleDbType.Boolean, geoData.Rotatable),
                 };
 
-                if (ExecuteDBNonQuery(@"INSERT INTO Geometry (ID, GeometryTypeID, Shape2DID, Shape3DID, SizeX, SizeY, SizeZ, Color, IncludedInMeasurement, Rotatable) VALUES ([ID:], [GeometryTypeID:], [Shape2DID:], [Shape3DID:], [SizeX:], [SizeY:], [SizeZ:], [Color:], [IncludedInMeasurement:], [Rotatable:])", OleDatabaseCommandParameters, true) != 1)
+                if (ExecuteDBNonQuery(@"INSERT INTO Geometry (ID, GeometryTypeID, Shape2DID, Shape3DID, SizeX, SizeY, SizeZ, Color, IncludedInMeasurement, Rotatable) VALUES ([ID:], [GeometryTypeID:], [Shape2DID:], [Shape3DID:], [SizeX:], [SizeY:], [SizeZ:], [Color:], [IncludedInMeasurement:], [Rotatable:])", OleDatabaseCommandParameters, transaction) != 1)
                     throw new Exception();
 
                 return geoData.ID;
