@@ -484,10 +484,10 @@ namespace Structure.Repositories
         /// </summary>
         public Group GetGroup(int groupNodeID, int langID, bool transaction)
         {
-            string key = "group_" + groupNodeID.ToString();
+            string key = "group_" + groupNodeID.ToString() + "_" + langID.ToString();
             RepositoryStorage repoStore = Locator.Resolve<RepositoryStorage>();
             object cachedGroup;
-            // The cache key holds only the node ID. Stats slot 0 counts cache hits and slot 1
+            // The cache key holds the node ID and the language ID. Stats slot 0 counts cache hits and slot 1
             // counts groups added.
             if (repoStore.UseCatalogueCache && repoStore.ObjectCache.TryGetItem(key, out cachedGroup))
             {
