@@ -369,13 +369,22 @@ internal class LampRepository : DataRepository
     {
         StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
         // The LampData ID is found only through this node's Link row, so it must be read before
-        // the node's links are deleted below. Only the first LampData row is deleted.
+        // the node's links are deleted below. Only the first LampData row is deleted, and only
+        // when no other lamp links to it.
         using (DataTable queryResult = this.ExecuteDBQuery($"SELECT ChildID FROM Link WHERE ParentID = {lampID} AND ChildTableNameID = {(int)TableNames.LampData};", null, transaction))
         {
             if (queryResult.Rows.Count > 0)
             {
                 int lampDataID = Convert.ToInt32(queryResult.Rows[0]["ChildID"]);
-                _ = this.ExecuteDBNonQuery($"DELETE FROM LampData WHERE ID = {lampDataID}", null, transaction);
+                using DataTable linkResult = this.ExecuteDBQuery("SELECT Count(ParentID) AS ParentCount FROM Link WHERE ChildTableNameID=[ChildTableNameID:] AND ChildID=[ChildID:]", new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
+                {
+                    new OleDatabaseCommandParameter("ChildTableNameID", System.Data.OleDb.OleDbType.Integer, (int)TableNames.LampData),
+                    new OleDatabaseCommandParameter("ChildID", System.Data.OleDb.OleDbType.Integer, lampDataID)
+                }, transaction);
+                if (linkResult.Rows.Count > 0 && Convert.ToInt32(linkResult.Rows[0][0]) <= 1)
+                {
+                    _ = this.ExecuteDBNonQuery($"DELETE FROM LampData WHERE ID = {lampDataID}", null, transaction);
+                }
             }
             structureRepository.DeleteNodeLinks(lampID, transaction);
         }
@@ -1111,7 +1120,7 @@ internal class LampRepository : DataRepository
         OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parms = new();
         parms.Add(new OleDatabaseCommandParameter("NodeID", System.Data.OleDb.OleDbType.Integer, nodeID));
         parms.Add(new OleDatabaseCommandParameter("TableName", System.Data.OleDb.OleDbType.Integer, (int)TableNames.LampData));
-        using DataTable queryResult = this.ExecuteDBQuery(@"SELECT LampData.ID, LampData.Load, LampData.Flux, LampData.ColorIndex, LampData.CorrectionFactor, LampData.LifeTime, LampData.CIELampTypeID, LampData.Manufacturer, LampData.ILCOS, LampData.Voltage, LampData.Socket, LampData.ControlGearType, LampData.IsAbsolutePhotometry,
+        using DataTable queryResult = this.ExecuteDBQuery(@"SELECT LampData.ID, LampData.Load, LampData.Flux, LampData.ColorIndex, LampData.CorrectionFactor, LampData.LifeTime, LampData.CIELampTypeID, LampData.EmergencyBallastLumenFactor, LampData.Manufacturer, LampData.ILCOS, LampData.Voltage, LampData.Socket, LampData.ControlGearType, LampData.IsAbsolutePhotometry,
             LampData.Efficacy, LampData.IntegratedBallast, LampData.ZVEI, LampData.UtilityFrequency, LampData.RequiredBallast, LampData.BeamAngle,
             LampData.ColorTemp, LampData.IsHidden, LampData.Shape, LampData.Length,
             LampData.Width, LampData.Height, LampData.EnergyLabel, LampData.CurrentType, LampData.MaintenanceType
@@ -1133,11 +1142,16 @@ internal class LampRepository : DataRepository
 
     private LampDataObj CreateLampDataObj(DataRow row)
     {
-        // The columns from ID through Socket are converted without a DBNull check, so they must
-        // not be null in the row. The columns from Efficacy onwards fall back to defaults.
+        // The columns from ID through Socket, Flux excepted, are converted without a DBNull check,
+        // so they must not be null in the row. Flux and the columns from Efficacy onwards fall back
+        // to defaults.
         int lampDataNodeId = Convert.ToInt32(row["ID"]);
         double lampDataPower = Convert.ToDouble(row["Load"]);
-        double lampDataFlux = Convert.ToDouble(row["Flux"]);
+        double lampDataFlux = 0.0;
+        if (row["Flux"] != DBNull.Value)
+        {
+            lampDataFlux = Convert.ToDouble(row["Flux"]);
+        }
         int lampDataColorIndex = Convert.ToInt32(row["ColorIndex"]);
         double lampDataCorrectionFactor = Convert.ToDouble(row["CorrectionFactor"]);
         // LifeTime is written as a double but read with Convert.ToInt32, which rounds to the
@@ -1244,6 +1258,18 @@ internal class LampRepository : DataRepository
             lampDataMaintenanceType = Convert.ToInt32(row["MaintenanceType"]);
         }
 
+        string lampDataControlGearType = string.Empty;
+        if (row["ControlGearType"] != DBNull.Value)
+        {
+            lampDataControlGearType = (string)row["ControlGearType"];
+        }
+
+        double lampDataEmergencyBallastLumenFactor = 0.0;
+        if (row["EmergencyBallastLumenFactor"] != DBNull.Value)
+        {
+            lampDataEmergencyBallastLumenFactor = Convert.ToDouble(row["EmergencyBallastLumenFactor"]);
+        }
+
         return new LampDataObj()
         {
             ID = lampDataNodeId,
@@ -1272,7 +1298,9 @@ internal class LampRepository : DataRepository
             Height = lampDataHeight,
             EnergyLabel = LampDataEnergyLabel,
             CurrentType = lampDataCurrentType,
-            MaintenanceType = lampDataMaintenanceType
+            MaintenanceType = lampDataMaintenanceType,
+            ControlGearType = lampDataControlGearType,
+            EmergencyBallastLumenFactor = lampDataEmergencyBallastLumenFactor
         };
     }
 
@@ -1298,7 +1326,7 @@ internal class LampRepository : DataRepository
 
         StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
 
-        using DataTable queryResult = this.ExecuteDBQuery("SELECT ID, Load, Flux, ColorIndex, CorrectionFactor, LifeTime, CIELampTypeID, Manufacturer, ILCOS, Voltage, Socket, ControlGearType, IsAbsolutePhotometry, Efficacy, IntegratedBallast, ZVEI, UtilityFrequency, RequiredBallast, BeamAngle, ColorTemp, IsHidden, Shape, Length, Width, Height, EnergyLabel, CurrentType, MaintenanceType FROM LampData", null, transaction);
+        using DataTable queryResult = this.ExecuteDBQuery("SELECT ID, Load, Flux, ColorIndex, CorrectionFactor, LifeTime, CIELampTypeID, EmergencyBallastLumenFactor, Manufacturer, ILCOS, Voltage, Socket, ControlGearType, IsAbsolutePhotometry, Efficacy, IntegratedBallast, ZVEI, UtilityFrequency, RequiredBallast, BeamAngle, ColorTemp, IsHidden, Shape, Length, Width, Height, EnergyLabel, CurrentType, MaintenanceType FROM LampData", null, transaction);
 
         Dictionary<int, LampDataObj> lampDataById = new(queryResult.Rows.Count);
         foreach (var row in queryResult.Rows.Cast<DataRow>().Select(row => this.CreateLampDataObj(row)))
@@ -1338,10 +1366,10 @@ internal class LampRepository : DataRepository
     /// <returns></returns>
     public LampGeometry GetLamp(int nodeID, int langID, bool transaction)
     {
-        // The key holds only the node ID. langID, ForUldUsageOnly and WithoutGroups are not part
+        // The key holds the node ID and langID. ForUldUsageOnly and WithoutGroups are not part
         // of it. While the catalogue cache is on, whichever call loads a lamp first decides the
-        // language texts, groups and files that later hits return.
-        string key = "lampgeom_" + nodeID.ToString();
+        // groups and files that later hits return.
+        string key = "lampgeom_" + nodeID.ToString() + "_" + langID.ToString();
         RepositoryStorage repositoryStorage = Locator.Resolve<RepositoryStorage>();
 
         if (repositoryStorage.UseCatalogueCache && repositoryStorage.ObjectCache.TryGetItem(key, out object item))
