@@ -352,6 +352,7 @@ namespace Structure.Repositories
                 structureRepository.DeleteLinks(nodeID, true);
                 structureRepository.DeleteAllNodeLinks(nodeID, true);
                 structureRepository.DeleteAllLangDepInfoLinks(nodeID, true);
+                structureRepository.DeleteAllInfoLinks(nodeID, true);
                 structureRepository.DeleteNode(nodeID, true);
                 // Remove a link between the lumsearch application node and
                 // an eventual assignment or luminaire node.
@@ -478,7 +479,7 @@ namespace Structure.Repositories
         {
 
             // Prepare repository cache
-            string cacheKey = "lumappl_" + applicationNodeID.ToString();
+            string cacheKey = "lumappl_" + applicationNodeID.ToString() + "_" + langID.ToString();
             RepositoryStorage hub = Locator.Resolve<RepositoryStorage>();
             // retrieve object from cache if possible
             if (hub.UseCatalogueCache && hub.ObjectCache.TryGetItem(cacheKey, out object cached))
