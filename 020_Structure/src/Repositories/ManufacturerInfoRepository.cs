@@ -59,6 +59,16 @@ namespace Structure.Repositories
             // Link with manufacturer information node.
             strucRep.CreateLinkIfNotExists(1, (StructureEnums.TableNames)5, manufInfo.ID, (StructureEnums.TableNames)5, 0, transaction);
 
+            // Bring a cached instance of this entry up to date with the saved data.
+            RepositoryStorage hub = Locator.Resolve<RepositoryStorage>();
+            if (hub.UseCatalogueCache && hub.ObjectCache.TryGetItem("manufinfo_" + manufInfo.ID.ToString(), out object cached) && !ReferenceEquals(cached, manufInfo))
+            {
+                ManufacturerInfo cachedInfo = (ManufacturerInfo)cached;
+                cachedInfo.Infos = manufInfo.Infos;
+                cachedInfo.LangDepInfos = manufInfo.LangDepInfos;
+                cachedInfo.Files = manufInfo.Files;
+            }
+
             return manufInfo.ID;
         }
 
