@@ -260,9 +260,11 @@ namespace Structure.Repositories {
             var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             parameters.Add(new OleDatabaseCommandParameter("ChildID", OleDbType.Integer, childId));
             // Aggregate without a seed throws on an empty list, so parentIds must contain at least
-            // one ID. The IDs are sent as one comma-joined string parameter.
-            parameters.Add(new OleDatabaseCommandParameter("ParentID", OleDbType.VarChar, parentIds.Select(x => x.ToString()).Aggregate((cur, next) => cur + "," + next)));
-            var query = "DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN ([ParentID:])";
+            // one ID. Each ID is bound as a parameter of its own in the IN list.
+            for (int i = 0; i < parentIds.Count; i++)
+                parameters.Add(new OleDatabaseCommandParameter("ParentID" + i, OleDbType.Integer, parentIds[i]));
+            var parentIdList = parentIds.Select((x, i) => "[ParentID" + i + ":]").Aggregate((cur, next) => cur + "," + next);
+            var query = "DELETE FROM NodeLink WHERE ChildID=[ChildID:] AND ParentID NOT IN (" + parentIdList + ")";
             ExecuteDBNonQuery(query, parameters, transaction);
         }
 
@@ -455,8 +457,8 @@ namespace Structure.Repositories {
                 return GetLanguageDependentInformationListUsingCache(nodeId, langId, transaction);
             }
 
-            // The per-node cache key holds only the node ID, not the language.
-            string infosCacheKey = @"ldilst_" + nodeId.ToString();
+            // The per-node cache key holds the node ID and the language.
+            string infosCacheKey = @"ldilst_" + nodeId.ToString() + "_" + langId.ToString(CultureInfo.InvariantCulture);
 
             if (repositoryStorage.UseCatalogueCache && repositoryStorage.UseNodeCache && repositoryStorage.ObjectCache.TryGetItem(infosCacheKey, out object infosCache)) {
                 var infos = (List<LanguageDependentInformation>)infosCache;
