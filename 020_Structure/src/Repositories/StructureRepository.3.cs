@@ -185,18 +185,18 @@ namespace Structure.Repositories
                 {
                     LanguageDependentInformation parent = null;
 
-                    // This match checks ID and DialDefined only, not TypeName, and takes the first
-                    // item found.
+                    // This match checks ID, DialDefined and TypeName, the same parts as the key,
+                    // and takes the first item found.
                     foreach (var temp2 in ldiList)
                     {
-                        if (((LanguageDependentInformation)temp2.Content).ID == currId && ((LanguageDependentInformation)temp2.Content).DialDefined == currDialDefined)
+                        if (((LanguageDependentInformation)temp2.Content).ID == currId && ((LanguageDependentInformation)temp2.Content).DialDefined == currDialDefined && ((LanguageDependentInformation)temp2.Content).TypeName == currTypeName)
                         {
                             parent = (LanguageDependentInformation)temp2.Content;
                             break;
                         }
                     }
-                    // A key enters temp1 only together with an item carrying the same ID and
-                    // DialDefined, so this search finds one whenever the key was already seen.
+                    // A key enters temp1 only together with an item carrying the same ID,
+                    // DialDefined and TypeName, so this search finds one whenever the key was already seen.
                     if (parent == null) { throw new System.NullReferenceException("LanguageDependentInformation is null"); }
 
 
