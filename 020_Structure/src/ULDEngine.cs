@@ -1136,15 +1136,17 @@ namespace Structure
         /// </summary>
         private static void AddFilter(ref IProductDisp6 product, ref ILightEmittingObjDisp8 leo, Filter filterObj)
         {
-            CSpectrum spec = new CSpectrum(filterObj.SpectrumRef.Content, filterObj.SpectrumRef.Label);
-            if (spec.DataPairCount < 81)
+            CSpectrum spec = filterObj.SpectrumRef != null
+                ? new CSpectrum(filterObj.SpectrumRef.Content, filterObj.SpectrumRef.Label)
+                : null;
+            if (spec != null && spec.DataPairCount < 81)
                 spec = spec.Interpolate();
 
             if (product.FilterController == null)
                 product.FilterController = new FilterController();
 
             _SPECTRUM withValue = new _SPECTRUM{
-                Values = spec.ConvertToULDValues().m_arrdIntensities,
+                Values = spec != null ? spec.ConvertToULDValues().m_arrdIntensities : default,
                 Type = tagSpectrumType.eSpectrumTypeCSpectrumObj
             };
 
@@ -1203,7 +1205,8 @@ namespace Structure
                 WriteUldLog(ErrorClass.Warning, "Unable to set filter number", ex, filterObj);
             }
 
-            uldFileterObj.put_Spectrum(withValue);
+            if (spec != null)
+                uldFileterObj.put_Spectrum(withValue);
 
             IFilterControllerDisp controller = (IFilterControllerDisp)product.FilterController;
 
