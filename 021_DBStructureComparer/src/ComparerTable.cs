@@ -18,5 +18,9 @@ public class ComparerTable : IEquatable<ComparerTable>, IComparable<ComparerTabl
 
     public bool Equals(ComparerTable other) => string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase) == 0;
 
+    public override bool Equals(object obj) => obj is ComparerTable other && Equals(other);
+
+    public override int GetHashCode() => Name == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
+
     public override string ToString() => Name;
 }
