@@ -419,11 +419,12 @@ namespace DBStructureComparer
                 // start of this method. Fields created in this pass do not count.
                 bool keyExists = cFields.Any(f => f.IndexName.Equals(pkName));
 
-                // The primary key is rebuilt whenever the template table has key columns. An
+                // When missing items are added, the primary key is rebuilt whenever the template
+                // table has key columns. An
                 // existing constraint with the same name is dropped first, because a table can
                 // hold only one primary key and adding a second one fails. If either statement
                 // throws, the catch below adds ErrorDuringFieldCompare for the whole table.
-                if (keyFields.Count > 0)
+                if (createMissing && keyFields.Count > 0)
                 {
                     StringBuilder dropKey = new StringBuilder();
                     dropKey.Append("ALTER TABLE [");
@@ -511,8 +512,11 @@ namespace DBStructureComparer
                         sb.Append(fieldInTemplate.Name);
                         sb.Append(" ");
                         sb.Append(fieldInTemplate.DataType);
-                        sb.Append(" ");
-                        sb.Append(fieldInTemplate.Default);
+                        if (fieldInTemplate.Default is not "")
+                        {
+                            sb.Append(" DEFAULT ");
+                            sb.Append(fieldInTemplate.Default);
+                        }
 
                         using (OleDatabaseCommand cmd = new OleDatabaseCommand(check, sb.ToString()))
                         {
@@ -528,7 +532,7 @@ namespace DBStructureComparer
                     // stays Success or Changed.
                     string updateSql = string.Format("UPDATE [{0}] SET {1}=[NewContent:] WHERE {1} IS NULL", tableName, fieldInTemplate.Name);
                     OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
-                    parameters.Add(new OleDatabaseCommandParameter("[NewContent:]", fieldInTemplate.OleDbType, fieldInTemplate.Default));
+                    parameters.Add(new OleDatabaseCommandParameter("[NewContent:]", fieldInTemplate.OleDbType, UnquoteDefault(fieldInTemplate.Default)));
 
                     using (OleDatabaseCommand cmd = new OleDatabaseCommand(check, updateSql, parameters))
                     {
@@ -561,6 +565,15 @@ namespace DBStructureComparer
             }
 
             return result;
+        }
+
+        private static object UnquoteDefault(object value)
+        {
+            if (value is string s && s.Length >= 2 && s.StartsWith("\"") && s.EndsWith("\""))
+            {
+                return s.Substring(1, s.Length - 2);
+            }
+            return value;
         }
 
         private static List<ComparerTable> GetAllTables(OleDbConnection con)
@@ -628,9 +641,12 @@ namespace DBStructureComparer
                             else
                             {
                                 // bool.TryParse accepts only "true" or "false" text, ignoring
-                                // case. Any other text leaves result false.
+                                // case. Jet's other true forms -1, 1, Yes and On count as true.
                                 bool result;
-                                bool.TryParse(defValStr, out result);
+                                if (!bool.TryParse(defValStr, out result))
+                                {
+                                    result = new[] { "-1", "1", "Yes", "On" }.Contains(defValStr.Trim(), StringComparer.OrdinalIgnoreCase);
+                                }
                                 defaultValue = result;
                             }
 
