@@ -31,7 +31,7 @@ public static class OperatingSystemInfoAccess
             6 => version.Minor switch
             {
                 1 => UserOperatingSystem.Windows7,
-                2 => UserOperatingSystem.Windows8,
+                2 or 3 => UserOperatingSystem.Windows8,
                 _ => throw new InvalidEnumArgumentException($"Unknown Windows Version: {version}"),
             },
             _ => throw new InvalidEnumArgumentException($"Unknown Windows Version: {version}"),
