@@ -104,9 +104,10 @@ public class ExcelDocument : IExcelDocument, ICloneable, IDisposable
             return;
         }
 
-        // The scan stops at the first empty cell in the used part of the header row, so headers
-        // after a gap are never compared.
-        while (!usedRange.Cell(i).IsEmpty())
+        // The scan covers the whole used part of the header row, gaps included, and nothing is
+        // removed when no header matches.
+        var lastColumn = usedRange.LastCell().Address.ColumnNumber;
+        while (i <= lastColumn)
         {
             if (ExcelLibraryModel.CurrentWorksheet.Cell(ExcelLibraryModel.HeaderRowIndex, i).Value.Equals(headerName))
             {
@@ -116,7 +117,10 @@ public class ExcelDocument : IExcelDocument, ICloneable, IDisposable
             i++;
         }
 
-        RemoveColumn(i);
+        if (i <= lastColumn)
+        {
+            RemoveColumn(i);
+        }
     }
 
     /// <inheritdoc cref="IExcelDocument"/>
