@@ -89,16 +89,18 @@ internal class GetStages : IGetCellStage, IGetValueStage
         }
         else
         {
+            var rowIndex = _rowIndex;
             if (!string.IsNullOrEmpty(_headerName))
             {
                 _columnIndex = 1;
                 // With a header, the row index counts from the header row. For example, header row
                 // 2 and row index 3 read row 5.
-                _rowIndex += _excelLibraryModel.HeaderRowIndex;
+                rowIndex += _excelLibraryModel.HeaderRowIndex;
                 var usedRange = _excelLibraryModel.CurrentWorksheet.Row(_excelLibraryModel.HeaderRowIndex).RowUsed();
-                // The columns are scanned from 1 and stop at the first empty cell of the header
-                // row's used range. When no header matches, the read uses that empty column.
-                while (!usedRange.Cell(_columnIndex).IsEmpty())
+                // The columns are scanned from 1 to the end of the header row's used range. When
+                // no header matches, the read uses the empty column after it.
+                var lastColumn = usedRange.LastCell().Address.ColumnNumber;
+                while (_columnIndex <= lastColumn)
                 {
                     if (_excelLibraryModel.CurrentWorksheet.Cell(_excelLibraryModel.HeaderRowIndex, _columnIndex)
                         .Value.Equals(_headerName))
@@ -111,7 +113,7 @@ internal class GetStages : IGetCellStage, IGetValueStage
             }
 
             // ClosedXML takes (row, column), the reverse of FromCell(column, row).
-            isCellValueRead = _excelLibraryModel.CurrentWorksheet.Cell(_rowIndex, _columnIndex)
+            isCellValueRead = _excelLibraryModel.CurrentWorksheet.Cell(rowIndex, _columnIndex)
                 .TryGetValue(out cellValue);
         }
 
