@@ -589,7 +589,7 @@ namespace Dial.PlugIns.Backend.ArticleDetails
             try
             {
                 // Emergency Lighting
-                if (article.Leos.TrueForAll(l => l.IsEmergency))
+                if (article.Leos.Any() && article.Leos.TrueForAll(l => l.IsEmergency))
                 {
                     AddDetail(details, Translations.EmergencyLighting, Translations.EmergencyLightingOnly);
                 }
