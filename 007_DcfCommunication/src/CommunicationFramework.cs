@@ -83,6 +83,6 @@ internal sealed class CommunicationFramework : ICommunicationFramework {
     ~CommunicationFramework() {
         if (_disposed) return;
         _disposed = true;
-        _framework.Dispose();
+        _framework?.Dispose();
     }
 }
