@@ -319,13 +319,13 @@ namespace Structure.Repositories
 
         #region MountingOptional
         /// <summary>
-        /// The result is cached per node under "mountingopt_" plus the node ID. A cache hit returns
+        /// The result is cached under "mountingopt_" plus the node ID and langID. A cache hit returns
         /// the same instance, so changes a caller makes to it show up in later reads.
         /// SaveMountingOptionals in this class doesn't refresh the entry.
         /// </summary>
         public MountingOptional GetMountingOptionals(int nodeID, int langID, bool transaction)
         {
-            string cacheKey = "mountingopt_" + nodeID;
+            string cacheKey = "mountingopt_" + nodeID + "_" + langID;
             var cache = Locator.Resolve<RepositoryStorage>();
             if (cache.UseCatalogueCache && cache.ObjectCache.TryGetItem(cacheKey, out var collection))
             {
