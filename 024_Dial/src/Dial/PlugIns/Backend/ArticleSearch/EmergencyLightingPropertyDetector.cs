@@ -7,9 +7,8 @@ internal static class EmergencyLightingPropertyDetector
 {
     public static EmergencyLightingProperty GetEmergencyLightingProperty(Article article)
     {
-        // An article with no LEOs counts as OnlyEmergency, since TrueForAll is true for an empty
-        // list.
-        if (article.Leos.TrueForAll(l => l.IsEmergency))
+        // An article with no LEOs counts as NoEmergency, as in EmergencyLightingQuery.
+        if (article.Leos.Any() && article.Leos.TrueForAll(l => l.IsEmergency))
         {
             return EmergencyLightingProperty.OnlyEmergency;
         }
