@@ -127,6 +127,72 @@ namespace Program.Tests.Net48.Structure
                 Assert.Equal(1000d, Assert.Single(lamps.Rows.Cast<DataRow>())["Flux"]);
                 Assert.Equal(DateTime.UtcNow, (DateTime)lamps.Rows[0]["LastModified"], TimeSpan.FromMinutes(5));
             }
+            // The diameter search attribute added for versions before 3.10.3.0 has its values in their columns.
+            Assert.Equal("1300|74|Diameter", Query("SELECT AttributeID, AttributeGroupID, InternalName FROM LS_Attribute WHERE ReplicationID = '9e40b171b6f840afa4bb35c3de401aa3'"));
+        }
+
+        [Fact]
+        public void LampTypesDifferingOnlyInCaseAreMergedIntoTheFirst()
+        {
+            // Last opened with 3.8.9.0: three lamp types "LED", "led" and "Led" hang under node 2.
+            using (var dba = new DBA(_path))
+            using (new DbaConnectionScope(dba))
+            {
+                dba.ExecuteDBNonQuery("UPDATE _DatabaseStatus SET [Value] = '3.8.9.0' WHERE Property = 'MinRequiredDMTVersion'");
+                foreach (var (id, content) in new[] { (9001, "LED"), (9002, "led"), (9003, "Led") })
+                {
+                    dba.ExecuteDBNonQuery($"INSERT INTO Node (ID, NodeTypeID, NodeSubTypeID, Label) VALUES ({id}, 7, 22, 'DCLampType')");
+                    dba.ExecuteDBNonQuery($"INSERT INTO NodeLink (ParentID, ChildID, SortNo) VALUES (2, {id}, 0)");
+                    dba.ExecuteDBNonQuery($"INSERT INTO LanguageDependentInfo (ID, LanguageID, DialDefined, SortNo, LanguageDependentInfoTypeID, Content) VALUES ({id}, 0, 1, 0, 10, '{content}')");
+                    dba.ExecuteDBNonQuery($"INSERT INTO LanguageDependentInfoLink (ParentID, ChildID, SortNo) VALUES ({id}, {id}, 0)");
+                }
+            }
+
+            var updater = new DatabaseStructureUpdater();
+            Assert.True(updater.UpdateDatabase(_path));
+
+            Assert.Empty(updater.GetErrors());
+            Assert.Equal("9001", Query("SELECT ID FROM Node WHERE NodeTypeID = 7 AND NodeSubTypeID = 22"));
+            Assert.Equal("0", Query("SELECT ID FROM Node WHERE ID = 0"));
+        }
+
+        [Fact]
+        public void EqualAbsoluteLampsOfTwoArticlesAreMergedIntoOneLamp()
+        {
+            // A second article with a lamp equal to the first one's.
+            int secondArticleId;
+            using (var dba = new DBA(_path))
+            {
+                dba.OpenDBConnection();
+                var lamp = new LampGeometry();
+                lamp.SetName(0, "LED 830");
+                lamp.LampData.Flux = 1000;
+                lamp.LampData.IsAbsolutePhotometry = true;
+                var article = new Article { InternalIdentifier = "TR-2" };
+                article.SetName(0, "Second triangle");
+                article.Geometries.Add(lamp);
+                secondArticleId = dba.SaveSimpleLuminaire(article, true);
+            }
+
+            var updater = new DatabaseStructureUpdater();
+            DBA.RunAbsoluteEquipmentFixer = true;
+            try
+            {
+                Assert.True(updater.UpdateDatabase(_path));
+            }
+            finally
+            {
+                DBA.RunAbsoluteEquipmentFixer = false;
+            }
+
+            Assert.Empty(updater.GetErrors());
+            Assert.Equal("1", Query("SELECT Count(*) FROM Node WHERE NodeTypeID = 1 AND NodeSubTypeID = 2"));
+            using (var dba = new DBA(_path))
+            using (new DbaConnectionScope(dba))
+            {
+                int lampId = Assert.Single(dba.GetLuminaireUsingFileCache(_articleId).GetLamps()).ID;
+                Assert.Equal(lampId, Assert.Single(dba.GetLuminaireUsingFileCache(secondArticleId).GetLamps()).ID);
+            }
         }
 
         [Fact]
