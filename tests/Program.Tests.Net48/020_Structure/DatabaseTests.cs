@@ -128,6 +128,20 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void APlainComparisonLeavesAPrimaryKeyUnderAnotherNameAsItIs()
+        {
+            string template = Path.Combine(Folder, "Template.tmp");
+            string check = Path.Combine(Folder, "Catalogue.dxb");
+            Open("Template.tmp", "CREATE TABLE Lamp (ID INT, Name VARCHAR(255), CONSTRAINT PK_Lamp PRIMARY KEY (ID))").CloseDBConnection();
+            Open("Catalogue.dxb", "CREATE TABLE Lamp (ID INT, Name VARCHAR(255), CONSTRAINT LampKey PRIMARY KEY (ID))").CloseDBConnection();
+
+            Assert.Equal(CompareResult.Identical | CompareResult.Success, new DBStructureCompare().Compare(template, string.Empty, check, string.Empty, false));
+            // The checked key keeps its name: it can be dropped under that name.
+            using DBI dbi = Open("Catalogue.dxb");
+            dbi.ExecuteDBNonQueryRaw("ALTER TABLE Lamp DROP CONSTRAINT LampKey", false);
+        }
+
+        [Fact]
         public void AColumnOfAnotherTypeIsAlteredInPlaceOfAdded()
         {
             string template = Path.Combine(Folder, "Template.tmp");

@@ -248,6 +248,27 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void ControlGearTypeAndEmergencyBallastLumenFactorOfALampAreKeptWhenItIsReadAndSavedAgain()
+        {
+            var lamp = new LampGeometry();
+            lamp.SetName(0, "T5 28 W");
+            lamp.LampData.Power = 28;
+            lamp.LampData.Flux = 2600;
+            lamp.LampData.ControlGearType = "EVG";
+            lamp.LampData.EmergencyBallastLumenFactor = 0.9;
+            // With a stored spectrum: read without one, a lamp gets "Not assigned" (ID -1), which SaveLamp refuses.
+            lamp.SpectrumRef = new Spectrum(Dba.GetNextFreeID("Spectrum"), "T5 840", "380 0.05\n580 0.9\n780 0.3", (int)SpectrumTypes.SPD);
+            Dba.SaveLamp(lamp, true);
+
+            LampGeometry read = Dba.GetLampUsingFileCache(lamp.ID);
+            Assert.Equal(lamp.ID, Dba.SaveLamp(read, false));
+
+            var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> { new OleDatabaseCommandParameter("ID", OleDbType.Integer, read.LampData.ID) };
+            DataRow row = Assert.Single(Dba.ExecuteDBQuery("SELECT ControlGearType, EmergencyBallastLumenFactor FROM LampData WHERE ID = [ID:]", parameters).Rows.Cast<DataRow>());
+            Assert.Equal(new object[] { "EVG", 0.9 }, row.ItemArray);
+        }
+
+        [Fact]
         public void PhotometryDataIsSavedAndUpdatedAndMaintenanceFactorsAreShared()
         {
             var mf = new PhotometryMF { MaintenanceInterval = 3, MFVeryClean = 0.95, MFClean = 0.9, MFNormal = 0.85, MFDirty = 0.8 };

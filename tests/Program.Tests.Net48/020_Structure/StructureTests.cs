@@ -71,6 +71,11 @@ namespace Program.Tests.Net48.Structure
                 var rows = table.Rows.Cast<DataRow>().Select(row => row["InternalIdentifier"] + " " + row["Content"] + " " + row["ArticleNumber"]);
                 Assert.Equal(new[] { "DL-100 Downlight DL-100", "SP-200 Spotlight SP-200" }, rows.OrderBy(x => x));
             }
+            // No status included or excluded: both articles (status 0) are listed.
+            using (DataTable table = Dba.GetLuminaireTableByStatus(new List<ArticleStatus>(), new List<ArticleStatus>(), false))
+            {
+                Assert.Equal(new[] { "DL-100", "SP-200" }, table.Rows.Cast<DataRow>().Select(row => (string)row["InternalIdentifier"]).OrderBy(x => x));
+            }
         }
 
         [Fact]

@@ -128,6 +128,27 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void AFilterSavedWithoutASpectrumAndLinkedToTheLightEmittingObjectIsWrittenIntoItsUld()
+        {
+            var filter = new Filter();
+            filter.SetName(0, "Clear cover");
+            filter.ID = Dba.SaveFilter(filter, false);
+            filter.LinkOnly = true;
+            // Linked to the light-emitting object of an article read before, as the filter was
+            // saved: without a spectrum (SpectrumRef null).
+            Article article = SaveAndReadLuminaire(Intensities);
+            article.GeometryCombis[0].Geometries.Add(filter);
+
+            using (var creator = new UldCreator())
+            {
+                Assert.True(creator.TryCreateUldFromBinary(ULDEngine.CreateULDAndReturnSafearray(article), out IUldProduct product));
+                UldFilter uldFilter = Assert.Single(product.Filters);
+                Assert.Equal(filter.ID, uldFilter.Id);
+                Assert.Equal(new[] { uldFilter.Id }, Assert.Single(product.FilterRelations).FilterIds);
+            }
+        }
+
+        [Fact]
         public void ArticleWithADarkPhotometryIsNeitherSentNorCreated()
         {
             Article article = SaveAndReadLuminaire("0\n0\n0\n0\n0\n0\n0\n0\n0\n");
