@@ -1,6 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using M3DToolBox.Abstract;
+using M3DToolBox.Abstract._3DModel;
 using M3DToolBox.Abstract.Enums;
 using M3DToolBox.Abstract.LEO;
 using M3DToolBox.Exceptions;
@@ -125,6 +129,56 @@ namespace Program.Tests.Net48.M3DToolBox
                 cf.Save();
             }
             Assert.Throws<ParsingException>(() => new M3dDescr().LoadFile(file));
+        }
+
+        [Fact]
+        public void AHuddleWithALargeSurfaceIsWrittenOnAOneMegabyteStack()
+        {
+            // 4 MB of surface data: past a 1 MB stack by far enough that Mono faults too.
+            var huddle = new HuddleGeometry { VersionMajor = 1 };
+            huddle.Points = new[] { new Vector3D(0, 0, 0), new Vector3D(1, 0, 0), new Vector3D(0, 1, 0) }.ToList();
+            huddle.Surfaces.Add(new HuddleGeometrySurface { VertexIndices = Enumerable.Range(0, 1000000).Select(i => i % 3).ToList() });
+            var container = new ModelDataContainer();
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { container.SetHuddleGeometry(huddle); }
+                catch (Exception e) { error = e; }
+            }, 1024 * 1024);
+
+            thread.Start();
+            thread.Join();
+
+            Assert.Null(error);
+            Assert.Equal(1000000, container.HuddleGeometry.Surfaces.Single().VertexIndices.Count);
+        }
+
+        [Fact]
+        public void ASatModelWrittenAfterAHuddleModelKeepsTheHuddleBytes()
+        {
+            var huddle = NewM3D("Housing", new Vector3D(1, 1, 1)).ModelContainer;
+            var sat = new ModelDataContainer();
+            sat.SetModelFile(Encoding.ASCII.GetBytes("400 0 1 0           \n@7 unknown 14 ACIS 4.0 NT\nEnd-of-ACIS-data\n"));
+            var huddleBytes = Written(huddle);
+
+            using (var stream = new MemoryStream())
+            using (var writer = new BinaryWriter(stream))
+            {
+                huddle.Write(writer);
+                sat.Write(writer);
+
+                Assert.Equal(huddleBytes.Concat(Written(sat)), stream.ToArray());
+            }
+        }
+
+        private static byte[] Written(IModelDataContainer container)
+        {
+            using (var stream = new MemoryStream())
+            using (var writer = new BinaryWriter(stream))
+            {
+                container.Write(writer);
+                return stream.ToArray();
+            }
         }
 
         private static M3dDescr NewM3D(string name, Vector3D size, params string[] leoNames)

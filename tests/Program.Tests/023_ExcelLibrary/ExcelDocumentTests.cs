@@ -37,6 +37,47 @@ public class ExcelDocumentTests
     }
 
     [Fact]
+    public void ReadsByHeaderFindHeadersAfterAGapAndRepeatOnTheSameCell()
+    {
+        using var document = NewSheetWithAGapInTheHeaderRow();
+
+        var flux = document.Read.FromCell("Flux", 1);
+        Assert.True(flux.TryReading(out var value));
+        Assert.Equal("1200", value);
+        Assert.Equal("1200", flux.TheValue());
+        Assert.Equal("15", document.Read.FromCell("Power", 1).TheValue());
+    }
+
+    [Fact]
+    public void RemoveColumnByHeaderLeavesTheColumnUnderAGapAlone()
+    {
+        using var document = NewSheetWithAGapInTheHeaderRow();
+
+        document.RemoveColumn("Colour");
+        Assert.Equal(new[] { "Downlight", "1200", "recessed", "15" }, Row(document, 2));
+
+        document.RemoveColumn("Power");
+        Assert.Equal(new[] { "Downlight", "1200", "recessed", "" }, Row(document, 2));
+    }
+
+    private static ExcelDocument NewSheetWithAGapInTheHeaderRow()
+    {
+        var document = new ExcelDocument();
+        document.AddWorksheet("Luminaires");
+        document.Write.ToCell("A1").TheValue("Name");
+        document.Write.ToCell("B1").TheValue("Flux");
+        document.Write.ToCell("D1").TheValue("Power");
+        document.Write.ToCell("A2").TheValue("Downlight");
+        document.Write.ToCell("B2").TheValue(1200);
+        document.Write.ToCell("C2").TheValue("recessed");
+        document.Write.ToCell("D2").TheValue(15);
+        return document;
+    }
+
+    private static string[] Row(ExcelDocument document, int row) =>
+        Enumerable.Range(1, 4).Select(column => document.Read.FromCell(column, row).TheValue()).ToArray();
+
+    [Fact]
     public void WithoutCurrentWorksheetWritesAreDroppedAndReadsFail()
     {
         using var document = new ExcelDocument();
