@@ -1292,7 +1292,7 @@ namespace Structure.Repositories
         {
             var resourceStorage = Locator.Resolve<RepositoryStorage>();
 
-            var prevResourceStoragging = resourceStorage.UseFileContentCache;
+            var prevUseFileContentCache = resourceStorage.UseFileContentCache;
 
             try
             {
@@ -1301,7 +1301,7 @@ namespace Structure.Repositories
             }
             finally
             {
-                resourceStorage.UseFileContentCache = prevResourceStoragging;
+                resourceStorage.UseFileContentCache = prevUseFileContentCache;
             }
         }
 
@@ -1313,8 +1313,8 @@ namespace Structure.Repositories
         {
             var resourceStorage = Locator.Resolve<RepositoryStorage>();
 
-            var prevResStorUse = resourceStorage.UseFileContentCache;
-            var prevUldResStorUse = resourceStorage.ForUldUsageOnly;
+            var prevUseFileContentCache = resourceStorage.UseFileContentCache;
+            var prevForUldUsageOnly = resourceStorage.ForUldUsageOnly;
 
             try
             {
@@ -1325,8 +1325,8 @@ namespace Structure.Repositories
             }
             finally
             {
-                resourceStorage.UseFileContentCache = prevResStorUse;
-                resourceStorage.ForUldUsageOnly = prevUldResStorUse;
+                resourceStorage.UseFileContentCache = prevUseFileContentCache;
+                resourceStorage.ForUldUsageOnly = prevForUldUsageOnly;
             }
         }
 

@@ -1434,7 +1434,7 @@ internal class LampRepository : DataRepository
         RepositoryStorage repositoryStorage = Locator.Resolve<RepositoryStorage>();
         // The earlier flag is captured so the finally block can restore it even when loading
         // throws.
-        bool origifonalUserFileContentCache = repositoryStorage.UseFileContentCache; 
+        bool originalUseFileContentCache = repositoryStorage.UseFileContentCache; 
         try
         {
             repositoryStorage.UseFileContentCache = true;
@@ -1443,7 +1443,7 @@ internal class LampRepository : DataRepository
         }
         finally 
         {
-            repositoryStorage.UseFileContentCache = origifonalUserFileContentCache;
+            repositoryStorage.UseFileContentCache = originalUseFileContentCache;
             // After this call WithoutGroups is always false, while UseFileContentCache gets back
             // the value it had before the call.
             repositoryStorage.WithoutGroups = false;
@@ -1458,11 +1458,11 @@ internal class LampRepository : DataRepository
         var repositoryStorage = Locator.Resolve<RepositoryStorage>();
 
         // The flag is switched on only for the GetLamp call and set back afterwards.
-        bool originalUseCatalogueCache = repositoryStorage.UseFileContentCache;
+        bool originalUseFileContentCache = repositoryStorage.UseFileContentCache;
         
         repositoryStorage.UseFileContentCache = true;
         LampGeometry v = GetLamp(nodeID, langID, transaction);
-        repositoryStorage.UseFileContentCache = originalUseCatalogueCache;
+        repositoryStorage.UseFileContentCache = originalUseFileContentCache;
 
         return v;
     }
@@ -2041,8 +2041,8 @@ internal class LampRepository : DataRepository
             // article or module ends its branch, even when it is marked deleted.
             if (node.Type != NodeTypes.Article && node.Type != NodeTypes.Module)
             {
-                bool resursionResult = this.IsLampUsed(node.Id, transaction);
-                if (resursionResult) { return true; }
+                bool recursionResult = this.IsLampUsed(node.Id, transaction);
+                if (recursionResult) { return true; }
             }
 
             else if (node.Type == NodeTypes.Article || node.Type == NodeTypes.Module)

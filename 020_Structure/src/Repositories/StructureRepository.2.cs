@@ -323,13 +323,13 @@ namespace Structure.Repositories {
                 int langId = Convert.ToInt32(row["LanguageID"]);
                 int dialDefined = Convert.ToInt32(row["DialDefined"]);
                 int infoTypeId = Convert.ToInt32(row["LanguageDependentInfoTypeID"]);
-                var conten = ((string)row["Content"]).Trim();
+                var content = ((string)row["Content"]).Trim();
                 var typeName = row["TypeName"].ToString();
 
 
                 var ldi = new LanguageDependentInformation {
                     ID = id,
-                    Content = conten,
+                    Content = content,
                     InformationTypeID = infoTypeId,
                     DialDefined = dialDefined,
                     LangID = langId,

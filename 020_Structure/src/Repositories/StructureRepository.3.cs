@@ -59,17 +59,17 @@ namespace Structure.Repositories
             // A non-positive nodeID returns an empty list without touching the database.
             if (nodeID <= 0) { return new List<NumberedObject>(); }
 
-            List<string> temp1 = new();
+            List<string> seenKeys = new();
             List<NumberedObject> ldiList = new();
             List<LangDepInfoPlain> plainList = new();
 
             // WITH SortNo
-            string statement2 = "SELECT LanguageDependentInfo.ID, LanguageDependentInfo.LanguageID, LanguageDependentInfo.DialDefined, LanguageDependentInfo.SortNo, LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.Content, LanguageDependentInfoLink.TypeName\n                            FROM LanguageDependentInfoLink INNER JOIN LanguageDependentInfo ON LanguageDependentInfoLink.ChildID = LanguageDependentInfo.ID\n                            WHERE LanguageDependentInfoLink.ParentID=[NodeID:]";
-            OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> coll2 = new()
+            string statement = "SELECT LanguageDependentInfo.ID, LanguageDependentInfo.LanguageID, LanguageDependentInfo.DialDefined, LanguageDependentInfo.SortNo, LanguageDependentInfo.LanguageDependentInfoTypeID, LanguageDependentInfo.Content, LanguageDependentInfoLink.TypeName\n                            FROM LanguageDependentInfoLink INNER JOIN LanguageDependentInfo ON LanguageDependentInfoLink.ChildID = LanguageDependentInfo.ID\n                            WHERE LanguageDependentInfoLink.ParentID=[NodeID:]";
+            OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters = new()
             {
                 new OleDatabaseCommandParameter("NodeID", OleDbType.Integer, nodeID)
             };
-            using DataTable dt = ExecuteDBQuery(statement2, coll2, transaction);
+            using DataTable dt = ExecuteDBQuery(statement, parameters, transaction);
 
             // When the result has no TypeName column, every TypeName stays empty and the grouping
             // key depends only on DialDefined and ID.
@@ -129,10 +129,10 @@ namespace Structure.Repositories
                 // Entries are grouped by DialDefined, ID and TypeName, so all language rows of one
                 // entry fold into a single item. DialDefined 1, ID 42 and TypeName "Lamp" give
                 // "1_42_Lamp". With no TypeName column the key ends in "_", as in "1_42_".
-                string tempId = currDialDefined + "_" + currId + "_" + currTypeName;
+                string groupKey = currDialDefined + "_" + currId + "_" + currTypeName;
 
 
-                if (!temp1.Contains(tempId))
+                if (!seenKeys.Contains(groupKey))
                 {
                     if (currLang == langID)
                     {
@@ -152,7 +152,7 @@ namespace Structure.Repositories
                         };
                         ldiList.Add(no2);
 
-                        temp1.Add(tempId);
+                        seenKeys.Add(groupKey);
                     }
                     else
                     {
@@ -176,7 +176,7 @@ namespace Structure.Repositories
                         };
                         ldiList.Add(no3);
 
-                        temp1.Add(tempId);
+                        seenKeys.Add(groupKey);
                     }
 
 
@@ -195,7 +195,7 @@ namespace Structure.Repositories
                             break;
                         }
                     }
-                    // A key enters temp1 only together with an item carrying the same ID,
+                    // A key enters seenKeys only together with an item carrying the same ID,
                     // DialDefined and TypeName, so this search finds one whenever the key was already seen.
                     if (parent == null) { throw new System.NullReferenceException("LanguageDependentInformation is null"); }
 

@@ -91,8 +91,8 @@ namespace Structure.Repositories
             };
             // Invariant culture keeps each ID as plain digits, so the IN list parses regardless of
             // the UI culture.
-            var sinfoTypes = infoTypes.Aggregate((cur, nxt) => cur + "," + nxt);
-            var query = "SELECT * FROM LanguageDependentInfo WHERE " + $" LanguageDependentInfoTypeID NOT in ({sinfoTypes})";
+            var infoTypeList = infoTypes.Aggregate((cur, nxt) => cur + "," + nxt);
+            var query = "SELECT * FROM LanguageDependentInfo WHERE " + $" LanguageDependentInfoTypeID NOT in ({infoTypeList})";
             using var dt = ExecuteDBQuery(query, null, transaction);
             var rows = dt.Rows.Cast<DataRow>();
             foreach (var row in rows)
@@ -277,13 +277,13 @@ namespace Structure.Repositories
                 DBA.NodeResult result = 0;
                 // -2 marks a null NodeTypeID and differs from the -1 "skip" value, so a null
                 // stored type is never taken as the requested type.
-                var litType = -2;
+                var storedNodeType = -2;
                 if (dt.Rows[0]["NodeTypeID"] != DBNull.Value)
                 {
-                    litType = Convert.ToInt32(dt.Rows[0]["NodeTypeID"]);
+                    storedNodeType = Convert.ToInt32(dt.Rows[0]["NodeTypeID"]);
                     if (nodeType != -1)
                     {
-                        if (litType != nodeType)
+                        if (storedNodeType != nodeType)
                         {
                             result |= DBA.NodeResult.NodeTypeMismatch;
                         }
@@ -295,10 +295,10 @@ namespace Structure.Repositories
                 }
                 if (dt.Rows[0]["NodeSubTypeID"] != DBNull.Value)
                 {
-                    var littype = Convert.ToInt32(dt.Rows[0]["NodeSubTypeID"]);
+                    var storedNodeSubType = Convert.ToInt32(dt.Rows[0]["NodeSubTypeID"]);
                     if (nodeSubType != -1)
                     {
-                        if (littype != nodeSubType)
+                        if (storedNodeSubType != nodeSubType)
                         {
                             result |= DBA.NodeResult.NodeSubTypeMismatch;
                         }
@@ -313,7 +313,7 @@ namespace Structure.Repositories
                     // Article status is loaded when either the requested or the stored type is
                     // Article. A node with a type mismatch is therefore still checked for
                     // deletion.
-                    if (nodeType == (int)NodeTypes.Article || litType == (int)NodeTypes.Article)
+                    if (nodeType == (int)NodeTypes.Article || storedNodeType == (int)NodeTypes.Article)
                     {
                         // Load ArticleStatus for node
                         query = "SELECT ArticleID, ArticleStatusID FROM _ArticleStatus WHERE ArticleID=[ArticleNodeID:]";

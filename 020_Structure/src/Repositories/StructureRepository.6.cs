@@ -303,9 +303,9 @@ namespace Structure.Repositories
             // The mask is 16, so the check is whether that single flag is set in the article
             // status. For example, status 18 gives 18 & 16 = 16 and returns true, and status 15
             // gives 0 and returns false.
-            bool isOperationAllowed = (articleRep.GetArticleStatus(nodeId, transaction) & 16) == 16;
+            bool isMarkedDeleted = (articleRep.GetArticleStatus(nodeId, transaction) & 16) == 16;
 
-            return isOperationAllowed;
+            return isMarkedDeleted;
         }
 
         /// <summary>
