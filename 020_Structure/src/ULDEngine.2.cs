@@ -62,7 +62,7 @@ namespace Structure
 
                     SetLampData(uldLeo, leo);
 
-                    if (!_noSprectrum)
+                    if (!_noSpectrum)
                     {
                         if (leo.Filter != null)
                             AddFilter(ref product, ref uldLeo, leo.Filter);

@@ -47,7 +47,7 @@ namespace Structure
 {
     public static partial class ULDEngine
     {
-        private static bool _noSprectrum = false;
+        private static bool _noSpectrum = false;
 
         private static ErrorClass _minErrorClass = ErrorClass.Warning;
         

@@ -18,7 +18,7 @@ namespace Structure.FixTools
             {
                 // The column check keeps the step repeatable. Adding a column that already exists
                 // would make ALTER TABLE fail.
-                if (!IsMaintainanceTypeColumnExists())
+                if (!IsMaintenanceTypeColumnExists())
                     connection.Dba.ExecuteDBNonQuery("ALTER TABLE LampData ADD COLUMN `MaintenanceType` INTEGER", null, false);
             }
         }
@@ -29,7 +29,7 @@ namespace Structure.FixTools
             return Helper.IsSecondVersionBigger(versionInformation.LastOpenendWithDmsVersion, "3.9.1.0");
         }
 
-        private bool IsMaintainanceTypeColumnExists()
+        private bool IsMaintenanceTypeColumnExists()
         {
             return IsColumnExistsWithinTable("MaintenanceType");
         }

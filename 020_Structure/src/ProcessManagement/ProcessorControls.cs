@@ -74,8 +74,8 @@ public static class ProcessorControls
         // ProcessorCount; with 4 processors, index 5 maps to core 1.
         while (!hasHandle)
         {
-            string mutuxName = typeof(DBA).FullName + "_" + ++affinity;
-            _currentMutex = new Mutex(false, mutuxName, out bool createdNewMutex);
+            string mutexName = typeof(DBA).FullName + "_" + ++affinity;
+            _currentMutex = new Mutex(false, mutexName, out bool createdNewMutex);
             // The creating process grants everyone full control, so processes under other accounts
             // can open the same name. Mutex security exists on Windows only.
             if (createdNewMutex && Environment.OSVersion.Platform == PlatformID.Win32NT)
