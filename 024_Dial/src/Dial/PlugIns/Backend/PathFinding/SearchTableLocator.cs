@@ -149,7 +149,7 @@ namespace Dial.PlugIns.Backend.PathFinding
                                 var internalName = metaData.InternalName;
                                 // When no label exists for the requested lcid, the label stored
                                 // under key 0 is used.
-                                var catalogLabel = metaData.DatabaseLabel.TryGetValue(lcid, out string databaseLabl) ? databaseLabl : metaData.DatabaseLabel[0];
+                                var catalogLabel = metaData.DatabaseLabel.TryGetValue(lcid, out string databaseLabel) ? databaseLabel : metaData.DatabaseLabel[0];
 
                                 // If two folders share an internal name, the first one wins. Later
                                 // ones are skipped but must still resolve, or the whole call
@@ -258,11 +258,11 @@ namespace Dial.PlugIns.Backend.PathFinding
 
                 using (_instrumentationSource.ActivitySource.StartActivity(nameof(GetDataVersionFromFile), System.Diagnostics.ActivityKind.Internal))
                 {
-                    string semaphorPath = this._fileSystem.Path.Combine(dataPath, "DataVersion");
+                    string dataVersionFilePath = this._fileSystem.Path.Combine(dataPath, "DataVersion");
                     // The whole file text must parse as an int. Surrounding whitespace is
                     // accepted, so "42\n" gives 42. A file containing "0" behaves like a missing
                     // file.
-                    if (this._fileSystem.File.Exists(semaphorPath) && int.TryParse(this._fileSystem.File.ReadAllText(semaphorPath), out this._dataVersion))
+                    if (this._fileSystem.File.Exists(dataVersionFilePath) && int.TryParse(this._fileSystem.File.ReadAllText(dataVersionFilePath), out this._dataVersion))
                     {
                         return _dataVersion;
                     }

@@ -424,17 +424,17 @@ namespace Dial.PlugIns.Standard.Offline.DataAccess
                         // covering both the read and the send.
                         using var smc = new Structure.ProcessManagement.SingleCoreMode();
                         // Uses language id 2057 when no language controller is set.
-                        var aws = dba.GetLuminaireUsingFileCache(article.NodeId, _languageController?.LanguageId ?? 2057);
+                        var luminaire = dba.GetLuminaireUsingFileCache(article.NodeId, _languageController?.LanguageId ?? 2057);
 
                         // Articles with invalid photometry are logged and not sent, and the caller
                         // gets no indication.
-                        if (Structure.ULDEngine.HasArticleInvalidPhotometries(aws))
+                        if (Structure.ULDEngine.HasArticleInvalidPhotometries(luminaire))
                         {
                             _logger?.LogError($"Article has invalid photometries: {article.Name}_{article.Number}");
                             return;
                         }
                         
-                        Structure.ULDEngine.CreateULDAndSendToProject(aws, false, true);
+                        Structure.ULDEngine.CreateULDAndSendToProject(luminaire, false, true);
                     }
                 }
             }
