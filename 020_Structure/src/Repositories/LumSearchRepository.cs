@@ -54,7 +54,7 @@ namespace Structure.Repositories
                         if (no.Content is Information)
                         {
                             Information info = (Information)no.Content;
-                            if (info.DialDefined == 1 && info.InformationTypeID == 25)
+                            if (info.DialDefined == 1 && info.InformationTypeID == (int)StructureEnums.InfoTypes.UpdateGUID)
                             {
                                 if (structureRepository.CheckInformationInDB(info, true) != -1)
                                     info.Content = System.Guid.NewGuid().ToString();
@@ -73,8 +73,8 @@ namespace Structure.Repositories
                     else
                     {
                         // Link the new node with its parent node.
-                        Locator.Resolve<StructureRepository>().CreateLink(3, (StructureEnums.TableNames)5, nodeID, 
-                            (StructureEnums.TableNames)5);
+                        Locator.Resolve<StructureRepository>().CreateLink(3, StructureEnums.TableNames.Node, nodeID, 
+                            StructureEnums.TableNames.Node);
 
                         // Run through all informations of the group and create 
                         // new Informations or new links.
@@ -100,17 +100,17 @@ namespace Structure.Repositories
                                     info.ID = newID;
                                     structureRepository.SaveInformation(info);
                                     structureRepository.CreateLinkIfNotExists(nodeID, 
-                                        (StructureEnums.TableNames)5, 
+                                        StructureEnums.TableNames.Node, 
                                         info.ID, 
-                                        (StructureEnums.TableNames)1, sortNo);
+                                        StructureEnums.TableNames.Information, sortNo);
                                 }
                                 else
                                 {
                                     // Need to create a link between Node Assignment and information.
                                     structureRepository.CreateLinkIfNotExists(nodeID, 
-                                        (StructureEnums.TableNames)5, 
+                                        StructureEnums.TableNames.Node, 
                                         infoID, 
-                                        (StructureEnums.TableNames)1, sortNo);
+                                        StructureEnums.TableNames.Information, sortNo);
                                 }
                             }
                             else if (no.Content is LanguageDependentInformation)
@@ -134,17 +134,17 @@ namespace Structure.Repositories
                                     structureRepository.SaveLanguageDependentInformation(ldi);
                                     structureRepository.CreateLinkIfNotExists(
                                         nodeID, 
-                                        (StructureEnums.TableNames)5, 
+                                        StructureEnums.TableNames.Node, 
                                         ldi.ID, //For new inserted LDI, use actual ID.
-                                        (StructureEnums.TableNames)7, 
+                                        StructureEnums.TableNames.LanguageDependentInfo, 
                                         sortNo, ldi.TypeName);
                                 }
                                 else
                                 {
                                     structureRepository.CreateLinkIfNotExists(nodeID, 
-                                        (StructureEnums.TableNames)5, 
+                                        StructureEnums.TableNames.Node, 
                                         ldiID,  //For existing ONES
-                                        (StructureEnums.TableNames)7, 
+                                        StructureEnums.TableNames.LanguageDependentInfo, 
                                         sortNo, ldi.TypeName);
 
                                 }
@@ -159,7 +159,7 @@ namespace Structure.Repositories
                                 if (fileID == -1)
                                     throw new System.Exception("File not saved");
                                 else
-                                    structureRepository.CreateLink(nodeID, (StructureEnums.TableNames)5, fileID, (StructureEnums.TableNames)5, sortNo);
+                                    structureRepository.CreateLink(nodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
 
                             }
 
@@ -244,17 +244,17 @@ namespace Structure.Repositories
                                 info.ID = newID;
                                 structureRepository.SaveInformation(info);
                                 Locator.Resolve<StructureRepository>().CreateLinkIfNotExists(nodeID, 
-                                    (StructureEnums.TableNames)5, 
+                                    StructureEnums.TableNames.Node, 
                                     info.ID, 
-                                    (StructureEnums.TableNames)1, sortNo);
+                                    StructureEnums.TableNames.Information, sortNo);
                             }
                             else
                             {
                                 // Need to create a link between Node Assignment and information.
                                 Locator.Resolve<StructureRepository>().CreateLinkIfNotExists(nodeID, 
-                                    (StructureEnums.TableNames)5, 
+                                    StructureEnums.TableNames.Node, 
                                     infoID, 
-                                    (StructureEnums.TableNames)1, sortNo);
+                                    StructureEnums.TableNames.Information, sortNo);
                             }
                         }
 
@@ -276,17 +276,17 @@ namespace Structure.Repositories
                                 structureRepository.SaveLanguageDependentInformation(ldi);
                                 structureRepository.CreateLinkIfNotExists(
                                     nodeID, 
-                                    (StructureEnums.TableNames)5, 
+                                    StructureEnums.TableNames.Node, 
                                     ldi.ID, //For new inserted LDI, use actual ID.
-                                    (StructureEnums.TableNames)7, 
+                                    StructureEnums.TableNames.LanguageDependentInfo, 
                                     sortNo, ldi.TypeName);
                             }
                             else
                             {
                                 structureRepository.CreateLinkIfNotExists(nodeID, 
-                                    (StructureEnums.TableNames)5, 
+                                    StructureEnums.TableNames.Node, 
                                     ldiID,  //For existing ONES
-                                    (StructureEnums.TableNames)7, 
+                                    StructureEnums.TableNames.LanguageDependentInfo, 
                                     sortNo, ldi.TypeName);
                             }
                         }
@@ -300,7 +300,7 @@ namespace Structure.Repositories
                             if (fileID == -1)
                                 throw new System.Exception("File not saved");
                             else
-                                structureRepository.CreateLink(nodeID, (StructureEnums.TableNames)5, fileID, (StructureEnums.TableNames)5, sortNo);
+                                structureRepository.CreateLink(nodeID, StructureEnums.TableNames.Node, fileID, StructureEnums.TableNames.Node, sortNo);
                         }
                         else
                             throw new System.Exception("Type unknown");
@@ -356,11 +356,11 @@ namespace Structure.Repositories
                 structureRepository.DeleteNode(nodeID, true);
                 // Remove a link between the lumsearch application node and
                 // an eventual assignment or luminaire node.
-                structureRepository.DeleteLink(3, nodeID, (StructureEnums.TableNames)5, true);
+                structureRepository.DeleteLink(3, nodeID, StructureEnums.TableNames.Node, true);
 
                 // Delete all links to any file nodes (!)
                 foreach (Node node in deleteNodes.Where(n =>
-                 n.Type == (StructureEnums.NodeTypes)5 &&
+                 n.Type == StructureEnums.NodeTypes.File &&
                  n.SubType == (StructureEnums.NodeSubTypes)60))
                     structureRepository.DeleteLinks(node.Id, true);
 
@@ -397,8 +397,8 @@ namespace Structure.Repositories
                     if (ldi.Tag is int[] nav)
                     {
                         foundLdiForLsApplication.Add(nav[0]);
-                        structureRepository.CreateLinkIfNotExists(luminaire.ID, (StructureEnums.TableNames)5, nav[0], (StructureEnums.TableNames)5);
-                        structureRepository.DeleteLink(luminaire.ID, (StructureEnums.TableNames)5, ldi.ID, (StructureEnums.TableNames)7, transaction);
+                        structureRepository.CreateLinkIfNotExists(luminaire.ID, StructureEnums.TableNames.Node, nav[0], StructureEnums.TableNames.Node);
+                        structureRepository.DeleteLink(luminaire.ID, StructureEnums.TableNames.Node, ldi.ID, StructureEnums.TableNames.LanguageDependentInfo, transaction);
                     }
 
             foreach (LUMsearchApplication lsApplication in luminaire.LUMSearchApplications.Where(application => application.ID == -1 && !foundLdiForLsApplication.Contains(application.ID)))
@@ -410,7 +410,7 @@ namespace Structure.Repositories
                 {
                     if (ldi.Tag is int[] nav)
                         // create link for found lum search applications
-                        Locator.Resolve<StructureRepository>().CreateLinkIfNotExists(luminaire.ID, (StructureEnums.TableNames)5, nav[0], (StructureEnums.TableNames)5);
+                        Locator.Resolve<StructureRepository>().CreateLinkIfNotExists(luminaire.ID, StructureEnums.TableNames.Node, nav[0], StructureEnums.TableNames.Node);
                     return;
                 });
             }
