@@ -39,7 +39,7 @@ namespace Structure.Repositories
                 fileRep.SaveFileList(manufInfo.ID, manufInfo.Files, transaction);
 
                 // Link with manufacturer information node.
-                strucRep.CreateLinkIfNotExists(1, (StructureEnums.TableNames)5, manufInfo.ID, (StructureEnums.TableNames)5, 0, transaction);
+                strucRep.CreateLinkIfNotExists(1, StructureEnums.TableNames.Node, manufInfo.ID, StructureEnums.TableNames.Node, 0, transaction);
 
                 return manufInfo.ID;
             }
@@ -57,7 +57,7 @@ namespace Structure.Repositories
             fileRep.SaveFileList(manufInfo.ID, manufInfo.Files, transaction);
 
             // Link with manufacturer information node.
-            strucRep.CreateLinkIfNotExists(1, (StructureEnums.TableNames)5, manufInfo.ID, (StructureEnums.TableNames)5, 0, transaction);
+            strucRep.CreateLinkIfNotExists(1, StructureEnums.TableNames.Node, manufInfo.ID, StructureEnums.TableNames.Node, 0, transaction);
 
             // Bring a cached instance of this entry up to date with the saved data.
             RepositoryStorage hub = Locator.Resolve<RepositoryStorage>();
