@@ -129,7 +129,7 @@ namespace Structure.FixTools
                 // CreateLinkIfNotExists keeps repeated runs from adding the same link twice.
                 if (productiveDc.DxID <= 0)
                 {
-                    var tip = templateDc.Infos.FirstOrDefault(x => x.InformationTypeID == 10);
+                    var tip = templateDc.Infos.FirstOrDefault(x => x.InformationTypeID == (int)InfoTypes.DxID);
                     if (tip != null)
                     {
                         productiveDba.CreateLinkIfNotExists(productiveDc.ID, TableNames.NodeXNode, tip.ID,
@@ -171,7 +171,7 @@ namespace Structure.FixTools
             var ldi = new LanguageDependentInformation
             {
                 ID = ldiId,
-                InformationTypeID = 10,
+                InformationTypeID = (int)InfoTypes.Name,
                 Translations = new Dictionary<int, string>(),
                 SaveTranslations = true
             };

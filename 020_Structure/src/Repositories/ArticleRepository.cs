@@ -678,7 +678,7 @@ namespace Structure.Repositories
                         bool founddInfo = false;
                         for (int i = 0; i < infos.Count; i++)
                         {
-                            if (infos[i].InformationTypeID == 26 && infos[i].DialDefined == 1)
+                            if (infos[i].InformationTypeID == (int)InformationType.ParentID && infos[i].DialDefined == 1)
                             {
                                 infos[i].ID = -1;
                                 infos[i].NumericContent = parentID;
@@ -688,7 +688,7 @@ namespace Structure.Repositories
                         }
                         if (!founddInfo)
                         {
-                            Information a = new Information() { ID = -1, DialDefined = 1, InformationTypeID = 26, Content = string.Empty, NumericContent = parentID };
+                            Information a = new Information() { ID = -1, DialDefined = 1, InformationTypeID = (int)InformationType.ParentID, Content = string.Empty, NumericContent = parentID };
                             infos.Add(a);
                         }
                         g.Infos = infos;
