@@ -577,7 +577,7 @@ internal class LampRepository : DataRepository
                 // checked.
                 lamp.LampData.ID = structureRepository.GetNextFreeId("LampData", true);
                 _ = this.SaveLampData(lamp.LampData);
-                structureRepository.CreateLinkIfNotExists(lamp.ID, (TableNames)NodeListTypes.Node, lamp.LampData.ID, (TableNames)TableNames.LampData);
+                structureRepository.CreateLinkIfNotExists(lamp.ID, (TableNames)NodeListTypes.Node, lamp.LampData.ID, TableNames.LampData);
                 // The transaction commits only after the LampData row and its link exist.
                 this.EndTransaction();
                 returnValue = lamp.ID;
@@ -810,11 +810,11 @@ internal class LampRepository : DataRepository
                 // linking to it.
                 if (lamp.LampData.ID != oldLampDataID)
                 {
-                    structureRepository.DeleteLink(lamp.ID, (TableNames)NodeListTypes.Node, oldLampDataID, (TableNames)TableNames.LampData, true);
+                    structureRepository.DeleteLink(lamp.ID, (TableNames)NodeListTypes.Node, oldLampDataID, TableNames.LampData, true);
                 }
                 // The link to the current LampData row is created whether the row was updated in
                 // place or newly inserted.
-                structureRepository.CreateLinkIfNotExists(lamp.ID, (TableNames)NodeListTypes.Node, lamp.LampData.ID, (TableNames)TableNames.LampData);
+                structureRepository.CreateLinkIfNotExists(lamp.ID, (TableNames)NodeListTypes.Node, lamp.LampData.ID, TableNames.LampData);
                 this.EndTransaction();
                 returnValue = lamp.ID;
             }
