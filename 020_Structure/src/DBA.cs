@@ -2421,16 +2421,14 @@ public class DBA : IDisposable
 
         foreach (var template in templates)
         {
-            // region and template are the same object, not a copy. The objects returned by
-            // GetTemplateRegions are changed in place (NodeType, LangDepInfos, ID) before each
-            // save.
-            var region = template;
+            // The objects returned by GetTemplateRegions are changed in place (NodeType,
+            // LangDepInfos, ID) before each save.
             // The node type is forced to Region whatever the template held, before the save.
             template.NodeType = (int)StructureEnums.NodeTypes.Region;
             // Each entry is rebuilt as a new object with ID -1. InformationTypeID is forced to
             // RegionName whatever the template entry held, and the remaining fields are taken from
             // the template entry.
-            region.LangDepInfos = template.LangDepInfos.Select(x => new LanguageDependentInformation()
+            template.LangDepInfos = template.LangDepInfos.Select(x => new LanguageDependentInformation()
             {
                 Content = x.Content,
                 DialDefined = x.DialDefined,
@@ -2445,8 +2443,8 @@ public class DBA : IDisposable
             }).ToList();
             // Set after the entries are rebuilt, so no id from the template is carried into the
             // saved region; it gets the same -1 as each copied entry.
-            region.ID = -1;
-            SaveRegion(region, transaction);
+            template.ID = -1;
+            SaveRegion(template, transaction);
         }
     }
 

@@ -245,9 +245,8 @@ namespace Structure
 
                     if (manualLampData != null)
                     {
-                        var data1 = manualLampData;
-                        data1.OptionalID = optionalId;
-                        result.LampDataOptionals.Add(data1);
+                        manualLampData.OptionalID = optionalId;
+                        result.LampDataOptionals.Add(manualLampData);
                     }
 
 

@@ -69,19 +69,18 @@ namespace Structure.FixTools
       var allTemplateRegions = templateDatabaseAccess.GetTemplateRegions();
 
       foreach( var templateRegion in allTemplateRegions ) {
-        // The members are copied before Clear, because regionsToCorrect is the same template
-        // object, not a copy.
+        // The members are copied before Clear, because the template region itself is changed,
+        // not a copy.
         var templateRegionsCountries = templateRegion.Countries.ToList();
-        var regionsToCorrect = templateRegion;
-        regionsToCorrect.ID = -1;
-        regionsToCorrect.NodeType = (int)NodeTypes.Region;
-        regionsToCorrect.Countries.Clear();
+        templateRegion.ID = -1;
+        templateRegion.NodeType = (int)NodeTypes.Region;
+        templateRegion.Countries.Clear();
         foreach( var country in templateRegionsCountries ) {
           // A template country code absent from the product yields the default pair, so null is
           // added to the region's countries.
-          regionsToCorrect.Countries.Add( workingCopyCountries.FirstOrDefault( x => x.Key.Equals( country.CountryCode ) ).Value );
+          templateRegion.Countries.Add( workingCopyCountries.FirstOrDefault( x => x.Key.Equals( country.CountryCode ) ).Value );
         }
-        productDatabaseAccess.SaveRegion( regionsToCorrect );
+        productDatabaseAccess.SaveRegion( templateRegion );
       }
     }
   }

@@ -215,10 +215,9 @@ namespace Structure.Repositories
 					string displayContent = (string)table.Rows[i]["DCName"];
 					// add node id and criterion id to the tag to avoid regression in mounting place comparison
 					int nodeId = System.Convert.ToInt32(table.Rows[i]["NodeID"]);
-					int designCriteriaId = designCriterionID;
 					// Tag layout is [node ID, criterion ID]. Code that reads the tag depends on
 					// this order.
-					int[] tag = [nodeId, designCriteriaId];
+					int[] tag = [nodeId, designCriterionID];
 					LanguageDependentInformation item = new LanguageDependentInformation
 					{
 						ID = itemId,

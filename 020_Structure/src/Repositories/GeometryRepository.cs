@@ -1512,10 +1512,9 @@ namespace Structure.Repositories
 
         private List<PhotometryMF> GetPhotometryMFList(int nodeID, bool transaction)
         {
-            int id = nodeID;
             StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
 
-            List<int> mfIDs = structureRepository.GetLinksByParentId(id, (int)StructureEnums.TableNames.LightEmittingObjMF, transaction);
+            List<int> mfIDs = structureRepository.GetLinksByParentId(nodeID, (int)StructureEnums.TableNames.LightEmittingObjMF, transaction);
             List<PhotometryMF> list = new List<PhotometryMF>(mfIDs.Count);
             for (int i = 0; i < mfIDs.Count; i++)
             {

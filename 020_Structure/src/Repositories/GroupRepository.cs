@@ -44,12 +44,10 @@ namespace Structure.Repositories
                     // InvalidCastException.
                     string content = (string)dt.Rows[cnt]["Content"];
                     int nodeID = Convert.ToInt32(dt.Rows[cnt]["NodeID"]);
-                    // The query only returns nodes whose NodeSubTypeID equals groupID, so the
-                    // parameter already is the row's subtype.
-                    int nodeSubTypeID = groupID;
 
                     // Tag holds nodeID and subtype in this order; GetIncompleteGroupList reads
-                    // index 0 as the group ID and index 1 as NodeSubType.
+                    // index 0 as the group ID and index 1 as NodeSubType. The query only returns
+                    // nodes whose NodeSubTypeID equals groupID, so groupID is the row's subtype.
                     LanguageDependentInformation langDepInfo = new LanguageDependentInformation()
                     {
                         ID = langDepInfoID,
@@ -57,7 +55,7 @@ namespace Structure.Repositories
                         LangID = langID,
                         InformationTypeID = ((int)StructureEnums.LanguageDependentInformationType.TextOnly),
                         DialDefined = 1,
-                        Tag = new int[] { nodeID, nodeSubTypeID },
+                        Tag = new int[] { nodeID, groupID },
                     };
                     list.Add(langDepInfo);
                 }
