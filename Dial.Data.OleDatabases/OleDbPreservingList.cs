@@ -1,4 +1,4 @@
-// StructureRepository.4.cs imports this namespace of the wrapper but uses none of its types, so it
+// StructureRepository.SubNodesAndLinks.cs imports this namespace of the wrapper but uses none of its types, so it
 // is declared here without any.
 namespace Dial.Data.OleDatabases.OleDbPreservingList.NameBasedReplacing
 {
