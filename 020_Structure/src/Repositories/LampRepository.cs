@@ -212,21 +212,8 @@ internal class LampRepository : DataRepository
             return false;
         }
 
-        OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parms = new();
-
-        parms.Add(new OleDatabaseCommandParameter("ChildTableNameID", System.Data.OleDb.OleDbType.Integer, (int)TableNames.LampData));
-        parms.Add(new OleDatabaseCommandParameter("ChildID", System.Data.OleDb.OleDbType.Integer, lampData.ID));
-
-        // This counts how many parents link to this LampData row. A count of 0 or 1 takes the
-        // in-place UPDATE path below.
-        int linkCount = 0;
-        using (DataTable queryResult = this.ExecuteDBQuery("SELECT Count(ParentID) AS ParentCount FROM Link WHERE ChildTableNameID=[ChildTableNameID:] AND ChildID=[ChildID:]", parms, true))
-        {
-            if (queryResult.Rows.Count > 0)
-            {
-                linkCount = Convert.ToInt32(queryResult.Rows[0][0]);
-            }
-        }
+        // A count of 0 or 1 takes the in-place UPDATE path below.
+        int linkCount = GetLampDataLinkCount(lampData.ID, true);
 
 
         System.Diagnostics.Debug.WriteLine($"LampDataNode {lampData.ID} Link Count: {linkCount}");
@@ -258,7 +245,7 @@ internal class LampRepository : DataRepository
                 zvei = lampData.Zvei;
             }
             string energyLabel = lampData.EnergyLabel ?? string.Empty;
-            parms = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
+            OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parms = new();
 
             parms.Add(new OleDatabaseCommandParameter("Load", System.Data.OleDb.OleDbType.Double, lampData.Power));
             parms.Add(new OleDatabaseCommandParameter("Flux", System.Data.OleDb.OleDbType.Double, lampData.Flux));
@@ -365,6 +352,27 @@ internal class LampRepository : DataRepository
     /// </summary>
     /// <param name="lampID"></param>
     /// <param name="transaction"></param>
+    /// <summary>
+    /// Counts how many parents link to this LampData row.
+    /// </summary>
+    private int GetLampDataLinkCount(int lampDataID, bool transaction)
+    {
+        OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parms = new();
+
+        parms.Add(new OleDatabaseCommandParameter("ChildTableNameID", System.Data.OleDb.OleDbType.Integer, (int)TableNames.LampData));
+        parms.Add(new OleDatabaseCommandParameter("ChildID", System.Data.OleDb.OleDbType.Integer, lampDataID));
+
+        int linkCount = 0;
+        using (DataTable queryResult = this.ExecuteDBQuery("SELECT Count(ParentID) AS ParentCount FROM Link WHERE ChildTableNameID=[ChildTableNameID:] AND ChildID=[ChildID:]", parms, transaction))
+        {
+            if (queryResult.Rows.Count > 0)
+            {
+                linkCount = Convert.ToInt32(queryResult.Rows[0][0]);
+            }
+        }
+        return linkCount;
+    }
+
     public void DestroyLamp(int lampID, bool transaction)
     {
         StructureRepository structureRepository = Locator.Resolve<StructureRepository>();
@@ -376,12 +384,7 @@ internal class LampRepository : DataRepository
             if (queryResult.Rows.Count > 0)
             {
                 int lampDataID = Convert.ToInt32(queryResult.Rows[0]["ChildID"]);
-                using DataTable linkResult = this.ExecuteDBQuery("SELECT Count(ParentID) AS ParentCount FROM Link WHERE ChildTableNameID=[ChildTableNameID:] AND ChildID=[ChildID:]", new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>
-                {
-                    new OleDatabaseCommandParameter("ChildTableNameID", System.Data.OleDb.OleDbType.Integer, (int)TableNames.LampData),
-                    new OleDatabaseCommandParameter("ChildID", System.Data.OleDb.OleDbType.Integer, lampDataID)
-                }, transaction);
-                if (linkResult.Rows.Count > 0 && Convert.ToInt32(linkResult.Rows[0][0]) <= 1)
+                if (GetLampDataLinkCount(lampDataID, transaction) <= 1)
                 {
                     _ = this.ExecuteDBNonQuery($"DELETE FROM LampData WHERE ID = {lampDataID}", null, transaction);
                 }
