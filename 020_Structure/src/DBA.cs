@@ -2207,7 +2207,7 @@ public class DBA : IDisposable
 
     public List<Node> GetTopNodes(int id, int tableId, bool transaction)
     {
-        return Locator.Resolve<StructureRepository>().GetSubNodes(id, tableId, transaction);
+        return Locator.Resolve<StructureRepository>().GetTopNodes(id, tableId, transaction);
     }
 
     public List<Node> GetSubNodes(int parentNodeId, bool transaction = false)
