@@ -504,7 +504,7 @@ namespace Structure.Repositories
             try
             {
                 _ = ExecuteDBNonQuery(clearTableString, null, true);
-                foreach (var enumval in enumValues)
+                foreach (var enumval in enumValues.Cast<object>().Distinct())
                 {
                     // Unboxing to int requires the enum's underlying type to be int. Any other
                     // type throws, which rolls the whole table back and returns false.
@@ -548,7 +548,7 @@ namespace Structure.Repositories
             try
             {
                 _ = ExecuteDBNonQuery(clearTableString, null, true);
-                foreach (var enumval in enumValues)
+                foreach (var enumval in enumValues.Cast<object>().Distinct())
                 {
                     // DialDefined is stored as 1 or 0 for every row of the table.
                     var commandParams =
