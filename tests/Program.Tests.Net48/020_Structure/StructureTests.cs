@@ -49,6 +49,10 @@ namespace Program.Tests.Net48.Structure
             LampGeometry lamp = Assert.Single(article.GetLamps());
             Assert.Equal("LED 840", lamp.GetName(0));
             Assert.Equal(1500, lamp.LampData.Flux);
+            // The lamp's data row is linked under the lamp node: DBA finds that node as its parent
+            // (the parent query joins NodeType and NodeSubType, which ImportEnums fills).
+            Assert.True(Dba.ImportEnums());
+            Assert.Equal(lamp.ID, Assert.Single(Dba.GetTopNodes(lamp.LampData.ID, (int)TableNames.LampData, false)).Id);
             var leo = Assert.Single(article.Geometries.OfType<PhotometricGeometry>());
             Assert.Equal(90, leo.PhotoData.RotZ);
             Assert.Equal(0.01, leo.CHeights.HeightC90);
