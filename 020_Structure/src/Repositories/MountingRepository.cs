@@ -700,18 +700,18 @@ namespace Structure.Repositories
             var items = new List<Item>();
             if (ralnerenMountingTypes.Count > 0)
             {
-                string test = string.Empty;
+                string idList = string.Empty;
                 foreach (int value in ralnerenMountingTypes)
                 {
                     // The integers are joined into the IN clause. For example, [3, 7] becomes
                     // "3,7," here, and the trim below makes it "3,7".
-                    test = test + value + ",";
+                    idList = idList + value + ",";
                 }
 
-                test = test.TrimEnd(',');
+                idList = idList.TrimEnd(',');
 
                 //Has to be done separatly so that LDIs with correct IDs are picked.
-                string command1 = @"SELECT MountingTypeMapping.ID, Content, RalnerenID, MountingTypeMapping.DialDefined FROM MountingTypeMapping INNER JOIN LanguageDependentInfo ON MountingTypeMapping.LanguageDependentInfoID=LanguageDependentInfo.ID WHERE LanguageDependentInfo.LanguageID = [LangID:] AND RalnerenID in (" + test + ")";
+                string command1 = @"SELECT MountingTypeMapping.ID, Content, RalnerenID, MountingTypeMapping.DialDefined FROM MountingTypeMapping INNER JOIN LanguageDependentInfo ON MountingTypeMapping.LanguageDependentInfoID=LanguageDependentInfo.ID WHERE LanguageDependentInfo.LanguageID = [LangID:] AND RalnerenID in (" + idList + ")";
                 OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> parameters
                     = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
                     {
@@ -723,7 +723,7 @@ namespace Structure.Repositories
                     // This is the same statement as command1 but bound to language 0. Every
                     // returned item comes from this table, so a type with no language-0 text is
                     // left out.
-                    string command2 = @"SELECT MountingTypeMapping.ID, Content, RalnerenID, MountingTypeMapping.DialDefined FROM MountingTypeMapping INNER JOIN LanguageDependentInfo ON MountingTypeMapping.LanguageDependentInfoID=LanguageDependentInfo.ID WHERE LanguageDependentInfo.LanguageID = [LangID:] AND RalnerenID in (" + test + ")";
+                    string command2 = @"SELECT MountingTypeMapping.ID, Content, RalnerenID, MountingTypeMapping.DialDefined FROM MountingTypeMapping INNER JOIN LanguageDependentInfo ON MountingTypeMapping.LanguageDependentInfoID=LanguageDependentInfo.ID WHERE LanguageDependentInfo.LanguageID = [LangID:] AND RalnerenID in (" + idList + ")";
                     parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>()
                     {
                         new OleDatabaseCommandParameter("LangID", OleDbType.Integer, 0)
