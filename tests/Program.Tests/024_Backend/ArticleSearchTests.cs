@@ -49,6 +49,11 @@ public class ArticleSearchTests
 
         var sizes = new SearchCriteria { Ik = "IK06", Length = new Range { Min = 250, Max = 400 }, CalculatedLightColour = [CalculatedLightColour.Cold] };
         Assert.Equal(["Exit sign"], service.FilterArticles(_articles, sizes).Select(a => a.Name));
+
+        // A module's flux is the sum of its channels' lamps (1300 here), inside the range or not.
+        var module = new Dial.PlugInComponents.Model.Article { Modules = [new() { Channels = [new() { Lamp = new() { Flux = 500 } }, new() { Lamp = new() { Flux = 800 } }] }] };
+        Assert.True(new LampFluxFilter(new Range<double> { Min = 1000, Max = 1500 }).IsMatch(module));
+        Assert.False(new LampFluxFilter(new Range<double> { Min = 100, Max = 1000 }).IsMatch(module));
     }
 
     [Fact]

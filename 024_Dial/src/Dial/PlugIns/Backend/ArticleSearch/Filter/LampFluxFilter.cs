@@ -29,9 +29,8 @@ public class LampFluxFilter : IFilter
         if (article.Modules.Any())
         {
             var maximumLampFluxOfAllModules = GetMaxFluxOfModules(article);
-            // Modules are checked against Min only: the largest module total must reach it, and
-            // Max is not applied here.
-            if (maximumLampFluxOfAllModules >= _range.Min)
+            // The largest module total must lie inside the inclusive range.
+            if (maximumLampFluxOfAllModules >= _range.Min && maximumLampFluxOfAllModules <= _range.Max)
                 return true;
         }
 
