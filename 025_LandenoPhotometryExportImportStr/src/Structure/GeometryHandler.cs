@@ -181,7 +181,7 @@ public class GeometryHandler
                 break;
             case Shape3D.YZTrapeze:
                 fileModel.LeoWidth = sizeX;
-                fileModel.LeoLength = sizeZ;
+                fileModel.LeoLength = sizeY;
                 break;
             case Shape3D.XYTrapeze:
                 // The smaller of X and Z, e.g. 300 and 200 give 200.
@@ -207,7 +207,7 @@ public class GeometryHandler
                 break;
             case Shape3D.YZTrapeze:
                 fileModel.CaseWidth = sizeX;
-                fileModel.CaseLength = sizeZ;
+                fileModel.CaseLength = sizeY;
                 fileModel.CaseHeight = sizeZ;
                 break;
             case Shape3D.Rectangle3:

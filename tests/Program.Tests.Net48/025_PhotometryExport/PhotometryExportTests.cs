@@ -106,6 +106,13 @@ namespace Program.Tests.Net48.PhotometryExport
                 new object[] { ldt.Manufacturer, ldt.ProductNumber, ldt.Length, ldt.Width, ldt.Height, ldt.Leos[0].Length, ldt.Leos[0].Width });
             Assert.Equal(new object[] { 2, "LED 840", 3000.0, 26.0 },
                 new object[] { ldt.Equipments[0].NumberOfLamps, ldt.Equipments[0].LampType, ldt.Equipments[0].TotalFlux, ldt.Equipments[0].Wattage });
+
+            // A housing of the YZ trapeze shape takes its length from Y, as do its surface's sizes.
+            article.Geometries.Single(g => g.Shape3D == (int)Shape3D.Rectangle1).Shape3D = (int)Shape3D.YZTrapeze;
+            System.IO.File.Delete(Path.Combine(Folder, "PL-600_LED 840.ldt"));
+            Export(article, FileType.Ldt);
+            ldt = Read("PL-600_LED 840.ldt").ChangeModel;
+            Assert.Equal(new[] { 300.0, 600.0, 80.0, 200.0, 500.0 }, new[] { ldt.Length, ldt.Width, ldt.Height, ldt.Leos[0].Length, ldt.Leos[0].Width });
         }
 
         [Fact]
