@@ -1032,7 +1032,6 @@ namespace DBStructureComparer
 
                     if (cRelations.Contains(relation))
                     {
-                        result |= CompareResult.Identical;
                         this.Log.Add("Relation: " + relation + " Found!");
                     }
                     else

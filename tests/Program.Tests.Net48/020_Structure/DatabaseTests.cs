@@ -100,10 +100,12 @@ namespace Program.Tests.Net48.Structure
         {
             string template = Path.Combine(Folder, "Template.tmp");
             string check = Path.Combine(Folder, "Catalogue.dxb");
+            // A relation that both have does not make the differing tables identical.
+            string relation = "CREATE TABLE LampMF (ID INT, LampID INT REFERENCES Lamp (ID))";
             Open("Template.tmp",
                 "CREATE TABLE Lamp (ID INT, Name VARCHAR(255), Flux DOUBLE, CONSTRAINT PK_Lamp PRIMARY KEY (ID))",
-                "CREATE TABLE Spectrum (ID INT, Data MEMO)").CloseDBConnection();
-            using (DBI dbi = Open("Catalogue.dxb", "CREATE TABLE Lamp (ID INT, Name VARCHAR(255))"))
+                "CREATE TABLE Spectrum (ID INT, Data MEMO)", relation).CloseDBConnection();
+            using (DBI dbi = Open("Catalogue.dxb", "CREATE TABLE Lamp (ID INT, Name VARCHAR(255))", relation))
             {
                 dbi.ExecuteDBNonQueryRaw("INSERT INTO Lamp VALUES (7, 'LED')", false);
             }
