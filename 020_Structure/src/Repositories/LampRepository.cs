@@ -1369,11 +1369,10 @@ internal class LampRepository : DataRepository
     /// <returns></returns>
     public LampGeometry GetLamp(int nodeID, int langID, bool transaction)
     {
-        // The key holds the node ID and langID. ForUldUsageOnly and WithoutGroups are not part
-        // of it. While the catalogue cache is on, whichever call loads a lamp first decides the
-        // groups and files that later hits return.
-        string key = "lampgeom_" + nodeID.ToString() + "_" + langID.ToString();
+        // The key holds the node ID, langID, ForUldUsageOnly and WithoutGroups, so a lamp loaded
+        // without its groups or files is never returned to a call that loads them.
         RepositoryStorage repositoryStorage = Locator.Resolve<RepositoryStorage>();
+        string key = "lampgeom_" + nodeID.ToString() + "_" + langID.ToString() + "_" + repositoryStorage.ForUldUsageOnly + "_" + repositoryStorage.WithoutGroups;
 
         if (repositoryStorage.UseCatalogueCache && repositoryStorage.ObjectCache.TryGetItem(key, out object item))
         {

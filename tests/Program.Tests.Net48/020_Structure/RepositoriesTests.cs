@@ -266,6 +266,14 @@ namespace Program.Tests.Net48.Structure
             var parameters = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter> { new OleDatabaseCommandParameter("ID", OleDbType.Integer, read.LampData.ID) };
             DataRow row = Assert.Single(Dba.ExecuteDBQuery("SELECT ControlGearType, EmergencyBallastLumenFactor FROM LampData WHERE ID = [ID:]", parameters).Rows.Cast<DataRow>());
             Assert.Equal(new object[] { "EVG", 0.9 }, row.ItemArray);
+
+            // With the catalogue cache on, a lamp read first without its groups is read with them next.
+            int group = Dba.CreateNewNode((int)NodeType.Group, 0, string.Empty);
+            read.Groups.Add(new Group { ID = group, LinkOnly = true });
+            Dba.SaveLamp(read, false);
+            Dba.UseCatalogueCache = true;
+            Assert.Empty(Dba.GetLampWithoutGroups(lamp.ID, 0, false).Groups);
+            Assert.Equal(group, Assert.Single(Dba.GetLampUsingFileCache(lamp.ID).Groups).ID);
         }
 
         [Fact]
