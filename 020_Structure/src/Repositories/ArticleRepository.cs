@@ -1485,9 +1485,10 @@ namespace Structure.Repositories
             var designCategoryRepository = Locator.Resolve<DesignCategoryRepository>();
             var regionRepository = Locator.Resolve<RegionRepository>();
 
-            // The cache is keyed by node ID and langID. A hit returns the same Article instance
-            // that was stored, whatever includeRegions or storage flags the later call uses.
-            string cacheKey = nodeID + "_" + langID;
+            // The cache is keyed by node ID, langID, includeRegions and ForUldUsageOnly, so an
+            // article loaded without its groups or regions is never returned to a call that loads
+            // them. A hit returns the same Article instance that was stored.
+            string cacheKey = nodeID + "_" + langID + "_" + includeRegions + "_" + repositoryStorage.ForUldUsageOnly;
             if (repositoryStorage.UseCatalogueCache && repositoryStorage.ArticleCache.ContainsKey(cacheKey))
             {
                 repositoryStorage.ArticleCacheStats[0] += 1;
@@ -1550,9 +1551,9 @@ namespace Structure.Repositories
 
 
             List<Node> l_mounting = structureRepository.GetSubNodes(nodeID, (int)NodeTypes.MountingInfo, useTransaction);
-            // Any failure while loading the mounting is swallowed. The article is then returned
-            // with a null MountingNode instead of failing the whole load. Only the first mounting
-            // sub-node is used.
+            // A failure while loading the mounting fails the whole load, so the article is never
+            // returned (and saved back) without its mounting. Only the first mounting sub-node is
+            // used.
             try
             {
                 if (l_mounting.Count > 0)
@@ -1567,6 +1568,7 @@ namespace Structure.Repositories
             catch
             {
                 result.MountingNode = null;
+                throw;
             }
 
             List<Node> l_mounting_optionals = structureRepository.GetSubNodes(nodeID, (int)NodeTypes.MountingOptionals, useTransaction);
@@ -1584,6 +1586,7 @@ namespace Structure.Repositories
             catch
             {
                 result.MountingOptionalsNode = null;
+                throw;
             }
 
             result.Files = fileRepository.GetFileList(nodeID, useTransaction);

@@ -65,6 +65,26 @@ namespace Program.Tests.Net48.Structure
         }
 
         [Fact]
+        public void AnArticleIsNeverReadWithoutItsGroupsOrItsMounting()
+        {
+            int id = SaveArticle("Downlight", "DL-100");
+            Article article = Dba.GetSimpleLuminaire(id, 0);
+            article.Groups.Add(new Group { ID = Dba.CreateNewNode((int)NodeType.Group, 0, string.Empty), LinkOnly = true });
+            article.MountingNode = new Mounting { MountingType = 1 };
+            Dba.SaveSimpleLuminaire(article, false);
+
+            // The catalogue cache hands an article read for the ULD (without groups) to ULD reads only.
+            Dba.UseCatalogueCache = true;
+            Assert.Empty(Dba.GetUldReadyLuminaire(id, 0).Groups);
+            Assert.Single(Dba.GetSimpleLuminaire(id, 0).Groups);
+
+            // A mounting that cannot be read fails the read, which a save of the article would lose.
+            Dba.UseCatalogueCache = false;
+            Dba.ExecuteDBNonQuery("UPDATE MountingInformation SET DefaultDistance = NULL", null, false);
+            Assert.ThrowsAny<System.Exception>(() => Dba.GetSimpleLuminaire(id, 0));
+        }
+
+        [Fact]
         public void LuminaireTableListsEverySavedArticle()
         {
             SaveArticle("Downlight", "DL-100");
